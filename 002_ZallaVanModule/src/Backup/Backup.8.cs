@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Windows.Forms;
+using System.Drawing.Imaging;
+using Newtonsoft.Json;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Application = System.Windows.Forms.Application;
+
+namespace ZallaVan.Module.Backup
+{
+    public partial class Backup : Form
+    {
+        public void zeitsteuerungenAuslesenUndLinksVerarbeiten()
+        {
+            try
+            {
+
+                offset = "0";
+                int currentOffset = 0;
+                int Nummer = 0;
+                string firstName = "";
+                int pageSize = 100;
+
+                // Relative path, so the folder lands under the current working directory.
+                string folderPath = Path.Combine("Backup", KundenAnlage);
+                if (!Directory.Exists(folderPath))
+                {
+                    Directory.CreateDirectory(folderPath);
+                }
+                while (true)
+                {
+                    URLerweiterung = $"/api/customers/{KundenAnlage}/targets/time-control-services?_offset={offset}&_pagesize={pageSize}";
+
+                    dynamic jsonData = FetchDataFromApi<dynamic>();
+
+
+                    if (jsonData == null || jsonData.items == null)
+                    {
+                        break;
+                    }
+                    int totalItems = (int)jsonData.total;
+                    // A total of 0 falls back to this page's item count.
+                    if (totalItems == 0)
+                    {
+                        totalItems = (int)jsonData.items.Count;
+                    }
+                    // Nummer is the page index, so the progress dialog opens only on the first
+                    // page.
+                    if (Nummer == 0)
+                    {
+                        ShowProgress("Zeitsteuerungen werden gesichert...", totalItems);
+                    }
+
+                    SafeInvoke(() =>
+                    {
+                        progressBar.Maximum = totalItems;
+                        progressBar.Minimum = 0;
+                        progressBar.Value = 0;
+                    });
+                    string fileName = $"Zeitsteuerungen_{Nummer}.txt";
+                    string filePath = Path.Combine(folderPath, fileName);
+                    File.WriteAllText(filePath, JsonConvert.SerializeObject(jsonData));
+
+
+                    foreach (var item in jsonData.items)
+                    {
+                        string newLink = null;
+
+
+                        foreach (var v in item.data)
+                        {
+                            if (v.name == "serviceNumber")
+                            {
+                                newLink = (string)v.value;
+
+                            }
+                            if (v.name == "name")
+                            {
+                                firstName = (string)v.value;
+
+                            }
+                        }
+
+
+
+                        // Items without a serviceNumber are skipped and do not advance the
+                        // progress count.
+                        if (!string.IsNullOrEmpty(newLink))
+                        {
+                            currentOffset++;
+                            UpdateProgress(currentOffset, "Zeitsteuerung " + newLink + " (" + firstName + ") wird gesichert...");
+                            // Each service starts with an empty set of processed links.
+                            processedLinks = new HashSet<string>();
+
+                            string linkcurrentS0 = $"/api/customers/{KundenAnlage}/targets/time-control-services/{newLink}";
+                            string timefilePath = Path.Combine(folderPath, "Zeitsteuerung_" + newLink + ".txt");
+                            nebenstellezumabarbeiten = newLink;
+                            FetchAndSaveLink(linkcurrentS0, timefilePath, 0, 5);
+
+
+
+
+                        }
+                    }
+
+
+                    // A short page ends the loop; a full last page costs one more request, which
+                    // returns fewer items or none.
+                    if (jsonData.items.Count < pageSize)
+                    {
+                        break;
+                    }
+                    // The offset is kept as a string for the URL, so it round-trips through int:
+                    // "0" becomes "100", then "200".
+                    offset = (Convert.ToInt32(offset) + pageSize).ToString();
+                    Nummer++;
+
+                }
+
+
+                HideProgress();
+            }
+            catch (Exception ex)
+            {
+                // Any exception ends the whole backup, and HideProgress is then not called.
+                MessageBox.Show("Nebenstellen " + ex.Message);
+            }
+        }
+    }
+}
