@@ -10,9 +10,7 @@ using System.Windows.Forms;
 using System.Linq;
 using System.Security.Cryptography;
 using Microsoft.SqlServer.Server;
-using WMPLib;
 using System.Media;
-using System.Speech.Synthesis;
 
 namespace ZallaVan.Module.Backup
 {

@@ -16,9 +16,6 @@ namespace ZallaVan.Module.Backup
 {
     public partial class Backup : Form
     {
-        public string nebenstellezumabarbeiten { get; set; }
-
-
         private void FetchAndSaveLink(string href, string filePath,  int currentDepth = 0, int maxDepth = 5)
         {
             try

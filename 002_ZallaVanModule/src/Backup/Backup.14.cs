@@ -1,11 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ZallaVan.API;
-using ZallaVan.BasicDark;
-using ZallaVan.Configs;
-using ZallaVan.Database;
-using ZallaVan.Module.OpenSourcesExe;
-using iText.Kernel.Pdf.Action;
 using PdfSharp.Pdf.Filters;
 using System;
 using System.Collections.Generic;

@@ -8,13 +8,11 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
-using MySqlConnector;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using System.Security.Policy;
 using System.Security.Cryptography.X509Certificates;
 using System.Net;
-using static System.ComponentModel.Design.ObjectSelectorEditor;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.Linq.Expressions;
@@ -32,7 +30,6 @@ using System.Linq;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ToolTip;
 using System.Net;
 using System.Data;
-using MySqlConnector;
 using System.Security.Policy;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -342,9 +339,9 @@ namespace ZallaVan.Module.Backup
             throw new InvalidOperationException("Der NFON-Aufruf konnte nicht ausgeführt werden: " + apiUrl);
         }
 
-        private string ApiGetText(string href, int timeout = 30000)
+        private string ApiGetText(string href, int timeoutMs = 30000)
         {
-            using (HttpWebResponse response = ApiGetResponse(href, timeout))
+            using (HttpWebResponse response = ApiGetResponse(href, timeoutMs))
             using (Stream stream = response.GetResponseStream())
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
             {

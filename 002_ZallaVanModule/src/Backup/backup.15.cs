@@ -10,8 +10,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
-using static ZallaVan.Functions;
-using static ZallaVan.Multilanguage;
 
 namespace ZallaVan.Module.Backup
 {

@@ -1,5 +1,4 @@
 using Microsoft.CSharp.RuntimeBinder;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
-using ZallaVan.Klaase.Klasse2;
 using ZallaVan.Klaase.klasse4;
 using ZallaVan.Klaase.klasse7;
-using ZallaVan.Klaase.Klasse1Datum;
 using iTextSharp.text.pdf;
 using System;
 using System.Collections.Concurrent;
@@ -16,7 +14,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Net;
 using Newtonsoft.Json.Linq;
-using MySqlConnector;
 using System.Net.Http;
 
 namespace ZallaVan.Module.Dokumentation

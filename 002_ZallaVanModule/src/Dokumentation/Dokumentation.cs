@@ -319,7 +319,7 @@ namespace ZallaVan.Module.Dokumentation
         private static string Md5Hex(string value)
         {
             byte[] data = Encoding.UTF8.GetBytes(value ?? string.Empty);
-            using (var md5 = MD5.Create())
+            using (var md5 = System.Security.Cryptography.MD5.Create())
             {
                 byte[] hashData = md5.ComputeHash(data);
                 var sb = new StringBuilder();

@@ -1,6 +1,4 @@
-using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
-using ZallaVan.Help;
 using ZallaVan.Klaase;
 using ZallaVan.Module.Ansagen;
 using ZallaVan.Module.BFL;

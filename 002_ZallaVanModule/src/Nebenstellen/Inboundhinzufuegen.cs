@@ -894,10 +894,10 @@ namespace ZallaVan.Module.Nebenstellen
                 // reports success, but refreshes nothing.
                 if (string.Equals(herkunft, "Nebenstellen", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (ALT_NebenstellenEinstellungen.instance != null &&
-                        !ALT_NebenstellenEinstellungen.instance.IsDisposed)
+                    if (NebenstellenEinstellungen.instance != null &&
+                        !NebenstellenEinstellungen.instance.IsDisposed)
                     {
-                        ALT_NebenstellenEinstellungen.instance.inbound(NebenstellenNummer);
+                        NebenstellenEinstellungen.instance.inbound(NebenstellenNummer);
                     }
                 }
                 else if (string.Equals(herkunft, "Extra", StringComparison.OrdinalIgnoreCase))
@@ -908,10 +908,10 @@ namespace ZallaVan.Module.Nebenstellen
                         Druchwahlextra.instance.inbound(NebenstellenNummer);
                     }
 
-                    if (ALT_NebenstellenEinstellungen.instance != null &&
-                        !ALT_NebenstellenEinstellungen.instance.IsDisposed)
+                    if (NebenstellenEinstellungen.instance != null &&
+                        !NebenstellenEinstellungen.instance.IsDisposed)
                     {
-                        ALT_NebenstellenEinstellungen.instance.inbound(NebenstellenNummer);
+                        NebenstellenEinstellungen.instance.inbound(NebenstellenNummer);
                     }
                 }
                 else if (string.Equals(herkunft, "Zeitsteuerung", StringComparison.OrdinalIgnoreCase))

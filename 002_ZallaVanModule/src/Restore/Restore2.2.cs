@@ -6,17 +6,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.WebSockets;
-using System.Speech.Synthesis;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using Eclipse.iText7.Winforms.DataGrid;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
-using TestPortalTool;
 
 namespace ZallaVan.Module.Restore
 {

@@ -7,7 +7,6 @@ using System.Net.Http.Headers;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ZallaVan.code;
 using ZallaVan.Klaase;
 using static ZallaVan.Klaase.Klasse1Datum;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using WMPLib;
 using Font = System.Drawing.Font;
 
 namespace ZallaVan.Module.Restore

@@ -1,0 +1,196 @@
+// JSON-Modelle der NFON-Antworten (Sammlung: href, offset, total, items; Objekt: href, links, data),
+// wie Dokumentation und Restore2 sie lesen.
+namespace ZallaVan.Klaase
+{
+    public class Klasse1Datum
+    {
+        public class Rootobject
+        {
+            public string href { get; set; }
+            public int offset { get; set; }
+            public int total { get; set; }
+            public Item[] items { get; set; }
+            public Link[] links { get; set; }
+            public Datum[] data { get; set; }
+        }
+
+        public class Item
+        {
+            public string href { get; set; }
+            public Link[] links { get; set; }
+            public Datum[] data { get; set; }
+        }
+
+        public class Link
+        {
+            public string rel { get; set; }
+            public string href { get; set; }
+        }
+
+        public class Datum
+        {
+            public string name { get; set; }
+            public string value { get; set; }
+        }
+    }
+
+    public class Klasse2
+    {
+        public class Rootobject
+        {
+            public string href { get; set; }
+            public int offset { get; set; }
+            public int total { get; set; }
+            public Item[] items { get; set; }
+            public Link[] links { get; set; }
+            public Datum[] data { get; set; }
+        }
+
+        public class Item
+        {
+            public string href { get; set; }
+            public Link[] links { get; set; }
+            public Datum[] data { get; set; }
+        }
+
+        public class Link
+        {
+            public string rel { get; set; }
+            public string href { get; set; }
+        }
+
+        public class Datum
+        {
+            public string name { get; set; }
+            public string value { get; set; }
+        }
+    }
+}
+
+namespace ZallaVan.Klaase.klasse4
+{
+    public class Rootobject
+    {
+        public string href { get; set; }
+        public int offset { get; set; }
+        public int total { get; set; }
+        public Item[] items { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Item
+    {
+        public string href { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Link
+    {
+        public string rel { get; set; }
+        public string href { get; set; }
+    }
+
+    public class Datum
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+}
+
+namespace ZallaVan.Klaase.klasse7
+{
+    public class RootObject
+    {
+        public string href { get; set; }
+        public int offset { get; set; }
+        public int total { get; set; }
+        public System.Collections.Generic.List<Item> items { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Item
+    {
+        public string href { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Link
+    {
+        public string rel { get; set; }
+        public string href { get; set; }
+    }
+
+    public class Datum
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+}
+
+namespace ZallaVan.Klaase.zeitsteuerung
+{
+    public class Rootobject
+    {
+        public string href { get; set; }
+        public int offset { get; set; }
+        public int total { get; set; }
+        public Item[] items { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Item
+    {
+        public string href { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Link
+    {
+        public string rel { get; set; }
+        public string href { get; set; }
+    }
+
+    public class Datum
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+}
+
+namespace ZallaVan.Klaase.zeit
+{
+    public class Rootobject
+    {
+        public string href { get; set; }
+        public int offset { get; set; }
+        public int total { get; set; }
+        public Item[] items { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Item
+    {
+        public string href { get; set; }
+        public Link[] links { get; set; }
+        public Datum[] data { get; set; }
+    }
+
+    public class Link
+    {
+        public string rel { get; set; }
+        public string href { get; set; }
+    }
+
+    public class Datum
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+namespace ZallaVan.Module.Nebenstellen
+{
+    partial class NebenstellenEinstellungen
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(800, 450);
+            this.Name = "NebenstellenEinstellungen";
+            this.Text = "Nebenstellen auslesen";
+            this.ResumeLayout(false);
+        }
+    }
+}
