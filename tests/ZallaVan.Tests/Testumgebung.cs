@@ -55,8 +55,7 @@ namespace ZallaVan.Tests
                 {
                     if (f.Modal && f.GetType().Name == "MessageBoxForm")
                     {
-                        texte.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text).Where(t => t != "")) + " " + f.Text);
-                        texte[texte.Count - 1] = MeldungsText(f) ?? texte[texte.Count - 1];
+                        texte.Add(f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string);
                         f.DialogResult = antwort;
                     }
                 }
@@ -65,12 +64,6 @@ namespace ZallaVan.Tests
             try { aktion(); Application.DoEvents(); }
             finally { timer.Stop(); timer.Dispose(); }
             return texte;
-        }
-
-        static string MeldungsText(Form f)
-        {
-            var feld = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            return feld?.GetValue(f) as string;
         }
 
         // Private Methoden und Felder der Formulare aufrufen, wie ihre Ereignisse es tun

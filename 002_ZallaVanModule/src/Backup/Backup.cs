@@ -39,10 +39,10 @@ namespace ZallaVan.Module.Backup
     public partial class Backup : System.Windows.Forms.Form
     {
         // Alt: Portal-API (/api/... / HMAC-Signatur)
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
         // Neu: Configuration API (Bearer Access-Token / /configuration/v1/...)
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
 
         // ProgressBar UI controls
         private Panel progressPanel;
@@ -123,7 +123,7 @@ namespace ZallaVan.Module.Backup
             Uri ausLink;
             // An absolute link keeps only its path and query, so its host is dropped and the
             // active base URL is used instead.
-            if (Uri.TryCreate(pfad, UriKind.Absolute, out ausLink))
+            if (Uri.TryCreate(pfad, UriKind.Absolute, out ausLink) && ausLink.Scheme.StartsWith("http"))
                 pfad = ausLink.PathAndQuery;
 
             if (!pfad.StartsWith("/"))

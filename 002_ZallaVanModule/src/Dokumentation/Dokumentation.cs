@@ -15,7 +15,7 @@ namespace ZallaVan.Module.Dokumentation
 {
     public partial class Dokumentation : Form
     {
-        public string url = "https://portal-api.nfon.net:8090";
+        public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
         public string contenttype = "application/Json";
         public string sbstring = "";
         public string ApiKey = Properties.Settings.Default.ApiKey;
@@ -34,10 +34,10 @@ namespace ZallaVan.Module.Dokumentation
         public string KundenAnlage = Properties.Settings.Default.KundenAnlage;
 
 
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
         private const string NeueApiPfad = "/configuration/v1";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
 
 
         private bool IstNeueApi
@@ -308,7 +308,7 @@ namespace ZallaVan.Module.Dokumentation
 
             string normalized = resource.Trim();
             Uri uri;
-            if (Uri.TryCreate(normalized, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(normalized, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http"))
             {
                 return uri.PathAndQuery;
             }

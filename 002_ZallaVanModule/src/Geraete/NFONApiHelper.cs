@@ -19,7 +19,7 @@ namespace ZallaVan.Module.Geraete
     public sealed class NFONApiHelper : IDisposable
     {
         private const string OldContentType = "application/Json";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
 
         private readonly string _apiKey;
         private readonly string _secretKey;
@@ -495,7 +495,7 @@ namespace ZallaVan.Module.Geraete
 
             // On .NET Framework, a relative value beginning with "/" does not parse as absolute
             // here and takes the leading-slash branch.
-            if (Uri.TryCreate(normalized, UriKind.Absolute, out var absoluteUri))
+            if (Uri.TryCreate(normalized, UriKind.Absolute, out var absoluteUri) && absoluteUri.Scheme.StartsWith("http"))
             {
                 return absoluteUri.PathAndQuery;
             }

@@ -44,9 +44,9 @@ namespace ZallaVan.Module.Gruppe
         public string KundenAnlage = Settings.Default.KundenAnlage;
         public string SKNummer = Settings.Default.SKNummer;
 
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
         private const string AlterContentType = "application/Json";
         private const string NeuerContentType = "application/json";
         private const int PageSize = 100;
@@ -474,7 +474,7 @@ namespace ZallaVan.Module.Gruppe
 
             // The host of an absolute href is discarded, and ApiRequest puts the active API host
             // in front of the path.
-            if (Uri.TryCreate(wert, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(wert, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http"))
             {
                 return uri.PathAndQuery;
             }

@@ -15,9 +15,9 @@ namespace ZallaVan.Module.Gruppe
 {
     public class Gruppenerstellen : Form
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
 
         private const string AlterContentType = "application/Json";
 
@@ -55,7 +55,7 @@ namespace ZallaVan.Module.Gruppe
         public string KundenAnlage = Settings.Default.KundenAnlage;
         public string SKNummer = Settings.Default.SKNummer;
 
-        public string url = "https://portal-api.nfon.net:8090";
+        public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
         public string contenttype = "application/Json";
         public string sbstring = "";
         public string Anlage = "";
@@ -380,7 +380,7 @@ namespace ZallaVan.Module.Gruppe
 
             string wert = resource.Trim();
             Uri absoluteUri;
-            if (Uri.TryCreate(wert, UriKind.Absolute, out absoluteUri))
+            if (Uri.TryCreate(wert, UriKind.Absolute, out absoluteUri) && absoluteUri.Scheme.StartsWith("http"))
             {
                 // The host of an absolute URL is dropped, so the host is always the one chosen by
                 // IstNeueApi.

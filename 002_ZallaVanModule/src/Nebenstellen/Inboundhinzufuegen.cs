@@ -17,9 +17,9 @@ namespace ZallaVan.Module.Nebenstellen
 {
     public class Inboundhinzufuegen : Form
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
 
         /// <summary>
         /// This exact spelling goes into both the Content-Type header and the signed string of the
@@ -404,7 +404,7 @@ namespace ZallaVan.Module.Nebenstellen
             Uri uri;
             // Absolute links are cut to path and query so that the host of either API is discarded
             // and the host of the active API is used.
-            if (Uri.TryCreate(text, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(text, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http"))
             {
                 return uri.PathAndQuery;
             }

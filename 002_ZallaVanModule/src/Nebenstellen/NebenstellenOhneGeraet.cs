@@ -16,9 +16,9 @@ namespace ZallaVan.Module.Nebenstellen
 {
     public partial class NebenstellenOhneGeraet : Form
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiBasisUrl = "https://api.nfon.net/configuration/v1";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiBasisUrl => ZallaVan.Properties.Settings.Default.NeueApiHost + "/configuration/v1";
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
         private const string AlterContentType = "application/Json";
         private const int PageSize = 100;
 

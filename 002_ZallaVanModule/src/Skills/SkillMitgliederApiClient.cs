@@ -19,9 +19,9 @@ namespace ZallaVan.Module.Skills
     /// </summary>
     internal sealed class SkillMitgliederApiClient
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
         private const string AlterContentType = "application/Json";
         private const string NeuerContentType = "application/json";
         private const int PageSize = 100;
@@ -105,7 +105,7 @@ namespace ZallaVan.Module.Skills
 
             string result = href.Trim();
             Uri absolute;
-            if (Uri.TryCreate(result, UriKind.Absolute, out absolute))
+            if (Uri.TryCreate(result, UriKind.Absolute, out absolute) && absolute.Scheme.StartsWith("http"))
             {
                 // Only http and https links are reduced to path and query; other schemes are
                 // returned unchanged and never get a tenant prefix.
@@ -337,7 +337,7 @@ namespace ZallaVan.Module.Skills
 
             string result = resource.Trim();
             Uri absolute;
-            return Uri.TryCreate(result, UriKind.Absolute, out absolute) ? absolute.PathAndQuery : result;
+            return Uri.TryCreate(result, UriKind.Absolute, out absolute) && absolute.Scheme.StartsWith("http") ? absolute.PathAndQuery : result;
         }
 
         private static string NormalizeResource(string resource)

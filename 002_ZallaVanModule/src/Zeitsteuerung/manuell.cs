@@ -15,9 +15,9 @@ namespace ZallaVan.Module.Zeitsteuerung
 {
     public partial class manuell : System.Windows.Forms.Form
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
         private const string AlterContentType = "application/Json";
         private const string NeuerContentType = "application/json";
         private const int PageSize = 100;
@@ -381,7 +381,7 @@ namespace ZallaVan.Module.Zeitsteuerung
 
             string wert = resource.Trim();
             Uri uri;
-            if (Uri.TryCreate(wert, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(wert, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http"))
             {
                 return uri.PathAndQuery;
             }

@@ -16,9 +16,9 @@ namespace ZallaVan.Module.Zeitsteuerung
 {
     public class zeitsteuerungauswahl : Form                             
     {
-        private const string AlteApiBasisUrl = "https://portal-api.nfon.net:8090";
-        private const string NeueApiHost = "https://api.nfon.net";
-        private const string OAuthTokenUrl = "https://sso.cloud-cfg.com/realms/login/protocol/openid-connect/token";
+        private static string AlteApiBasisUrl => ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        private static string NeueApiHost => ZallaVan.Properties.Settings.Default.NeueApiHost;
+        private static string OAuthTokenUrl => ZallaVan.Properties.Settings.Default.OAuthTokenUrl;
         private const string AlterContentType = "application/Json";
         private const int PageSize = 100;
 
@@ -54,7 +54,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string zeitname { get; set; }
         public string zeitnummer { get; set; }
 
-        public string url = "https://portal-api.nfon.net:8090";
+        public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
         public string contenttype = "application/Json";
         public string sbstring = "";
         public string ApiKey = Settings.Default.ApiKey;
@@ -346,7 +346,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             Uri absoluteUri;
             // An absolute URL is reduced to its path and query, so its host is dropped. The host
             // is always chosen by IstNeueApi.
-            if (Uri.TryCreate(wert, UriKind.Absolute, out absoluteUri))
+            if (Uri.TryCreate(wert, UriKind.Absolute, out absoluteUri) && absoluteUri.Scheme.StartsWith("http"))
             {
                 return absoluteUri.PathAndQuery;
             }
