@@ -146,7 +146,7 @@ namespace ZallaVan.Module.CallFlow
                 // passes use 55-70 and 75-85.
                 Report(35 + ((current * 15) / Math.Max(count, 1)), "Prüfe Gruppe " + current + " von " + count + "...");
 
-                var number = GetFirstValue(group, "serviceNumber", "extensionNumber");
+                var number = GetValue(group, "serviceNumber");
                 var name = GetFirstValue(group, "displayName", "name");
 
                 if (string.IsNullOrWhiteSpace(number))
@@ -190,7 +190,7 @@ namespace ZallaVan.Module.CallFlow
                 current++;
                 Report(55 + ((current * 15) / Math.Max(count, 1)), "Prüfe Warteschlange " + current + " von " + count + "...");
 
-                var number = GetFirstValue(queue, "serviceNumber", "extensionNumber");
+                var number = GetValue(queue, "serviceNumber");
                 var name = GetFirstValue(queue, "displayName", "name");
 
                 if (string.IsNullOrWhiteSpace(number))
@@ -234,7 +234,7 @@ namespace ZallaVan.Module.CallFlow
                 current++;
                 Report(75 + ((current * 10) / Math.Max(count, 1)), "Prüfe Zeitsteuerung " + current + " von " + count + "...");
 
-                var number = GetFirstValue(time, "serviceNumber", "extensionNumber");
+                var number = GetValue(time, "serviceNumber");
                 var name = GetFirstValue(time, "displayName", "name");
 
                 if (string.IsNullOrWhiteSpace(number))
@@ -589,7 +589,7 @@ namespace ZallaVan.Module.CallFlow
             try
             {
                 var vm = await _api.GetObjectAsync("/api/customers/" + _customer + "/targets/phone-extensions/" + extension + "/voice-mail");
-                var enabled = GetFirstDataValue(vm, "enabled", "active");
+                var enabled = GetDataValue(vm, "enabled");
 
                 // Only these three literal spellings count as enabled. Other truthy forms such as
                 // "TRUE" or "yes" produce no voicemail node.
