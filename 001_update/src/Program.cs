@@ -22,7 +22,7 @@ namespace update
             public string Typ { get; set; }
             public string Mac { get; set; }
         }
-        public static string url = "https://portal-api.nfon.net:8090"; 
+        public static string url = System.Configuration.ConfigurationManager.AppSettings["url"] ?? "https://portal-api.nfon.net:8090"; 
         public static string contenttype = "application/Json";
         public static string sbstring = "";
         public static string ApiKey = "";   
