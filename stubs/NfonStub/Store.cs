@@ -226,12 +226,31 @@ namespace NfonStub
                         if (long.TryParse(LastSegment(k), out long n) && n > max) max = n;
                     key = (max + 1).ToString();
                 }
+                // A target gets its name from displayName, a service also its service number, as the real API gives them.
+                if (System.Text.RegularExpressions.Regex.IsMatch(TenantRelative(coll) ?? "", "^/targets/[^/]+$"))
+                {
+                    string anzeige = data.OfType<JObject>().FirstOrDefault(d => (string)d["name"] == "displayName")?["value"]?.ToString();
+                    if (anzeige != null && !data.OfType<JObject>().Any(d => (string)d["name"] == "name"))
+                        data.Add(new JObject { ["name"] = "name", ["value"] = anzeige });
+                    if (coll.EndsWith("-services", StringComparison.OrdinalIgnoreCase) && !data.OfType<JObject>().Any(d => (string)d["name"] == "serviceNumber"))
+                        data.Add(new JObject { ["name"] = "serviceNumber", ["value"] = key });
+                    obj["data"] = data;
+                }
                 string href = coll + "/" + Uri.EscapeDataString(key.Trim());
                 if (_objects.ContainsKey(href)) return null;
                 obj["href"] = href;
                 _objects[href] = obj;
                 return (JObject)obj.DeepClone();
             }
+        }
+
+        /// <summary>A collection: a path with members, or a known one whose last segment is a plural word (…-services, members, rules).</summary>
+        public bool IsCollection(string href)
+        {
+            string coll = Canon(href);
+            if (System.Text.RegularExpressions.Regex.IsMatch(LastSegment(coll), "^[a-z]+(-[a-z]+)*s$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                return Items(coll) != null;
+            lock (_lock) return _objects.Keys.Any(k => IsMember(coll, k));
         }
 
         /// <summary>Merges data by name and links by rel (other fields are replaced); creates the object if missing.</summary>

@@ -298,6 +298,7 @@ namespace NfonStub
                 case "PUT":
                     JObject body = Body(req, canon);
                     if (body == null) return Error(400, "Der Inhalt ist kein JSON-Objekt.");
+                    if (req.Method == "PUT" && Store.Get(canon) == null && Store.IsCollection(canon)) return Error(405, "PUT geht nur an Objekte.");
                     if (req.Method == "PUT") return ObjectResponse(Store.Merge(canon, body), "application/json", 200);
                     if (Store.Get(canon) != null) return Error(405, "POST geht nur an Sammlungen.");
                     if (Store.Items(canon) == null) return Error(404, "Nicht gefunden: " + req.Path);

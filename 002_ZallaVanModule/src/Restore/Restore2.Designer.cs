@@ -45,6 +45,7 @@ namespace ZallaVan.Module.Restore
             this.button1.Size = new System.Drawing.Size(150, 27);
             this.button1.Text = "Backup auswählen";
             this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new System.EventHandler(this.button1_Click);
             // 
             // comboBox1
             // 
@@ -62,6 +63,7 @@ namespace ZallaVan.Module.Restore
             this.comboBox1.Location = new System.Drawing.Point(170, 15);
             this.comboBox1.Name = "comboBox1";
             this.comboBox1.Size = new System.Drawing.Size(180, 21);
+            this.comboBox1.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
             // 
             // listView2
             // 

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using ZallaVan.Module.Restore;
+
+namespace ZallaVan.Tests
+{
+    public class RestoreTests
+    {
+        static string sicherung;
+
+        // Sicherung der Anlage K1234, einmal je Lauf mit Backups eigenem Schritt nach der Ordnerauswahl erstellt
+        static string Sicherung()
+        {
+            if (sicherung == null)
+            {
+                Testumgebung.Anmelden(neueApi: false);
+                string ziel = Path.Combine(Path.GetTempPath(), "RestoreTests");
+                if (Directory.Exists(ziel)) Directory.Delete(ziel, true);
+                Directory.CreateDirectory(ziel);
+                using (var backup = new Module.Backup.Backup())
+                    Testumgebung.MitMeldungen(() => Testumgebung.Aufrufen(backup, "BackupErstellenUndVerschluesseln", ziel));
+                sicherung = Directory.GetFiles(ziel, "*.tw").Single();
+            }
+            return sicherung;
+        }
+
+        static Restore2 Laden(string kategorie, bool neueApi, string anlage, string code)
+        {
+            string tw = Sicherung();
+            Testumgebung.Anmelden(neueApi, anlage);
+            if (anlage == "K5678")
+            {
+                Properties.Settings.Default.ApiKey = "x-api-k5678-9c4f7a";
+                Properties.Settings.Default.SecretKey = "k5678-neu-geheim";
+            }
+            var restore = new Restore2();
+            Testumgebung.Aufrufen(restore, "BackupLaden", tw);
+            Testumgebung.Feld<ComboBox>(restore, "comboBox1").SelectedItem = kategorie;
+            foreach (ListViewItem zeile in Testumgebung.Feld<ListView>(restore, "listView2").Items)
+                zeile.Checked = zeile.Text == code;
+            return restore;
+        }
+
+        static JObject Finden(string anlage, string sammlung, string name)
+        {
+            return Testumgebung.Server.Items($"/api/customers/{anlage}/{sammlung}").FirstOrDefault(o =>
+                o["data"].Any(d => ((string)d["name"] == "name" || (string)d["name"] == "displayName") && (string)d["value"] == name));
+        }
+
+        [Theory]
+        [InlineData("Nebenstellen", "861", "targets/phone-extensions", "Restore-Nebenstelle", "voice-mail", "K1234")]
+        [InlineData("Gruppen", "860", "targets/group-services", "Restore-Gruppe", "members/101", "K1234")]
+        [InlineData("Gruppen", "860", "targets/group-services", "Restore-Gruppe", "timeout", "K5678")]
+        [InlineData("Warteschlangen", "870", "targets/queue-services", "Restore-Warteschlange", "members/100", "K1234")]
+        [InlineData("Skills", "865", "targets/skill-services", "Restore-Skill", "members/101", "K1234")]
+        [InlineData("Zeitsteuerung", "880", "targets/time-control-services", "Restore-Zeit", null, "K1234")]
+        [InlineData("Sprachdialoge", "875", "targets/ivr-services", "Restore-Sprachdialog", "timeout", "K1234")]
+        [InlineData("fax", "885", "targets/virtual-fax-extensions", "Restore-Fax", null, "K1234")]
+        [InlineData("Telefonkonferenz", "889", "targets/conference-services", "Restore-Konferenz", null, "K1234")]
+        [InlineData("Ansagen", "2", "announcements", "Wartemusik", null, "K1234")]
+        [InlineData("Ansagen", "2", "announcements", "Wartemusik", null, "K5678")]
+        public void Gesicherte_Objekte_werden_wiederhergestellt(string kategorie, string code, string sammlung, string name, string unterobjekt, string anlage)
+        {
+            Sicherung();
+            JObject original = Finden("K1234", sammlung, name);
+            if (anlage == "K1234")
+                Testumgebung.Server.Delete((string)original["href"]);
+
+            using (var restore = Laden(kategorie, anlage == "K5678", anlage, code))
+            {
+                Assert.Equal(anlage == "K5678" ? "Ja" : "Nein", restore.anderanlage);
+                Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"), DialogResult.Yes);
+            }
+
+            JObject neu = Finden(anlage, sammlung, name);
+            Assert.NotNull(neu);
+            // Die Stammdaten der Sicherung stehen wieder am Objekt, die Audiodatei einer Ansage eingeschlossen.
+            foreach (JToken feld in original["data"].Where(d => (string)d["name"] != "password" && (string)d["name"] != "serviceNumber" && (string)d["name"] != "service"))
+                Assert.Contains(neu["data"], d => JToken.DeepEquals(d, feld));
+            Assert.Equal((string)original["base64"], (string)neu["base64"]);
+            if (unterobjekt != null)
+                Assert.NotNull(Testumgebung.Server.Get((string)neu["href"] + "/" + unterobjekt));
+        }
+
+        [Fact]
+        public void Gruppe_erhaelt_Mitglieder_und_Timeout_der_Sicherung()
+        {
+            Sicherung();
+            Testumgebung.Server.Delete((string)Finden("K1234", "targets/group-services", "Restore-Gruppe")["href"]);
+            using (var restore = Laden("Gruppen", false, "K1234", "860"))
+                Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"));
+
+            string href = (string)Finden("K1234", "targets/group-services", "Restore-Gruppe")["href"];
+            Assert.Equal(new[] { "100", "101" }, Testumgebung.Server.Items(href + "/members").Select(m => ((string)m["href"]).Split('/').Last()));
+            JObject timeout = Testumgebung.Server.Get(href + "/timeout");
+            Assert.Equal("/api/customers/K1234/targets/phone-extensions/101", (string)timeout["links"].Single(l => (string)l["rel"] == "destinationOnTimeout")["href"]);
+            Assert.Equal(25, (int)timeout["data"].Single(d => (string)d["name"] == "timeoutDelay")["value"]);
+        }
+
+        [Fact]
+        public void Ohne_Auswahl_aendert_sich_nichts()
+        {
+            using (var restore = Laden("Gruppen", false, "K1234", null))
+            {
+                string vorher = new JArray(Testumgebung.Server.Items("/api/customers/K1234/targets/group-services")).ToString();
+                Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"));
+                Assert.Equal(vorher, new JArray(Testumgebung.Server.Items("/api/customers/K1234/targets/group-services")).ToString());
+            }
+        }
+    }
+}
