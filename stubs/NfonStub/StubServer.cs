@@ -298,6 +298,7 @@ namespace NfonStub
                 case "PUT":
                     JObject body = Body(req, canon);
                     if (body == null) return Error(400, "Der Inhalt ist kein JSON-Objekt.");
+                    if (req.Method == "PUT" && Store.Get(canon) == null && Store.IsCollection(canon)) return Error(405, "PUT geht nur an Objekte.");
                     string parent = canon.Substring(0, canon.LastIndexOf('/'));
                     if (req.Method == "PUT" && Store.Get(canon) == null && Store.Get(parent) == null && Store.Items(parent) == null)
                         return Error(404, "Nicht gefunden: " + req.Path);

@@ -2,6 +2,20 @@
 // wie Dokumentation und Restore2 sie lesen.
 namespace ZallaVan.Klaase
 {
+    // Werte, die keine Texte sind (Listen wie referralAllowed, Zahlen, Wahrheitswerte), als ihr JSON-Text
+    public class WertAlsText : Newtonsoft.Json.JsonConverter
+    {
+        public override bool CanConvert(System.Type objectType) => objectType == typeof(string);
+
+        public override object ReadJson(Newtonsoft.Json.JsonReader reader, System.Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
+        {
+            Newtonsoft.Json.Linq.JToken wert = Newtonsoft.Json.Linq.JToken.Load(reader);
+            return wert.Type == Newtonsoft.Json.Linq.JTokenType.Array || wert.Type == Newtonsoft.Json.Linq.JTokenType.Object ? wert.ToString(Newtonsoft.Json.Formatting.None) : (string)wert;
+        }
+
+        public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) => writer.WriteValue((string)value);
+    }
+
     public class Klasse1Datum
     {
         public class Rootobject
@@ -30,7 +44,7 @@ namespace ZallaVan.Klaase
         public class Datum
         {
             public string name { get; set; }
-            public string value { get; set; }
+            [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
         }
     }
 
@@ -62,7 +76,7 @@ namespace ZallaVan.Klaase
         public class Datum
         {
             public string name { get; set; }
-            public string value { get; set; }
+            [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
         }
     }
 }
@@ -95,7 +109,7 @@ namespace ZallaVan.Klaase.klasse4
     public class Datum
     {
         public string name { get; set; }
-        public string value { get; set; }
+        [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
     }
 }
 
@@ -127,7 +141,7 @@ namespace ZallaVan.Klaase.klasse7
     public class Datum
     {
         public string name { get; set; }
-        public string value { get; set; }
+        [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
     }
 }
 
@@ -159,7 +173,7 @@ namespace ZallaVan.Klaase.zeitsteuerung
     public class Datum
     {
         public string name { get; set; }
-        public string value { get; set; }
+        [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
     }
 }
 
@@ -191,6 +205,6 @@ namespace ZallaVan.Klaase.zeit
     public class Datum
     {
         public string name { get; set; }
-        public string value { get; set; }
+        [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
     }
 }
