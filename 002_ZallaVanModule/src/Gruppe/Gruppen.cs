@@ -1404,6 +1404,7 @@ namespace ZallaVan.Module.Gruppe
             this.gridGruppen.Size = new Size(1195, 200);
             this.gridGruppen.TabIndex = 0;
             this.gridGruppen.CellValueChanged += new DataGridViewCellEventHandler(this.gridGruppen_CellValueChanged_1);
+            this.gridGruppen.CurrentCellDirtyStateChanged += new EventHandler(this.gridGruppen_CurrentCellDirtyStateChanged);
             this.gridGruppen.DoubleClick += new EventHandler(this.gridGruppen_DoubleClick_1);
             // 
             // Column1
