@@ -414,6 +414,7 @@ namespace ZallaVan.Module.Dokumentation
         public async void buttondruecken()
         {
             int zaehler = 0;
+            laufbeginn = DateTime.Now;
 
             for (int i = 0; i < listView1.Items.Count; i++)
             {
@@ -570,6 +571,64 @@ namespace ZallaVan.Module.Dokumentation
             }
             catch (Exception )
             {
+            }
+        }
+
+
+        /// <summary>
+        /// Sets one field of the title page by its name. A name the template lacks is skipped.
+        /// </summary>
+        public void le(string name, string wert, ref IDictionary<string, PdfFormField> felder)
+        {
+            if (felder.ContainsKey(name))
+            {
+                felder[name].SetValue(wert ?? "");
+            }
+        }
+
+        // Set when buttondruecken starts, so mergeall takes only the PDFs of this run.
+        public DateTime laufbeginn { get; set; }
+
+        /// <summary>
+        /// Joins the title page and every PDF written below PDF\&lt;Bereich&gt;\&lt;customer&gt; in this run into
+        /// userdatei. The categories follow in the order they were written, each with its overview
+        /// first. PdfCopyFields keeps the form fields; their names carry a suffix per object, so they
+        /// stay distinct in the joined file.
+        /// </summary>
+        public void mergeall()
+        {
+            try
+            {
+                string titel = Path.GetFullPath(Path.Combine("PDF", "Titelseite", KundenAnlage, "Titelseite.pdf"));
+                // File times may be kept in whole seconds, hence the second of slack.
+                DateTime seit = laufbeginn.AddSeconds(-1);
+                List<string> dateien = Directory.GetDirectories("PDF")
+                    .Select(ordner => Path.Combine(ordner, KundenAnlage))
+                    .Where(Directory.Exists)
+                    .Select(ordner => new DirectoryInfo(ordner).GetFiles("*.pdf").Where(f => f.LastWriteTime >= seit && f.FullName != titel).ToList())
+                    .Where(liste => liste.Count > 0)
+                    .OrderBy(liste => liste.Min(f => f.LastWriteTime))
+                    .SelectMany(liste => liste.OrderBy(f => f.Name.ToLower().Contains("uebersicht") ? 0 : 1).ThenBy(f => f.LastWriteTime).ThenBy(f => f.Name))
+                    .Select(f => f.FullName)
+                    .ToList();
+                dateien.Insert(0, titel);
+
+                List<iTextSharp.text.pdf.PdfReader> leser = new List<iTextSharp.text.pdf.PdfReader>();
+                using (FileStream ziel = new FileStream(userdatei, FileMode.Create))
+                {
+                    iTextSharp.text.pdf.PdfCopyFields kopie = new iTextSharp.text.pdf.PdfCopyFields(ziel);
+                    foreach (string datei in dateien)
+                    {
+                        leser.Add(new iTextSharp.text.pdf.PdfReader(datei));
+                        kopie.AddDocument(leser[leser.Count - 1]);
+                    }
+                    kopie.Close();
+                }
+                leser.ForEach(l => l.Close());
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message + " (Zusammenfügen)");
             }
         }
 
@@ -790,7 +849,8 @@ namespace ZallaVan.Module.Dokumentation
                     }
                     catch
                     {
-
+                        // A page that fails is skipped, so a repeating error cannot hold the loop.
+                        offset = (Convert.ToInt32(offset) + 100).ToString();
                     }
                 }
             }
@@ -1262,6 +1322,127 @@ namespace ZallaVan.Module.Dokumentation
                             }
                         }
 
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Second version of PDFNEbenstellen: fills geraete.pdf for the current device with its
+        /// data and the site options geraetesiteauslesen read, and rewrites the device overview
+        /// from geraetelist. Field names end in "_" plus the deviceId.
+        /// </summary>
+        public void pdferstellengeraete2()
+        {
+            try
+            {
+                string sourcePdfPath = "geraete.pdf";
+                string sourceOverviewPdfPath = "nebenstellenuebersicht.pdf";
+
+                if (!File.Exists(sourcePdfPath) || !File.Exists(sourceOverviewPdfPath))
+                {
+                    MessageBox.Show("Eine der benötigten PDF-Dateien wurde nicht gefunden.");
+                    return;
+                }
+
+                string directory = Path.Combine("PDF", "Geraete", KundenAnlage);
+                Directory.CreateDirectory(directory);
+                string code = deviceId.Trim();
+
+                using (PdfReader reader = new PdfReader(sourcePdfPath))
+                using (PdfWriter writer = new PdfWriter(Path.Combine(directory, "geraete_" + code + ".pdf")))
+                using (PdfDocument pdfDoc = new PdfDocument(reader, writer))
+                {
+                    PdfAcroForm form = PdfAcroForm.GetAcroForm(pdfDoc, true);
+                    if (form != null)
+                    {
+                        SetFieldWithRename(form, "Engeraetetyp", deviceType, code);
+                        SetFieldWithRename(form, "ID", deviceId, code);
+                        SetFieldWithRename(form, "Nebenstelle", deviceextension, code);
+                        SetFieldWithRename(form, "angelegtam", created, code);
+                        SetFieldWithRename(form, "Firmware", firmware.Replace("%20", " "), code);
+                        SetFieldWithRename(form, "sipUsername", sipUsername, code);
+                        SetFieldWithRename(form, "dialPrefix", dialPrefix, code);
+                        SetFieldWithRename(form, "language", language, code);
+                        SetFieldWithRename(form, "canReinvite", canReinvite, code);
+                        SetFieldWithRename(form, "nat", nat, code);
+                        SetFieldWithRename(form, "stun", stun, code);
+                        SetFieldWithRename(form, "sipTransport", sipTransport, code);
+                        SetFieldWithRename(form, "vlanTagging", vlanTagging, code);
+                        SetFieldWithRename(form, "voiceVlan", voiceVlan, code);
+                        SetFieldWithRename(form, "dataVlan", dataVlan, code);
+                        SetFieldWithRename(form, "portSpeed", portSpeed, code);
+                        SetFieldWithRename(form, "ntpServer", ntpServer, code);
+                        SetFieldWithRename(form, "autoHotDesking", autoHotDesking, code);
+                        SetFieldWithRename(form, "monitoringServer", monitoringServer, code);
+                        SetFieldWithRename(form, "monitoringLevel", monitoringLevel, code);
+                        SetFieldWithRename(form, "monitoringUntil", monitoringUntil, code);
+                        SetFieldWithRename(form, "codecProfile", codecProfile, code);
+                        SetFieldWithRename(form, "uacstaActive", uacstaActive, code);
+                        SetFieldWithRename(form, "uacstaServer", uacstaServer, code);
+                        SetFieldWithRename(form, "uacstaPort", uacstaPort, code);
+                        SetFieldWithRename(form, "uacstaProtocol", uacstaProtocol, code);
+                        SetFieldWithRename(form, "Region", regiongeraete, code);
+                        SetFieldWithRename(form, "Zeitzone", timezonegeraete, code);
+                    }
+                }
+
+                using (PdfReader readerOverview = new PdfReader(sourceOverviewPdfPath))
+                using (PdfWriter writerOverview = new PdfWriter(Path.Combine(directory, "Geraeteuebersicht.pdf")))
+                using (PdfDocument pdfDocOverview = new PdfDocument(readerOverview, writerOverview))
+                {
+                    PdfAcroForm formOverview = PdfAcroForm.GetAcroForm(pdfDocOverview, true);
+                    if (formOverview != null)
+                    {
+                        string names = "", numbers = "";
+                        foreach (ListViewItem item in geraetelist.Items)
+                        {
+                            names += item.SubItems[0].Text + Environment.NewLine;
+                            numbers += item.SubItems[1].Text + Environment.NewLine;
+                        }
+
+                        SetFieldWithRename(formOverview, "Text16", names.Trim(), code);
+                        SetFieldWithRename(formOverview, "Text17", numbers.Trim(), code);
+                        SetFieldWithRename(formOverview, "Text27", "Geräte", code);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Reads the customer options and takes the device's region and zone from the last path
+        /// segment of the timezone link, split at the dot, as Customeroptionsfax does for faxes. It
+        /// is used when the site options' timezone is "inherit".
+        /// </summary>
+        public void timezoneauslesengeräte()
+        {
+            try
+            {
+                URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
+                HttpWebRequest Request = CreateApiGetRequest(URLerweiterung);
+                HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
+                Stream ResponseStream = Response.GetResponseStream();
+                StreamReader ResponseReader = new StreamReader(ResponseStream, Encoding.UTF8);
+                string jsonString = NormalizeJsonForLegacyModels(ResponseReader.ReadToEnd());
+                ResponseReader.Close();
+                ResponseStream.Close();
+                Response.Close();
+                ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+                foreach (var link1 in json1.links)
+                {
+                    if (link1.rel == "timezone")
+                    {
+                        string[] words = link1.href.Trim().Split('/');
+                        string[] tz = words[words.Length - 1].Split('.');
+                        regiongeraete = tz[0];
+                        timezonegeraete = tz[1];
                     }
                 }
             }

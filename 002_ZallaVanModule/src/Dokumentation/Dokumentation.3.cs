@@ -991,6 +991,8 @@ namespace ZallaVan.Module.Dokumentation
         public string konservicecode { get; set; }
         public string konexte { get; set; }
         public string kontyp { get; set; }
+        public string extensionNumber { get; set; }
+        public string displayName { get; set; }
 
 
         public void Konferenz()

@@ -544,7 +544,7 @@ namespace ZallaVan.Module.Dokumentation
                         SetFieldWithRename(form, "Text5", login, code);
                         SetFieldWithRename(form, "Text6", password, code);
                         SetFieldWithRename(form, "Text7", server, code);
-                        SetFieldWithRename(form, "Text8", dialPrefix, code);
+                        SetFieldWithRename(form, "Text8", dialPrefixfax, code);
                         SetFieldWithRename(form, "Text9", languagefax, code);
                         SetFieldWithRename(form, "Text10", regionfax, code);
                         SetFieldWithRename(form, "Text11", timezonefax, code);
@@ -585,10 +585,11 @@ namespace ZallaVan.Module.Dokumentation
                         }
 
                         // The overview lists every fax in listView4, not only the current one.
-                        // This is why it is rebuilt identically on each call.
-                        SetFieldWithRename(formOverview, "Text16", names.Trim(), code);
-                        SetFieldWithRename(formOverview, "Text17", numbers.Trim(), code);
-                        SetFieldWithRename(formOverview, "Text27", "eFaxe", code);
+                        // This is why it is rebuilt identically on each call. Its suffix is fixed,
+                        // because fax.pdf has fields Text16 and Text17 too, which get the code.
+                        SetFieldWithRename(formOverview, "Text16", names.Trim(), "Faxuebersicht");
+                        SetFieldWithRename(formOverview, "Text17", numbers.Trim(), "Faxuebersicht");
+                        SetFieldWithRename(formOverview, "Text27", "eFaxe", "Faxuebersicht");
                     }
                 }
             }
@@ -668,6 +669,24 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         public string outboundext { get; set; }
+        public string login { get; set; }
+        public string password { get; set; }
+        public string server { get; set; }
+        public string languagefax { get; set; }
+        public string dialPrefixfax { get; set; }
+        public string t30CalledSubscriberId { get; set; }
+        public string email { get; set; }
+        public string costCenter { get; set; }
+        public string clirEnabled { get; set; }
+        public string customTagline { get; set; }
+        public string deleteAfterSent { get; set; }
+        public string faxtyp { get; set; }
+        public string faxname { get; set; }
+        public string faxexte { get; set; }
+        public string faxservicenumber { get; set; }
+        public string faxservicecode { get; set; }
+        public string timezonefax { get; set; }
+        public string regionfax { get; set; }
 
 
         

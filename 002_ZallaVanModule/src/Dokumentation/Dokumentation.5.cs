@@ -799,9 +799,11 @@ namespace ZallaVan.Module.Dokumentation
                                     nebenstelle += item.SubItems[1].Text + Environment.NewLine;
                                 }
 
-                                SetFieldWithRename(form2, "Text16", name.Trim(), code);
-                                SetFieldWithRename(form2, "Text17", nebenstelle.Trim(), code);
-                                SetFieldWithRename(form2, "Text27", "Warteschlangen", code);
+                                // A fixed suffix, because warteschlangen.pdf has a field Text27 too,
+                                // which gets the code.
+                                SetFieldWithRename(form2, "Text16", name.Trim(), "Warteschlangenuebersicht");
+                                SetFieldWithRename(form2, "Text17", nebenstelle.Trim(), "Warteschlangenuebersicht");
+                                SetFieldWithRename(form2, "Text27", "Warteschlangen", "Warteschlangenuebersicht");
                             }
                         }
                     }
@@ -1189,6 +1191,139 @@ namespace ZallaVan.Module.Dokumentation
         }
 
 
+
+        /// <summary>
+        /// Reads the customer options and takes region and zone from the timezone link, as
+        /// Customeroptionsfax does. It is used when a time control's timezone is "inherit".
+        /// </summary>
+        public void Customeroptions()
+        {
+            try
+            {
+                URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
+
+                HttpWebRequest request = CreateApiGetRequest(URLerweiterung);
+
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                Stream stream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(stream, System.Text.Encoding.UTF8);
+                string jsonResponse = reader.ReadToEnd();
+                jsonResponse = NormalizeJsonForLegacyModels(jsonResponse);
+
+                reader.Close();
+                stream.Close();
+                response.Close();
+
+                Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<Klasse2.Rootobject>(jsonResponse);
+                foreach (Klasse2.Link link in rootobject.links)
+                {
+                    if (link.rel == "timezone")
+                    {
+                        string[] urlname = link.href.Trim().Split('/');
+                        string[] newvalue = urlname[urlname.Length - 1].Split('.');
+                        region = newvalue[0];
+                        timezone = newvalue[1];
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Reads the inbound numbers of one time control into inboundtrunk and inboundext, the same
+        /// collection the conferences read.
+        /// </summary>
+        public void inboundzeit(string nr)
+        {
+            inboundkonferenz("/api/customers/" + KundenAnlage + "/targets/time-control-services/" + nr + "/inbound-trunk-numbers?_offset=0&_pagesize=150000");
+        }
+
+        /// <summary>
+        /// Fills Zeitsteuerung.pdf for one time control and rewrites the overview from listView6.
+        /// The allowed and denied dates are those collected so far in listView7 and listView8.
+        /// </summary>
+        public void pdferstellenzeit(string nr)
+        {
+            try
+            {
+                string pdfzeit = "Zeitsteuerung.pdf";
+                string pdfuebersicht = "nebenstellenuebersicht.pdf";
+
+                if (!File.Exists(pdfzeit) || !File.Exists(pdfuebersicht))
+                {
+                    MessageBox.Show("Eine der benötigten PDF-Dateien wurde nicht gefunden.");
+                    return;
+                }
+
+                string baseOutputDir = Path.Combine("PDF", "Zeitsteuerung", KundenAnlage);
+                Directory.CreateDirectory(baseOutputDir);
+
+                string erlaubt = "";
+                string verweigert = "";
+                foreach (ListViewItem item in listView7.Items)
+                {
+                    erlaubt += item.Text + Environment.NewLine;
+                }
+                foreach (ListViewItem item in listView8.Items)
+                {
+                    verweigert += item.Text + Environment.NewLine;
+                }
+
+                using (PdfReader reader1 = new PdfReader(pdfzeit))
+                using (PdfWriter writer1 = new PdfWriter(Path.Combine(baseOutputDir, $"Zeitsteuerung_{nr}.pdf")))
+                using (PdfDocument pdfDoc1 = new PdfDocument(reader1, writer1))
+                {
+                    PdfAcroForm form1 = PdfAcroForm.GetAcroForm(pdfDoc1, true);
+                    if (form1 != null)
+                    {
+                        // The fields read through the "\n\r" split start with '\r', hence the Trim.
+                        SetFieldWithRename(form1, "Name", zeitsteuerungsname, nr);
+                        SetFieldWithRename(form1, "Nebenstelle", extensionNumber?.Trim(), nr);
+                        SetFieldWithRename(form1, "Rufnummern", inboundtrunk, nr);
+                        SetFieldWithRename(form1, "Durchwahlen", inboundext, nr);
+                        SetFieldWithRename(form1, "Auswertung", evaluationStrategy?.Trim(), nr);
+                        SetFieldWithRename(form1, "VonTag", fromDay?.Trim(), nr);
+                        SetFieldWithRename(form1, "VonUhrzeit", fromTimeofDay?.Trim(), nr);
+                        SetFieldWithRename(form1, "BisTag", today?.Trim(), nr);
+                        SetFieldWithRename(form1, "BisUhrzeit", totimeofday?.Trim(), nr);
+                        SetFieldWithRename(form1, "Region", region, nr);
+                        SetFieldWithRename(form1, "Zeitzone", timezone?.Trim(), nr);
+                        SetFieldWithRename(form1, "ZielErlaubt", destinationallowd, nr);
+                        SetFieldWithRename(form1, "ZielVerweigert", destinationdenied, nr);
+                        SetFieldWithRename(form1, "TageErlaubt", erlaubt.Trim(), nr);
+                        SetFieldWithRename(form1, "TageVerweigert", verweigert.Trim(), nr);
+                    }
+                }
+
+                using (PdfReader reader2 = new PdfReader(pdfuebersicht))
+                using (PdfWriter writer2 = new PdfWriter(Path.Combine(baseOutputDir, "Zeitsteuerunguebersicht.pdf")))
+                using (PdfDocument pdfDoc2 = new PdfDocument(reader2, writer2))
+                {
+                    PdfAcroForm form2 = PdfAcroForm.GetAcroForm(pdfDoc2, true);
+                    if (form2 != null)
+                    {
+                        string name = "";
+                        string nebenstelle = "";
+                        foreach (ListViewItem item in listView6.Items)
+                        {
+                            name += item.SubItems[1].Text + Environment.NewLine;
+                            nebenstelle += item.SubItems[2].Text + Environment.NewLine;
+                        }
+
+                        SetFieldWithRename(form2, "Text16", name.Trim(), nr);
+                        SetFieldWithRename(form2, "Text17", nebenstelle.Trim(), nr);
+                        SetFieldWithRename(form2, "Text27", "Zeitsteuerungen", nr);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
 
         #endregion
     }

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using iTextSharp.text.pdf;
+using Xunit;
+using ZallaVan.Module.Dokumentation;
+
+namespace ZallaVan.Tests
+{
+    // Dokumentation der Anlage K4711 des Stand-ins (seed/doku-*.json): eine PDF am gewählten Ort, Titelseite zuerst,
+    // je Bereich eine Übersicht und eine ausgefüllte Seite pro Objekt.
+    public class DokumentationTests
+    {
+        // Hakt die Bereiche an und erstellt die Dokumentation, wie button2_Click es nach dem Speichern-Dialog tut
+        // (userdatei gesetzt, buttondruecken). Arbeitsordner mit den Vorlagen ist ein frischer Ordner.
+        static List<string> Erstellen(out PdfReader pdf, Action<Dokumentation> auswahl)
+        {
+            Testumgebung.Anmelden(neueApi: false, anlage: "K4711");
+            Properties.Settings.Default.ApiKey = "ALT-K4711-D0C0A1";
+            Properties.Settings.Default.SecretKey = "k4711-alt-geheim";
+            string ordner = Path.Combine(Path.GetTempPath(), "doku-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(ordner);
+            foreach (string vorlage in Directory.GetFiles(Path.GetDirectoryName(typeof(Dokumentation).Assembly.Location), "*.pdf"))
+                File.Copy(vorlage, Path.Combine(ordner, Path.GetFileName(vorlage)));
+            string alt = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = ordner;
+            try
+            {
+                using (var doku = new Dokumentation())
+                {
+                    Testumgebung.Klick(doku, "Dokumentation_Load");
+                    auswahl(doku);
+                    doku.userdatei = Path.Combine(ordner, "Dokumentation.pdf");
+                    var meldungen = Testumgebung.MitMeldungen(doku.buttondruecken);
+                    pdf = File.Exists(doku.userdatei) ? new PdfReader(File.ReadAllBytes(doku.userdatei)) : null;
+                    return meldungen;
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = alt;
+                Directory.Delete(ordner, true);
+            }
+        }
+
+        static List<string> Erstellen(out PdfReader pdf, params string[] bereiche)
+        {
+            return Erstellen(out pdf, doku =>
+            {
+                foreach (ListViewItem item in Testumgebung.Feld<ListView>(doku, "listView1").Items)
+                    item.Checked = bereiche.Contains(item.Text);
+            });
+        }
+
+        static void FelderPruefen(PdfReader pdf, string[] felder)
+        {
+            foreach (string feld in felder)
+            {
+                string[] teile = feld.Split('=');
+                Assert.Equal(teile[1], pdf.AcroFields.GetField(teile[0])?.Replace("\r\n", "\n"));
+            }
+        }
+
+        [Theory]
+        [InlineData("Gruppen", 3, "Text18_710=Vertrieb München", "Text20_710=+49 89 4711 710", "Text22_710=Zentrale\nPetra Lang",
+            "Text24_710=Hotline München - 810 - QUEUE", "Kontrollkästchen26_710=Ja", "Text16_710=Vertrieb München")]
+        [InlineData("Warteschlangen", 3, "Text23_810=Hotline München", "Text29_810=110\n111", "Text30_810=0\n2", "Text32_810=Vertrieb München",
+            "Text33_810=Vertrieb München", "Text35_810=willkommen.wav", "Kontrollkästchen47_810=Ja", "Text27_Warteschlangenuebersicht=Warteschlangen")]
+        [InlineData("Telefonkonferenzen", 3, "Text28_850=Teamrunde", "Text30_850=+49 89 4711 850", "Text34_850=4321", "Kontrollkästchen44_850=Ja",
+            "Text27_850=Telefonkonferenzen")]
+        [InlineData("Faxe", 3, "Text1_895=Fax Buchhaltung", "Text8_895=Default", "Text10_895=Europe", "Text11_895=Berlin", "Text15_895=+49 89 4711-0",
+            "Text16_895=Nur Inland", "Text19_895=+49 89 4711 895", "Kontrollkästchen21_895=Ja", "Text16_Faxuebersicht=Fax Buchhaltung")]
+        [InlineData("Zeitsteuerung", 3, "Name_990=Öffnungszeiten", "Rufnummern_990=+49 89 4711 990", "VonTag_990=MONDAY", "BisUhrzeit_990=17:00",
+            "Zeitzone_990=Berlin", "ZielErlaubt_990=Hotline München", "ZielVerweigert_990=Hauptmenü", "TageVerweigert_990=24.12.2030\n31.12.2030")]
+        [InlineData("Geräte", 3, "Engeraetetyp_0004F2AABB01=Poly VVX 450", "Nebenstelle_0004F2AABB01=110", "Firmware_0004F2AABB01=6.4.3",
+            "voiceVlan_0004F2AABB01=20", "Zeitzone_0004F2AABB01=Berlin", "Text27_0004F2AABB01=Geräte")]
+        [InlineData("Nebenstellen", 4, "Name_110=Zentrale", "Geraete_110=Poly VVX 450 (0004F2AABB01)", "AusgehendeRufnummern_110=+49 89 4711 110",
+            "Rufnummern_111=+49 89 4711 111", "costCenter_111=KST-20", "Text16_111=Zentrale\nPetra Lang")]
+        [InlineData("Skills", 3, "Name_820=Support", "Mitglieder_820=Zentrale\nPetra Lang", "MitgliederNebenstellen_820=110\n111",
+            "Strategie_820=LEAST_RECENT", "Timeout_820=60", "ZielTimeout_820=Hotline München", "Rufnummern_820=+49 89 4711 820")]
+        [InlineData("Sprachdialoge", 3, "Name_995=Hauptmenü", "Ansage_995=Menüansage", "Tasten_995=1: Hotline München\n2: Vertrieb München",
+            "ZielTimeout_995=Zentrale", "Durchwahlen_995=995", "Text27_995=Sprachdialoge")]
+        public void Bereich_ergibt_eine_PDF_mit_Titelseite_und_einer_Seite_pro_Objekt(string bereich, int seiten, params string[] felder)
+        {
+            var meldungen = Erstellen(out PdfReader pdf, bereich);
+
+            Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
+            Assert.Equal(seiten, pdf.NumberOfPages);
+            Assert.Equal("K4711", pdf.AcroFields.GetField("Text89"));
+            Assert.Equal(1, pdf.AcroFields.GetFieldPositions("Text89")[0]);
+            FelderPruefen(pdf, felder);
+        }
+
+        [Fact]
+        public void Alle_Bereiche_kommen_nacheinander_in_eine_Datei()
+        {
+            var meldungen = Erstellen(out PdfReader pdf, doku => Testumgebung.Klick(doku, "button1_Click"));
+
+            Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
+            Assert.Equal(1 + 3 + 2 * 8, pdf.NumberOfPages);
+            Assert.Equal(1, pdf.AcroFields.GetFieldPositions("Text89")[0]);
+            FelderPruefen(pdf, new[] { "Text16_895=Nur Inland", "Text16_Faxuebersicht=Fax Buchhaltung", "Text27_810=810", "Name_990=Öffnungszeiten" });
+        }
+
+        [Fact]
+        public void Ohne_Auswahl_entsteht_keine_Datei()
+        {
+            // "alle auswählen" und wieder "alle abwählen"
+            var meldungen = Erstellen(out PdfReader pdf, doku => { Testumgebung.Klick(doku, "button1_Click"); Testumgebung.Klick(doku, "button1_Click"); });
+
+            Assert.Equal(new[] { "Es wurde keine Kategorie ausgewählt." }, meldungen);
+            Assert.Null(pdf);
+        }
+    }
+}
