@@ -15,11 +15,17 @@ namespace ZallaVan.Tests
     {
         // Hakt die Bereiche an und erstellt die Dokumentation, wie button2_Click es nach dem Speichern-Dialog tut
         // (userdatei gesetzt, buttondruecken). Arbeitsordner mit den Vorlagen ist ein frischer Ordner.
-        static List<string> Erstellen(out PdfReader pdf, Action<Dokumentation> auswahl)
+        static NfonStub.StubServer Anmelden()
         {
-            Testumgebung.Anmelden(neueApi: false, anlage: "K4711");
+            var server = Testumgebung.Anmelden(neueApi: false, anlage: "K4711");
             Properties.Settings.Default.ApiKey = "ALT-K4711-D0C0A1";
             Properties.Settings.Default.SecretKey = "k4711-alt-geheim";
+            return server;
+        }
+
+        static List<string> Erstellen(out PdfReader pdf, Action<Dokumentation> auswahl)
+        {
+            Anmelden();
             string ordner = Path.Combine(Path.GetTempPath(), "doku-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ordner);
             foreach (string vorlage in Directory.GetFiles(Path.GetDirectoryName(typeof(Dokumentation).Assembly.Location), "*.pdf"))
@@ -102,6 +108,27 @@ namespace ZallaVan.Tests
             Assert.Equal(1 + 3 + 2 * 8, pdf.NumberOfPages);
             Assert.Equal(1, pdf.AcroFields.GetFieldPositions("Text89")[0]);
             FelderPruefen(pdf, new[] { "Text16_895=Nur Inland", "Text16_Faxuebersicht=Fax Buchhaltung", "Text27_810=810", "Name_990=Öffnungszeiten" });
+        }
+
+        [Fact]
+        public void Geraeteseite_mit_Fehler_haelt_das_Blaettern_nicht_auf()
+        {
+            // Über 100 Geräte, darunter Einträge ohne Typ/MAC im Pfad: jede Seite bricht ab, das Blättern geht weiter.
+            var server = Anmelden();
+            var hrefs = Enumerable.Range(0, 101).Select(i => "/api/customers/K4711/devices/kaputt" + i).ToList();
+            hrefs.ForEach(h => server.Set(h, new Newtonsoft.Json.Linq.JObject()));
+            try
+            {
+                using (var doku = new Dokumentation())
+                {
+                    doku.geraete();
+                    Assert.Equal("200", doku.offset);
+                }
+            }
+            finally
+            {
+                hrefs.ForEach(h => server.Delete(h));
+            }
         }
 
         [Fact]
