@@ -79,7 +79,7 @@ namespace ZallaVan.Tests
         [InlineData("Faxe", 3, "Text1_895=Fax Buchhaltung", "Text8_895=Default", "Text10_895=Europe", "Text11_895=Berlin", "Text15_895=+49 89 4711-0",
             "Text16_895=Nur Inland", "Text19_895=+49 89 4711 895", "Kontrollkästchen21_895=Ja", "Text16_Faxuebersicht=Fax Buchhaltung")]
         [InlineData("Zeitsteuerung", 3, "Name_990=Öffnungszeiten", "Rufnummern_990=+49 89 4711 990", "VonTag_990=MONDAY", "BisUhrzeit_990=17:00",
-            "Zeitzone_990=Berlin", "ZielErlaubt_990=Hotline München", "ZielVerweigert_990=Hauptmenü", "TageVerweigert_990=24.12.2030\n31.12.2030")]
+            "Region_990=Europe", "Zeitzone_990=Berlin", "ZielErlaubt_990=Hotline München", "ZielVerweigert_990=Hauptmenü", "TageVerweigert_990=24.12.2030\n31.12.2030")]
         [InlineData("Geräte", 3, "Engeraetetyp_0004F2AABB01=Poly VVX 450", "Nebenstelle_0004F2AABB01=110", "Firmware_0004F2AABB01=6.4.3",
             "voiceVlan_0004F2AABB01=20", "Zeitzone_0004F2AABB01=Berlin", "Text27_0004F2AABB01=Geräte")]
         [InlineData("Nebenstellen", 4, "Name_110=Zentrale", "Geraete_110=Poly VVX 450 (0004F2AABB01)", "AusgehendeRufnummern_110=+49 89 4711 110",
