@@ -63,6 +63,27 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Menue_Bearbeiten_API_Key_oeffnet_Einstellungen()
+        {
+            using (var main = new MainForm())
+            {
+                var bearbeiten = Testumgebung.Feld<MenuStrip>(main, "menuStrip3").Items.Cast<ToolStripMenuItem>().Single(i => i.Text == "Bearbeiten");
+                Assert.Equal(new[] { "Einstellungen", "API-Key", "Rechte", "User" }, bearbeiten.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+                Form geoeffnet = null;
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    geoeffnet = Application.OpenForms.OfType<Einstellungen>().FirstOrDefault();
+                    geoeffnet?.Close();
+                };
+                timer.Start();
+                try { bearbeiten.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "API-Key").PerformClick(); }
+                finally { timer.Stop(); timer.Dispose(); }
+                Assert.NotNull(geoeffnet);
+            }
+        }
+
+        [Fact]
         public void Fensterposition_wird_beim_Schliessen_geschrieben()
         {
             using (var main = new MainForm())

@@ -26,6 +26,9 @@ namespace ZallaVan.Module.Hauptmenue
             this.beendenToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.bearbeitenToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.einstellungenToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.aPIKeyToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.rechteToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.userToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.hilfeToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.überDieseSoftwareToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.handbuchToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -97,12 +100,30 @@ namespace ZallaVan.Module.Hauptmenue
             // 
             this.bearbeitenToolStripMenuItem1.Text = "Bearbeiten";
             this.bearbeitenToolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.einstellungenToolStripMenuItem1});
+            this.einstellungenToolStripMenuItem1,
+            this.aPIKeyToolStripMenuItem1,
+            this.rechteToolStripMenuItem1,
+            this.userToolStripMenuItem1});
             // 
             // einstellungenToolStripMenuItem1
             // 
             this.einstellungenToolStripMenuItem1.Text = "Einstellungen";
             this.einstellungenToolStripMenuItem1.Click += new System.EventHandler(this.einstellungenToolStripMenuItem1_Click);
+            // 
+            // aPIKeyToolStripMenuItem1
+            // 
+            this.aPIKeyToolStripMenuItem1.Text = "API-Key";
+            this.aPIKeyToolStripMenuItem1.Click += new System.EventHandler(this.aPIKeyToolStripMenuItem1_Click);
+            // 
+            // rechteToolStripMenuItem1
+            // 
+            this.rechteToolStripMenuItem1.Text = "Rechte";
+            this.rechteToolStripMenuItem1.Click += new System.EventHandler(this.rechteToolStripMenuItem1_Click);
+            // 
+            // userToolStripMenuItem1
+            // 
+            this.userToolStripMenuItem1.Text = "User";
+            this.userToolStripMenuItem1.Click += new System.EventHandler(this.userToolStripMenuItem1_Click);
             // 
             // hilfeToolStripMenuItem1
             // 
@@ -309,6 +330,9 @@ namespace ZallaVan.Module.Hauptmenue
         private System.Windows.Forms.ToolStripMenuItem beendenToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem bearbeitenToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem einstellungenToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem aPIKeyToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem rechteToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem userToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem hilfeToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem überDieseSoftwareToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem handbuchToolStripMenuItem;
