@@ -35,9 +35,13 @@ namespace ZallaVan.Tests
                             var uhr = Stopwatch.StartNew();
                             while (!knopf.Enabled && uhr.Elapsed.TotalSeconds < 30) { Application.DoEvents(); Thread.Sleep(10); }
                         }));
-                        var texte = Texte(Testumgebung.Feld<TreeView>(cf, "treeView1").Nodes).ToList();
-                        foreach (string t in new[] { "Empfang", "BUSY: Lager", "Voicemail: Voicemail 100", "Vertrieb", "Mitglied: Max Mustermann", "Hotline", "Geschäftszeiten" })
+                        var baum = Testumgebung.Feld<TreeView>(cf, "treeView1").Nodes;
+                        var texte = Texte(baum).ToList();
+                        foreach (string t in new[] { "100 (Amtsleitung: +49 30 123456 100)", "Empfang (Nebenstelle 100)", "BUSY: Lager (Nebenstelle 103, Ziel über: BUSY)", "Voicemail: Voicemail 100 (Mailbox)", "Mitglied: Max Mustermann (Nebenstelle 101)" })
                             Assert.Contains(t, texte);
+                        var vertrieb = baum.Cast<TreeNode>().SelectMany(k => k.Nodes.Cast<TreeNode>()).First(k => k.Text.StartsWith("Vertrieb ("));
+                        Assert.Contains("Timeout: Empfang (Nebenstelle 100, Ziel über: Timeout)", vertrieb.Nodes.Cast<TreeNode>().Select(k => k.Text));
+                        Assert.StartsWith("Fertig: ", Testumgebung.Feld<Label>(cf, "label1").Text);
                         Assert.Contains(Testumgebung.Feld<ListBox>(cf, "listBox1").Items.Cast<string>(), w => w.Contains("group-services/799/members") && w.Contains("404"));
                     }
                 }

@@ -17,11 +17,14 @@ namespace ZallaVan.Module.CallFlow
             button1.Enabled = false;
             treeView1.Nodes.Clear();
             listBox1.Items.Clear();
+            bool fertig = false;
 
             try
             {
                 var progress = new Progress<CallflowProgressInfo>(p =>
                 {
+                    // Meldungen des Builders kommen verzögert an und dürfen den Endstand nicht überschreiben.
+                    if (fertig) return;
                     progressBar1.Value = p.Percent;
                     label1.Text = p.Message;
                 });
@@ -50,13 +53,15 @@ namespace ZallaVan.Module.CallFlow
             }
             finally
             {
+                fertig = true;
                 button1.Enabled = true;
             }
         }
 
         private TreeNode KnotenErstellen(CallflowResult result, CallflowNode node, string label)
         {
-            var treeNode = new TreeNode(string.IsNullOrWhiteSpace(label) ? node.Title : label + ": " + node.Title);
+            var text = string.IsNullOrWhiteSpace(label) ? node.Title : label + ": " + node.Title;
+            var treeNode = new TreeNode(string.IsNullOrWhiteSpace(node.Subtitle) ? text : text + " (" + node.Subtitle.Replace("\r\n", ", ") + ")");
 
             foreach (var edge in result.Edges.Where(x => x.FromId == node.Id))
             {

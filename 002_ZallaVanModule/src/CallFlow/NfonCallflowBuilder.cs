@@ -936,7 +936,9 @@ namespace ZallaVan.Module.CallFlow
                     string.Equals(rel, "group-service", StringComparison.OrdinalIgnoreCase) ||
                     string.Equals(rel, "queue-service", StringComparison.OrdinalIgnoreCase) ||
                     string.Equals(rel, "time-control-service", StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(rel, "ivr-service", StringComparison.OrdinalIgnoreCase))
+                    string.Equals(rel, "ivr-service", StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals(rel, "destinationOnTimeout", StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals(rel, "destinationOnRejection", StringComparison.OrdinalIgnoreCase))
                 {
                     return href;
                 }
