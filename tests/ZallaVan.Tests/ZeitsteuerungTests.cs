@@ -56,6 +56,56 @@ namespace ZallaVan.Tests
             Assert.Equal(new[] { "Dec 24, 2040", "Dec 31, 2040" }, Eintragen(false, -5, -2));
         }
 
+        static string Wert(JObject o, string name) => (string)o["data"].FirstOrDefault(d => (string)d["name"] == name)?["value"];
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Kopieren_legt_die_Zeitsteuerung_unter_neuem_Namen_und_Nummer_an(bool neueApi)
+        {
+            const string kopie = "/api/customers/K1234/targets/time-control-services/915";
+            var server = Testumgebung.Anmelden(neueApi);
+            try
+            {
+                using (var form = new Zeitsteuerung_kopieren())
+                {
+                    form.kopierenladen("910");
+                    Testumgebung.Feld<TextBox>(form, "textBox1").Text = "Feiertage Kopie";
+                    Testumgebung.Feld<TextBox>(form, "textBox2").Text = "";
+                    Assert.Contains("Bitte zuerst", Testumgebung.MitMeldungen(() => Testumgebung.Klick(form, "button3_Click")).Single());
+                    Assert.Null(server.Get(kopie));
+                    Testumgebung.Feld<TextBox>(form, "textBox2").Text = "915";
+                    Assert.Equal(new[] { "Die Zeitsteuerung wurde gespeichert." }, Testumgebung.MitMeldungen(() => Testumgebung.Klick(form, "button3_Click")));
+                }
+                JObject quelle = server.Get(Href), neu = server.Get(kopie);
+                Assert.Equal("Feiertage Kopie", Wert(neu, "name"));
+                Assert.Equal("915", Wert(neu, "serviceNumber"));
+                Assert.Equal(Gesperrt(quelle), Gesperrt(neu));
+                Assert.Equal(quelle["data"].First(d => (string)d["name"] == "referralAllowed")["value"], neu["data"].First(d => (string)d["name"] == "referralAllowed")["value"]);
+                Assert.Equal(quelle["links"].ToString(), neu["links"].ToString());
+            }
+            finally { server.Delete(kopie); }
+        }
+
+        [Fact]
+        public void Bearbeiten_speichert_den_Namen()
+        {
+            const string href = "/api/customers/K1234/targets/time-control-services/900";
+            var server = Testumgebung.Anmelden(false);
+            var vorher = server.Get(href);
+            try
+            {
+                using (var form = new Zeitsteuerung_kopieren())
+                {
+                    form.bearbeitenladen("900");
+                    Testumgebung.Feld<TextBox>(form, "textBox1").Text = "Öffnungszeiten";
+                    Testumgebung.MitMeldungen(() => Testumgebung.Klick(form, "button3_Click"));
+                }
+                Assert.Equal("Öffnungszeiten", Wert(server.Get(href), "name"));
+            }
+            finally { server.Set(href, vorher); }
+        }
+
         [Theory]
         [InlineData("button1_Click", false, "kopieren")]
         [InlineData("button2_Click", true, "bearbeiten")]

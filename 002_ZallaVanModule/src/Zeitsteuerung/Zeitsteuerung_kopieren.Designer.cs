@@ -15,6 +15,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         private System.Windows.Forms.TextBox textBox1;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.TextBox textBox2;
+        private System.Windows.Forms.Button button3;
         private System.Windows.Forms.ListView listView1;
         private System.Windows.Forms.ColumnHeader columnHeader1;
         private System.Windows.Forms.ColumnHeader columnHeader2;
@@ -52,6 +53,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             textBox1 = new System.Windows.Forms.TextBox();
             label3 = new System.Windows.Forms.Label();
             textBox2 = new System.Windows.Forms.TextBox();
+            button3 = new System.Windows.Forms.Button();
             listView1 = new System.Windows.Forms.ListView();
             columnHeader1 = new System.Windows.Forms.ColumnHeader();
             columnHeader2 = new System.Windows.Forms.ColumnHeader();
@@ -108,6 +110,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             panel2.Controls.Add(textBox1);
             panel2.Controls.Add(label3);
             panel2.Controls.Add(textBox2);
+            panel2.Controls.Add(button3);
             panel2.Dock = System.Windows.Forms.DockStyle.Top;
             panel2.Location = new System.Drawing.Point(0, 46);
             panel2.Name = "panel2";
@@ -145,6 +148,16 @@ namespace ZallaVan.Module.Zeitsteuerung
             textBox2.Name = "textBox2";
             textBox2.Size = new System.Drawing.Size(120, 22);
             textBox2.TabIndex = 3;
+            // 
+            // button3
+            // 
+            button3.Location = new System.Drawing.Point(600, 5);
+            button3.Name = "button3";
+            button3.Size = new System.Drawing.Size(120, 30);
+            button3.TabIndex = 4;
+            button3.Text = "Speichern";
+            button3.UseVisualStyleBackColor = true;
+            button3.Click += button3_Click;
             // 
             // listView1
             // 

@@ -35,6 +35,9 @@ namespace ZallaVan.Module.Zeitsteuerung
         private string _accessToken = string.Empty;
         private DateTime _accessTokenGueltigBisUtc = DateTime.MinValue;
 
+        private JObject geladeneZeitsteuerung;
+        private string geladenerModus;
+
         public Zeitsteuerung_kopieren()
         {
             InitializeComponent();
@@ -77,7 +80,10 @@ namespace ZallaVan.Module.Zeitsteuerung
             try
             {
                 listView1.Items.Clear();
+                geladeneZeitsteuerung = null;
                 JObject service = ApiGetObject("/targets/time-control-services/" + Uri.EscapeDataString(nr.Trim()));
+                geladeneZeitsteuerung = service;
+                geladenerModus = modus;
 
                 label1.Text = "Modus: " + modus;
                 textBox1.Text = DatenwertLesen(service, "name", "displayName");
@@ -102,6 +108,48 @@ namespace ZallaVan.Module.Zeitsteuerung
             }
         }
 
+        /// <summary>
+        /// "kopieren" creates a new time control with the loaded one's data fields and links under
+        /// the name and number in the boxes; "bearbeiten" writes the edited name back to the loaded
+        /// one.
+        /// </summary>
+        private void button3_Click(object sender, EventArgs e)
+        {
+            string name = textBox1.Text.Trim();
+            string nummer = textBox2.Text.Trim();
+
+            if (geladeneZeitsteuerung == null || name == "" || nummer == "")
+            {
+                MessageBox.Show("Bitte zuerst eine Zeitsteuerung laden und Name und Nummer eingeben.", "Zeitsteuerung", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+
+            try
+            {
+                if (geladenerModus == "kopieren")
+                {
+                    var daten = new JArray((geladeneZeitsteuerung["data"] as JArray ?? new JArray()).OfType<JObject>()
+                        .Where(f => !new[] { "name", "displayName", "serviceNumber", "extensionNumber" }.Contains(f.Value<string>("name"))));
+                    daten.Add(new JObject { ["name"] = "name", ["value"] = name });
+                    daten.Add(new JObject { ["name"] = "serviceNumber", ["value"] = nummer });
+
+                    var kopie = new JObject { ["links"] = geladeneZeitsteuerung["links"] ?? new JArray(), ["data"] = daten };
+                    ApiRequest("POST", "/targets/time-control-services", kopie.ToString(Formatting.None), true);
+                }
+                else
+                {
+                    var aenderung = new JObject { ["data"] = new JArray(new JObject { ["name"] = "name", ["value"] = name }) };
+                    ApiRequest("PUT", geladeneZeitsteuerung.Value<string>("href"), aenderung.ToString(Formatting.None), true);
+                }
+
+                MessageBox.Show("Die Zeitsteuerung wurde gespeichert.", "Zeitsteuerung", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                ZeigeFehler("Die Zeitsteuerung konnte nicht gespeichert werden.", ex);
+            }
+        }
+
         public void inbound(string trunk, string durchwahl)
         {
             listView2.Items.Add(new ListViewItem(new[] { trunk, durchwahl }));
@@ -109,10 +157,10 @@ namespace ZallaVan.Module.Zeitsteuerung
 
         private string ApiGet(string resource)
         {
-            return ApiRequest("GET", resource, true);
+            return ApiRequest("GET", resource, null, true);
         }
 
-        private string ApiRequest(string method, string resource, bool tokenRetryErlaubt)
+        private string ApiRequest(string method, string resource, string body, bool tokenRetryErlaubt)
         {
             string apiPath = ApiPfadErmitteln(resource);
             string url = (IstNeueApi ? NeueApiHost : AlteApiBasisUrl).TrimEnd('/') + apiPath;
@@ -129,10 +177,22 @@ namespace ZallaVan.Module.Zeitsteuerung
                 {
                     AccessTokenSicherstellen();
                     request.Headers[HttpRequestHeader.Authorization] = "Bearer " + _accessToken;
+                    if (body != null)
+                        request.ContentType = "application/json";
                 }
                 else
                 {
-                    AlteApiAuthentifizierungSetzen(request, method, apiPath);
+                    AlteApiAuthentifizierungSetzen(request, method, apiPath, body);
+                }
+
+                if (body != null)
+                {
+                    byte[] daten = Encoding.UTF8.GetBytes(body);
+                    request.ContentLength = daten.Length;
+                    using (var stream = request.GetRequestStream())
+                    {
+                        stream.Write(daten, 0, daten.Length);
+                    }
                 }
 
                 using (var response = (HttpWebResponse)request.GetResponse())
@@ -150,7 +210,7 @@ namespace ZallaVan.Module.Zeitsteuerung
                 {
                     response?.Close();
                     AccessTokenZuruecksetzen();
-                    return ApiRequest(method, resource, false);
+                    return ApiRequest(method, resource, body, false);
                 }
 
                 string errorBody = response != null ? AntwortLesenUndSchliessen(response) : string.Empty;
@@ -169,22 +229,21 @@ namespace ZallaVan.Module.Zeitsteuerung
             }
         }
 
-        private void AlteApiAuthentifizierungSetzen(HttpWebRequest request, string method, string apiPath)
+        private void AlteApiAuthentifizierungSetzen(HttpWebRequest request, string method, string apiPath, string body)
         {
             // "R" yields the RFC 1123 date. The invariant culture keeps the day and month names in
             // English regardless of system settings.
             string datum = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
-            string leererBodyMd5 = Md5Hex(string.Empty);
+            string bodyMd5 = Md5Hex(body ?? string.Empty);
 
             request.ContentType = AlterContentType;
             request.Accept = "*/*";
-            request.Headers.Add("Content-MD5", leererBodyMd5);
+            request.Headers.Add("Content-MD5", bodyMd5);
 
             // The server rebuilds this string from the request, so each part must match what is
-            // sent. Only an empty body is hashed here, so this signing fits only requests that
-            // send no body.
+            // sent; a request without a body hashes the empty string.
             string canonical = method.ToUpperInvariant() + "\n" +
-                               leererBodyMd5 + "\n" +
+                               bodyMd5 + "\n" +
                                AlterContentType + "\n" +
                                datum + "\n" +
                                apiPath;
