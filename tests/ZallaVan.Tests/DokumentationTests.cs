@@ -111,6 +111,27 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Zeitsteuerungsseite_zeigt_nur_die_eigenen_Tage()
+        {
+            // Zweite Zeitsteuerung 991 mit eigenen Tagen neben 990
+            var server = Anmelden();
+            const string href = "/api/customers/K4711/targets/time-control-services/991";
+            var zweite = server.Get("/api/customers/K4711/targets/time-control-services/990");
+            var werte = new Dictionary<string, string> { ["name"] = "Sonderzeiten", ["displayName"] = "Sonderzeiten", ["extensionNumber"] = "991",
+                ["serviceNumber"] = "991", ["referralAllowed"] = "[\"Mar 3, 2031\"]", ["referralDenied"] = "[\"Apr 01, 2031\"]" };
+            foreach (var feld in zweite["data"].Where(d => werte.ContainsKey((string)d["name"])))
+                feld["value"] = werte[(string)feld["name"]];
+            server.Set(href, zweite);
+            try
+            {
+                Erstellen(out PdfReader pdf, "Zeitsteuerung");
+                FelderPruefen(pdf, new[] { "TageErlaubt_990=Dec 27, 2030", "TageVerweigert_990=24.12.2030\n31.12.2030",
+                    "TageErlaubt_991=Mar 3, 2031", "TageVerweigert_991=01.04.2031" });
+            }
+            finally { server.Delete(href); }
+        }
+
+        [Fact]
         public void Geraeteseite_mit_Fehler_haelt_das_Blaettern_nicht_auf()
         {
             // Über 100 Geräte, darunter Einträge ohne Typ/MAC im Pfad: jede Seite bricht ab, das Blättern geht weiter.

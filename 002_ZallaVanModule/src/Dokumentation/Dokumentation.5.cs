@@ -921,8 +921,8 @@ namespace ZallaVan.Module.Dokumentation
         public string zeitsteuerungsname { get; set; }
         /// <summary>
         /// For every time control in listView6, reads its schedule, timezone, allowed and denied
-        /// destinations and holiday dates, then writes its inbound data and PDF. Holiday dates
-        /// accumulate across all time controls in listView7 and listView8.
+        /// destinations and holiday dates, then writes its inbound data and PDF. listView7 and
+        /// listView8 are cleared for each time control, so its page lists only its own dates.
         /// </summary>
         public void zeitdaten()
         {
@@ -935,6 +935,8 @@ namespace ZallaVan.Module.Dokumentation
                 {
                     zeitsteuerungsnummer = listView6.Items[index].SubItems[0].Text.Trim();
                     zeitsteuerungsname = listView6.Items[index].SubItems[1].Text.Trim();
+                    listView7.Items.Clear();
+                    listView8.Items.Clear();
                     // Cleared so the fallback from list column 2 below applies when the response
                     // has no extensionNumber.
                     extensionNumber = "";
