@@ -94,7 +94,8 @@ namespace ZallaVan.Tests
                 {
                     var namen = zip.Entries.Select(e => e.FullName.Replace('\\', '/')).ToList();
                     foreach (string name in new[] { "Nebenstellen_0.txt", "Nebenstelle_100_page_0.txt", "Gruppen_0.txt", "Gruppe_702_page_0.txt",
-                        "Warteschlange_802_page_0.txt", "Fax_150_page_0.txt", "Skill_850_page_0.txt", "Telefonkonferenz_880_page_0.txt",
+                        "Warteschlange_802_page_0.txt", "Fax_150_page_0.txt", "Skill_600_page_0.txt", "Skill_601_page_0.txt", "Skill_850_page_0.txt",
+                        "Telefonkonferenz_880_page_0.txt", "Telefonkonferenz_888_page_0.txt",
                         "Zeitsteuerung_902_page_0.txt", "Sprachdialog_950_page_0.txt", "Telefonbucher_0.txt", "profil_1_rules_100.txt",
                         "Ansagen/Ansagen_0.txt", "Ansagen/Ansage_1_Begruessung_meta.txt", "VoicemailAnsagen/VoicemailAnsage_100_BUSY.wav" })
                         Assert.Contains(name, namen);

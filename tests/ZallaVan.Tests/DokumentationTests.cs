@@ -23,9 +23,9 @@ namespace ZallaVan.Tests
             return server;
         }
 
-        static List<string> Erstellen(out PdfReader pdf, Action<Dokumentation> auswahl)
+        static List<string> Erstellen(out PdfReader pdf, Action<Dokumentation> auswahl, Action anmelden = null)
         {
-            Anmelden();
+            if (anmelden != null) anmelden(); else Anmelden();
             string ordner = Path.Combine(Path.GetTempPath(), "doku-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ordner);
             foreach (string vorlage in Directory.GetFiles(Path.GetDirectoryName(typeof(Dokumentation).Assembly.Location), "*.pdf"))
@@ -108,6 +108,24 @@ namespace ZallaVan.Tests
             Assert.Equal(1 + 3 + 2 * 8, pdf.NumberOfPages);
             Assert.Equal(1, pdf.AcroFields.GetFieldPositions("Text89")[0]);
             FelderPruefen(pdf, new[] { "Text16_895=Nur Inland", "Text16_Faxuebersicht=Fax Buchhaltung", "Text27_810=810", "Name_990=Öffnungszeiten" });
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Alle_Bereiche_der_Anlage_K1234_ohne_Fehlermeldung(bool neueApi)
+        {
+            // Jeder Dienst der Hauptanlage des Stand-ins bekommt seine Seite
+            var meldungen = Erstellen(out PdfReader pdf, doku => Testumgebung.Klick(doku, "button1_Click"), () => Testumgebung.Anmelden(neueApi));
+
+            Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
+            FelderPruefen(pdf, new[] { "Text18_700=Vertrieb", "Text18_701=Technik", "Text18_702=Backoffice", "Text18_860=Restore-Gruppe",
+                "Text23_800=Hotline", "Text23_802=Support", "Text23_870=Restore-Warteschlange",
+                "Name_600=Support", "Name_601=Englisch", "Name_850=Englisch", "Name_865=Restore-Skill", "Name_866=Restore-Skill-2",
+                "Name_900=Geschäftszeiten", "Name_902=Servicezeiten", "Name_910=Feiertage Zentrale", "TageVerweigert_910=24.12.2040\n31.12.2040",
+                "Name_875=Restore-Sprachdialog", "Name_876=Restore-Sprachdialog-2", "Name_950=Hauptmenue",
+                "Text1_150=Fax Buchhaltung", "Text1_885=Restore-Fax", "Text1_886=Restore-Fax-2",
+                "Text28_880=Teamrunde", "Text28_888=Restore-Konferenz-2", "Text28_889=Restore-Konferenz" });
         }
 
         [Fact]

@@ -78,8 +78,10 @@ namespace ZallaVan.Tests
 
             JObject neu = Finden(anlage, sammlung, name);
             Assert.NotNull(neu);
-            // Die Stammdaten der Sicherung stehen wieder am Objekt, die Audiodatei einer Ansage eingeschlossen.
-            foreach (JToken feld in original["data"].Where(d => (string)d["name"] != "password" && (string)d["name"] != "serviceNumber" && (string)d["name"] != "service"))
+            // Die Stammdaten der Sicherung stehen wieder am Objekt, die Audiodatei einer Ansage eingeschlossen; außer Passwörtern
+            // und dem, was die Anlage beim Anlegen selbst setzt (Nummer, serviceCode, type).
+            var vonDerAnlage = new[] { "password", "serviceNumber", "service", "serviceCode", "type" };
+            foreach (JToken feld in original["data"].Where(d => !vonDerAnlage.Contains((string)d["name"])))
                 Assert.Contains(neu["data"], d => JToken.DeepEquals(d, feld));
             Assert.Equal((string)original["base64"], (string)neu["base64"]);
             if (unterobjekt != null)

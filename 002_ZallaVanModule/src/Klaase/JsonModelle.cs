@@ -2,7 +2,8 @@
 // wie Dokumentation und Restore2 sie lesen.
 namespace ZallaVan.Klaase
 {
-    // Werte, die keine Texte sind (Listen wie referralAllowed, Zahlen, Wahrheitswerte), als ihr JSON-Text
+    // Werte, die keine Texte sind (Listen wie referralAllowed, Zahlen, Wahrheitswerte), als ihr JSON-Text, eingerückt
+    // wie JToken.ToString(): zeitdaten entfernt die Zeilenumbrüche und trennt die Daten einer Liste an '", '
     public class WertAlsText : Newtonsoft.Json.JsonConverter
     {
         public override bool CanConvert(System.Type objectType) => objectType == typeof(string);
@@ -10,7 +11,7 @@ namespace ZallaVan.Klaase
         public override object ReadJson(Newtonsoft.Json.JsonReader reader, System.Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
             Newtonsoft.Json.Linq.JToken wert = Newtonsoft.Json.Linq.JToken.Load(reader);
-            return wert.Type == Newtonsoft.Json.Linq.JTokenType.Array || wert.Type == Newtonsoft.Json.Linq.JTokenType.Object ? wert.ToString(Newtonsoft.Json.Formatting.None) : (string)wert;
+            return wert.Type == Newtonsoft.Json.Linq.JTokenType.Array || wert.Type == Newtonsoft.Json.Linq.JTokenType.Object ? wert.ToString() : (string)wert;
         }
 
         public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) => writer.WriteValue((string)value);
