@@ -115,17 +115,17 @@ namespace ZallaVan.Tests
         [InlineData(true)]
         public void Alle_Bereiche_der_Anlage_K1234_ohne_Fehlermeldung(bool neueApi)
         {
-            // Jeder Dienst der Hauptanlage des Stand-ins bekommt seine Seite
+            // Jeder Dienst der Hauptanlage des Stand-ins bekommt seine Seite; ohne die, die RestoreTests löschen und neu anlegen
             var meldungen = Erstellen(out PdfReader pdf, doku => Testumgebung.Klick(doku, "button1_Click"), () => Testumgebung.Anmelden(neueApi));
 
             Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
-            FelderPruefen(pdf, new[] { "Text18_700=Vertrieb", "Text18_701=Technik", "Text18_702=Backoffice", "Text18_860=Restore-Gruppe",
-                "Text23_800=Hotline", "Text23_802=Support", "Text23_870=Restore-Warteschlange",
-                "Name_600=Support", "Name_601=Englisch", "Name_850=Englisch", "Name_865=Restore-Skill", "Name_866=Restore-Skill-2",
+            FelderPruefen(pdf, new[] { "Text18_700=Vertrieb", "Text18_701=Technik", "Text18_702=Backoffice",
+                "Text23_800=Hotline", "Text23_802=Support",
+                "Name_600=Support", "Name_601=Englisch", "Name_850=Englisch", "Name_866=Restore-Skill-2",
                 "Name_900=Geschäftszeiten", "Name_902=Servicezeiten", "Name_910=Feiertage Zentrale", "TageVerweigert_910=24.12.2040\n31.12.2040",
-                "Name_875=Restore-Sprachdialog", "Name_876=Restore-Sprachdialog-2", "Name_950=Hauptmenue",
-                "Text1_150=Fax Buchhaltung", "Text1_885=Restore-Fax", "Text1_886=Restore-Fax-2",
-                "Text28_880=Teamrunde", "Text28_888=Restore-Konferenz-2", "Text28_889=Restore-Konferenz" });
+                "Name_876=Restore-Sprachdialog-2", "Name_950=Hauptmenue",
+                "Text1_150=Fax Buchhaltung", "Text1_886=Restore-Fax-2",
+                "Text28_880=Teamrunde", "Text28_888=Restore-Konferenz-2" });
         }
 
         [Fact]
