@@ -1425,25 +1425,11 @@ namespace ZallaVan.Module.Dokumentation
         {
             try
             {
-                URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
-                HttpWebRequest Request = CreateApiGetRequest(URLerweiterung);
-                HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
-                Stream ResponseStream = Response.GetResponseStream();
-                StreamReader ResponseReader = new StreamReader(ResponseStream, Encoding.UTF8);
-                string jsonString = NormalizeJsonForLegacyModels(ResponseReader.ReadToEnd());
-                ResponseReader.Close();
-                ResponseStream.Close();
-                Response.Close();
-                ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
-                foreach (var link1 in json1.links)
+                string[] tz = AnlagenZeitzone();
+                if (tz != null)
                 {
-                    if (link1.rel == "timezone")
-                    {
-                        string[] words = link1.href.Trim().Split('/');
-                        string[] tz = words[words.Length - 1].Split('.');
-                        regiongeraete = tz[0];
-                        timezonegeraete = tz[1];
-                    }
+                    regiongeraete = tz[0];
+                    timezonegeraete = tz[1];
                 }
             }
             catch

@@ -701,37 +701,45 @@ namespace ZallaVan.Module.Dokumentation
         {
             try
             {
-                URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
-                HttpWebRequest Request = CreateApiGetRequest(URLerweiterung);
-                HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
-                Stream ResponseStream = Response.GetResponseStream();
-                StreamReader ResponseReader = new StreamReader(ResponseStream, Encoding.UTF8);
-                string jsonString = NormalizeJsonForLegacyModels(ResponseReader.ReadToEnd());
-                ResponseReader.Close();
-                ResponseStream.Close();
-                Response.Close();
-                ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
-                foreach (var link1 in json1.links)
+                string[] tz = AnlagenZeitzone();
+                if (tz != null)
                 {
-                    if (link1.rel == "timezone")
-                    {
-
-                        // Only the part after the last "/" is used, for example
-                        // ".../Europe.Berlin" gives region "Europe" and zone "Berlin".
-                        string[] words = link1.href.Trim().Split('/');
-                        string[] tz = words[words.Length - 1].Split('.');
-                        regionfax = tz[0];
-                        timezonefax = tz[1];
-                    }
+                    regionfax = tz[0];
+                    timezonefax = tz[1];
                 }
-
-
-
             }
             catch
             {
 
             }
+        }
+
+        /// <summary>
+        /// Reads the customer options and gives the last path segment of their timezone link, split
+        /// at the dot: ".../Europe.Berlin" gives "Europe" and "Berlin". Null without a timezone link.
+        /// </summary>
+        private string[] AnlagenZeitzone()
+        {
+            URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
+            HttpWebRequest Request = CreateApiGetRequest(URLerweiterung);
+            HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
+            Stream ResponseStream = Response.GetResponseStream();
+            StreamReader ResponseReader = new StreamReader(ResponseStream, Encoding.UTF8);
+            string jsonString = NormalizeJsonForLegacyModels(ResponseReader.ReadToEnd());
+            ResponseReader.Close();
+            ResponseStream.Close();
+            Response.Close();
+            ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+            string[] tz = null;
+            foreach (var link1 in json1.links)
+            {
+                if (link1.rel == "timezone")
+                {
+                    string[] words = link1.href.Trim().Split('/');
+                    tz = words[words.Length - 1].Split('.');
+                }
+            }
+            return tz;
         }
         public string zeitnamegesamt { get; set; }
         public string zeitneben { get; set; }

@@ -1202,30 +1202,11 @@ namespace ZallaVan.Module.Dokumentation
         {
             try
             {
-                URLerweiterung = "/api/customers/" + KundenAnlage + "/options?_offset=0&_pagesize=150000";
-
-                HttpWebRequest request = CreateApiGetRequest(URLerweiterung);
-
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, System.Text.Encoding.UTF8);
-                string jsonResponse = reader.ReadToEnd();
-                jsonResponse = NormalizeJsonForLegacyModels(jsonResponse);
-
-                reader.Close();
-                stream.Close();
-                response.Close();
-
-                Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<Klasse2.Rootobject>(jsonResponse);
-                foreach (Klasse2.Link link in rootobject.links)
+                string[] tz = AnlagenZeitzone();
+                if (tz != null)
                 {
-                    if (link.rel == "timezone")
-                    {
-                        string[] urlname = link.href.Trim().Split('/');
-                        string[] newvalue = urlname[urlname.Length - 1].Split('.');
-                        region = newvalue[0];
-                        timezone = newvalue[1];
-                    }
+                    region = tz[0];
+                    timezone = tz[1];
                 }
             }
             catch
@@ -1245,7 +1226,8 @@ namespace ZallaVan.Module.Dokumentation
 
         /// <summary>
         /// Fills Zeitsteuerung.pdf for one time control and rewrites the overview from listView6.
-        /// The allowed and denied dates are those collected so far in listView7 and listView8.
+        /// The allowed and denied dates are this time control's, as zeitdaten put them in listView7
+        /// and listView8.
         /// </summary>
         public void pdferstellenzeit(string nr)
         {
