@@ -49,36 +49,9 @@ namespace ZallaVan.Klaase
         }
     }
 
-    public class Klasse2
+    // Gleiche Antwortform wie Klasse1Datum; die Dokumentation nennt sie unter beiden Namen
+    public class Klasse2 : Klasse1Datum
     {
-        public class Rootobject
-        {
-            public string href { get; set; }
-            public int offset { get; set; }
-            public int total { get; set; }
-            public Item[] items { get; set; }
-            public Link[] links { get; set; }
-            public Datum[] data { get; set; }
-        }
-
-        public class Item
-        {
-            public string href { get; set; }
-            public Link[] links { get; set; }
-            public Datum[] data { get; set; }
-        }
-
-        public class Link
-        {
-            public string rel { get; set; }
-            public string href { get; set; }
-        }
-
-        public class Datum
-        {
-            public string name { get; set; }
-            [Newtonsoft.Json.JsonConverter(typeof(ZallaVan.Klaase.WertAlsText))] public string value { get; set; }
-        }
     }
 }
 
