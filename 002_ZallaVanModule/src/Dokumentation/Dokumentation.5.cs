@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.IO;
 using System.IO.Compression;
@@ -1231,82 +1232,37 @@ namespace ZallaVan.Module.Dokumentation
         /// </summary>
         public void pdferstellenzeit(string nr)
         {
-            try
+            string erlaubt = "";
+            string verweigert = "";
+            foreach (ListViewItem item in listView7.Items)
             {
-                string pdfzeit = "Zeitsteuerung.pdf";
-                string pdfuebersicht = "nebenstellenuebersicht.pdf";
-
-                if (!File.Exists(pdfzeit) || !File.Exists(pdfuebersicht))
-                {
-                    MessageBox.Show("Eine der benötigten PDF-Dateien wurde nicht gefunden.");
-                    return;
-                }
-
-                string baseOutputDir = Path.Combine("PDF", "Zeitsteuerung", KundenAnlage);
-                Directory.CreateDirectory(baseOutputDir);
-
-                string erlaubt = "";
-                string verweigert = "";
-                foreach (ListViewItem item in listView7.Items)
-                {
-                    erlaubt += item.Text + Environment.NewLine;
-                }
-                foreach (ListViewItem item in listView8.Items)
-                {
-                    verweigert += item.Text + Environment.NewLine;
-                }
-
-                using (PdfReader reader1 = new PdfReader(pdfzeit))
-                using (PdfWriter writer1 = new PdfWriter(Path.Combine(baseOutputDir, $"Zeitsteuerung_{nr}.pdf")))
-                using (PdfDocument pdfDoc1 = new PdfDocument(reader1, writer1))
-                {
-                    PdfAcroForm form1 = PdfAcroForm.GetAcroForm(pdfDoc1, true);
-                    if (form1 != null)
-                    {
-                        // The fields read through the "\n\r" split start with '\r', hence the Trim.
-                        SetFieldWithRename(form1, "Name", zeitsteuerungsname, nr);
-                        SetFieldWithRename(form1, "Nebenstelle", extensionNumber?.Trim(), nr);
-                        SetFieldWithRename(form1, "Rufnummern", inboundtrunk, nr);
-                        SetFieldWithRename(form1, "Durchwahlen", inboundext, nr);
-                        SetFieldWithRename(form1, "Auswertung", evaluationStrategy?.Trim(), nr);
-                        SetFieldWithRename(form1, "VonTag", fromDay?.Trim(), nr);
-                        SetFieldWithRename(form1, "VonUhrzeit", fromTimeofDay?.Trim(), nr);
-                        SetFieldWithRename(form1, "BisTag", today?.Trim(), nr);
-                        SetFieldWithRename(form1, "BisUhrzeit", totimeofday?.Trim(), nr);
-                        SetFieldWithRename(form1, "Region", region, nr);
-                        SetFieldWithRename(form1, "Zeitzone", timezone?.Trim(), nr);
-                        SetFieldWithRename(form1, "ZielErlaubt", destinationallowd, nr);
-                        SetFieldWithRename(form1, "ZielVerweigert", destinationdenied, nr);
-                        SetFieldWithRename(form1, "TageErlaubt", erlaubt.Trim(), nr);
-                        SetFieldWithRename(form1, "TageVerweigert", verweigert.Trim(), nr);
-                    }
-                }
-
-                using (PdfReader reader2 = new PdfReader(pdfuebersicht))
-                using (PdfWriter writer2 = new PdfWriter(Path.Combine(baseOutputDir, "Zeitsteuerunguebersicht.pdf")))
-                using (PdfDocument pdfDoc2 = new PdfDocument(reader2, writer2))
-                {
-                    PdfAcroForm form2 = PdfAcroForm.GetAcroForm(pdfDoc2, true);
-                    if (form2 != null)
-                    {
-                        string name = "";
-                        string nebenstelle = "";
-                        foreach (ListViewItem item in listView6.Items)
-                        {
-                            name += item.SubItems[1].Text + Environment.NewLine;
-                            nebenstelle += item.SubItems[2].Text + Environment.NewLine;
-                        }
-
-                        SetFieldWithRename(form2, "Text16", name.Trim(), nr);
-                        SetFieldWithRename(form2, "Text17", nebenstelle.Trim(), nr);
-                        SetFieldWithRename(form2, "Text27", "Zeitsteuerungen", nr);
-                    }
-                }
+                erlaubt += item.Text + Environment.NewLine;
             }
-            catch (Exception)
+            foreach (ListViewItem item in listView8.Items)
             {
-
+                verweigert += item.Text + Environment.NewLine;
             }
+
+            // The fields read through the "\n\r" split start with '\r', hence the Trim. The overview
+            // lists listView6's names (column 1) and extensions (column 2).
+            pdferstellendienst("Zeitsteuerung", nr, listView6, "Zeitsteuerungen", new Dictionary<string, string>
+            {
+                { "Name", zeitsteuerungsname },
+                { "Nebenstelle", extensionNumber?.Trim() },
+                { "Rufnummern", inboundtrunk },
+                { "Durchwahlen", inboundext },
+                { "Auswertung", evaluationStrategy?.Trim() },
+                { "VonTag", fromDay?.Trim() },
+                { "VonUhrzeit", fromTimeofDay?.Trim() },
+                { "BisTag", today?.Trim() },
+                { "BisUhrzeit", totimeofday?.Trim() },
+                { "Region", region },
+                { "Zeitzone", timezone?.Trim() },
+                { "ZielErlaubt", destinationallowd },
+                { "ZielVerweigert", destinationdenied },
+                { "TageErlaubt", erlaubt.Trim() },
+                { "TageVerweigert", verweigert.Trim() },
+            }, 1, 2);
         }
 
         #endregion

@@ -379,9 +379,10 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// Fills &lt;vorlage&gt;.pdf with the given fields for one service, written to
         /// PDF\&lt;vorlage&gt;\&lt;customer&gt;\&lt;vorlage&gt;_&lt;code&gt;.pdf, and rewrites the overview from the
-        /// list view. Field names end in "_" plus the code.
+        /// list view's name and number columns. Field names end in "_" plus the code.
         /// </summary>
-        public void pdferstellendienst(string vorlage, string code, ListView liste, string titel, Dictionary<string, string> felder)
+        public void pdferstellendienst(string vorlage, string code, ListView liste, string titel, Dictionary<string, string> felder,
+            int spalteName = 0, int spalteNummer = 1)
         {
             try
             {
@@ -418,8 +419,8 @@ namespace ZallaVan.Module.Dokumentation
                         string names = "", numbers = "";
                         foreach (ListViewItem item in liste.Items)
                         {
-                            names += item.SubItems[0].Text + Environment.NewLine;
-                            numbers += item.SubItems[1].Text + Environment.NewLine;
+                            names += item.SubItems[spalteName].Text + Environment.NewLine;
+                            numbers += item.SubItems[spalteNummer].Text + Environment.NewLine;
                         }
 
                         SetFieldWithRename(formOverview, "Text16", names.Trim(), code);
