@@ -78,8 +78,8 @@ namespace ZallaVan.Tests
                     Assert.Equal(new[] { "Die Zeitsteuerung wurde gespeichert." }, Testumgebung.MitMeldungen(() => Testumgebung.Klick(form, "button3_Click")));
                 }
                 JObject quelle = server.Get(Href), neu = server.Get(kopie);
-                Assert.Equal("Feiertage Kopie", Wert(neu, "name"));
-                Assert.Equal("915", Wert(neu, "serviceNumber"));
+                Assert.Equal(new[] { "Feiertage Kopie", "Feiertage Kopie" }, new[] { Wert(neu, "name"), Wert(neu, "displayName") });
+                Assert.Equal(new[] { "915", "915" }, new[] { Wert(neu, "serviceNumber"), Wert(neu, "extensionNumber") });
                 Assert.Equal(Gesperrt(quelle), Gesperrt(neu));
                 Assert.Equal(quelle["data"].First(d => (string)d["name"] == "referralAllowed")["value"], neu["data"].First(d => (string)d["name"] == "referralAllowed")["value"]);
                 Assert.Equal(quelle["links"].ToString(), neu["links"].ToString());
@@ -101,7 +101,7 @@ namespace ZallaVan.Tests
                     Testumgebung.Feld<TextBox>(form, "textBox1").Text = "Öffnungszeiten";
                     Testumgebung.MitMeldungen(() => Testumgebung.Klick(form, "button3_Click"));
                 }
-                Assert.Equal("Öffnungszeiten", Wert(server.Get(href), "name"));
+                Assert.Equal(new[] { "Öffnungszeiten", "Öffnungszeiten" }, new[] { Wert(server.Get(href), "name"), Wert(server.Get(href), "displayName") });
             }
             finally { server.Set(href, vorher); }
         }

@@ -131,14 +131,17 @@ namespace ZallaVan.Module.Zeitsteuerung
                     var daten = new JArray((geladeneZeitsteuerung["data"] as JArray ?? new JArray()).OfType<JObject>()
                         .Where(f => !new[] { "name", "displayName", "serviceNumber", "extensionNumber" }.Contains(f.Value<string>("name"))));
                     daten.Add(new JObject { ["name"] = "name", ["value"] = name });
+                    daten.Add(new JObject { ["name"] = "displayName", ["value"] = name });
                     daten.Add(new JObject { ["name"] = "serviceNumber", ["value"] = nummer });
+                    if (DatenwertLesen(geladeneZeitsteuerung, "extensionNumber") != "")
+                        daten.Add(new JObject { ["name"] = "extensionNumber", ["value"] = nummer });
 
                     var kopie = new JObject { ["links"] = geladeneZeitsteuerung["links"] ?? new JArray(), ["data"] = daten };
                     ApiRequest("POST", "/targets/time-control-services", kopie.ToString(Formatting.None), true);
                 }
                 else
                 {
-                    var aenderung = new JObject { ["data"] = new JArray(new JObject { ["name"] = "name", ["value"] = name }) };
+                    var aenderung = new JObject { ["data"] = new JArray(new JObject { ["name"] = "name", ["value"] = name }, new JObject { ["name"] = "displayName", ["value"] = name }) };
                     ApiRequest("PUT", geladeneZeitsteuerung.Value<string>("href"), aenderung.ToString(Formatting.None), true);
                 }
 
