@@ -100,7 +100,9 @@ namespace ZallaVan.Tests
                         "Ansagen/Ansagen_0.txt", "Ansagen/Ansage_1_Begruessung_meta.txt", "VoicemailAnsagen/VoicemailAnsage_100_BUSY.wav" })
                         Assert.Contains(name, namen);
                     // Verfolgte Links tragen den Pfad der aktiven API im Namen
-                    Assert.Contains((neueApi ? "configuration_v1_tenants" : "api_customers") + "_K1234_targets_ivr-services_950_timeout_950_page_0.txt", namen);
+                    foreach (string link in new[] { "ivr-services_950_timeout_950", "queue-services_800_destination-on-rejection_800", "queue-services_802_destination-on-rejection_802",
+                        "skill-services_600_destination-on-rejection_600", "time-control-services_900_inbound-trunk-numbers_900" })
+                        Assert.Contains((neueApi ? "configuration_v1_tenants" : "api_customers") + "_K1234_targets_" + link + "_page_0.txt", namen);
                     using (var audio = new MemoryStream())
                     {
                         zip.GetEntry("Ansagen/Ansage_1_Begruessung.wav").Open().CopyTo(audio);

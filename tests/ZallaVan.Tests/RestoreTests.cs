@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using NfonStub;
 using Xunit;
 using ZallaVan.Module.Restore;
 
@@ -12,26 +13,25 @@ namespace ZallaVan.Tests
     {
         static string sicherung;
 
-        // Sicherung der Anlage K1234, einmal je Lauf mit Backups eigenem Schritt nach der Ordnerauswahl erstellt
-        static string Sicherung()
+        // Sicherung der Anlage K1234 auf dem gemeinsamen Stand-in, einmal je Lauf
+        static string Sicherung() => sicherung ?? (sicherung = Sichern(null));
+
+        // Sicherung der Anlage K1234, mit Backups eigenem Schritt nach der Ordnerauswahl erstellt
+        static string Sichern(StubServer auf)
         {
-            if (sicherung == null)
-            {
-                Testumgebung.Anmelden(neueApi: false);
-                string ziel = Path.Combine(Path.GetTempPath(), "RestoreTests");
-                if (Directory.Exists(ziel)) Directory.Delete(ziel, true);
-                Directory.CreateDirectory(ziel);
-                using (var backup = new Module.Backup.Backup())
-                    Testumgebung.MitMeldungen(() => Testumgebung.Aufrufen(backup, "BackupErstellenUndVerschluesseln", ziel));
-                sicherung = Directory.GetFiles(ziel, "*.tw").Single();
-            }
-            return sicherung;
+            Testumgebung.Anmelden(false, auf: auf);
+            string ziel = Path.Combine(Path.GetTempPath(), "RestoreTests" + auf?.Port);
+            if (Directory.Exists(ziel)) Directory.Delete(ziel, true);
+            Directory.CreateDirectory(ziel);
+            using (var backup = new Module.Backup.Backup())
+                Testumgebung.MitMeldungen(() => Testumgebung.Aufrufen(backup, "BackupErstellenUndVerschluesseln", ziel));
+            return Directory.GetFiles(ziel, "*.tw").Single();
         }
 
-        static Restore2 Laden(string kategorie, bool neueApi, string anlage, string code)
+        static Restore2 Laden(string kategorie, bool neueApi, string anlage, string code, string tw = null, StubServer auf = null)
         {
-            string tw = Sicherung();
-            Testumgebung.Anmelden(neueApi, anlage);
+            tw = tw ?? Sicherung();
+            Testumgebung.Anmelden(neueApi, anlage, auf);
             if (anlage == "K5678")
             {
                 Properties.Settings.Default.ApiKey = "x-api-k5678-9c4f7a";
@@ -45,9 +45,9 @@ namespace ZallaVan.Tests
             return restore;
         }
 
-        static JObject Finden(string anlage, string sammlung, string name)
+        static JObject Finden(string anlage, string sammlung, string name, StubServer auf = null)
         {
-            return Testumgebung.Server.Items($"/api/customers/{anlage}/{sammlung}").FirstOrDefault(o =>
+            return (auf ?? Testumgebung.Server).Items($"/api/customers/{anlage}/{sammlung}").FirstOrDefault(o =>
                 o["data"].Any(d => ((string)d["name"] == "name" || (string)d["name"] == "displayName") && (string)d["value"] == name));
         }
 
@@ -101,6 +101,34 @@ namespace ZallaVan.Tests
             JObject timeout = Testumgebung.Server.Get(href + "/timeout");
             Assert.Equal("/api/customers/K1234/targets/phone-extensions/101", (string)timeout["links"].Single(l => (string)l["rel"] == "destinationOnTimeout")["href"]);
             Assert.Equal(25, (int)timeout["data"].Single(d => (string)d["name"] == "timeoutDelay")["value"]);
+        }
+
+        [Fact]
+        public void Ablehnungsziele_und_Rufnummern_der_Sicherung_werden_wiederhergestellt()
+        {
+            // Ein eigener Stand-in, damit 802, 600 und 900 den anderen Tests mit ihren Nummern bleiben
+            using (var nfon = new StubServer(StubServer.FreePort()))
+            {
+                nfon.Start();
+                try
+                {
+                    string tw = Sichern(nfon);
+                    foreach (var (kategorie, code, sammlung) in new[] { ("Warteschlangen", "802", "queue-services"), ("Skills", "600", "skill-services"), ("Zeitsteuerung", "900", "time-control-services") })
+                    {
+                        nfon.Delete("/api/customers/K1234/targets/" + sammlung + "/" + code);
+                        using (var restore = Laden(kategorie, false, "K1234", code, tw, nfon))
+                            Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"));
+                    }
+
+                    string Ablehnungsziel(string sammlung) => (string)nfon.Get(Finden("K1234", "targets/" + sammlung, "Support", nfon)["href"] + "/destination-on-rejection")["links"]
+                        .Single(l => (string)l["rel"] == "destinationOnRejection")["href"];
+                    Assert.Equal("/api/customers/K1234/targets/group-services/702", Ablehnungsziel("queue-services"));
+                    Assert.Equal("/api/customers/K1234/targets/phone-extensions/101", Ablehnungsziel("skill-services"));
+                    string zeit = (string)Finden("K1234", "targets/time-control-services", "Geschäftszeiten", nfon)["href"];
+                    Assert.Contains(nfon.Items(zeit + "/inbound-trunk-numbers"), n => n["data"].Any(d => (string)d["value"] == "+49 30 123456 900"));
+                }
+                finally { Testumgebung.Anmelden(false); }
+            }
         }
 
         [Fact]

@@ -30,18 +30,19 @@ namespace ZallaVan.Tests
             }
         }
 
-        // Einstellungen auf den Stand-in und ein Konto (alte oder neue API) setzen
-        public static StubServer Anmelden(bool neueApi, string anlage = Anlage)
+        // Einstellungen auf den Stand-in (ohne auf: den gemeinsamen) und ein Konto (alte oder neue API) setzen
+        public static StubServer Anmelden(bool neueApi, string anlage = Anlage, StubServer auf = null)
         {
             var s = Properties.Settings.Default;
-            s.AlteApiBasisUrl = Server.BaseUrl;
-            s.NeueApiHost = Server.BaseUrl;
-            s.OAuthTokenUrl = Server.TokenUrl;
+            auf = auf ?? Server;
+            s.AlteApiBasisUrl = auf.BaseUrl;
+            s.NeueApiHost = auf.BaseUrl;
+            s.OAuthTokenUrl = auf.TokenUrl;
             s.ApiKey = neueApi ? NeuKey : AltKey;
             s.SecretKey = neueApi ? NeuSecret : AltSecret;
             s.KundenAnlage = anlage;
             s.SKNummer = anlage;
-            return Server;
+            return auf;
         }
 
         // Führt aktion aus und beantwortet jedes Meldungsfenster mit antwort; liefert die Texte der Meldungen.
