@@ -240,6 +240,7 @@ namespace NfonStub
                 if (_objects.ContainsKey(href)) return null;
                 obj["href"] = href;
                 _objects[href] = obj;
+                LinkFromOwner(href);
                 return (JObject)obj.DeepClone();
             }
         }
@@ -262,7 +263,10 @@ namespace NfonStub
             lock (_lock)
             {
                 if (!_objects.TryGetValue(key, out JObject target))
+                {
                     _objects[key] = target = new JObject { ["href"] = key, ["links"] = new JArray(), ["data"] = new JArray() };
+                    LinkFromOwner(key);
+                }
                 foreach (JProperty p in src.Properties())
                 {
                     string match = p.Name == "data" ? "name" : p.Name == "links" ? "rel" : null;
@@ -282,6 +286,27 @@ namespace NfonStub
                 }
                 return (JObject)target.DeepClone();
             }
+        }
+
+        /// <summary>
+        /// A new object below a stored one is linked from it (a member of a collection below it: the collection), unless
+        /// that link is there already. The rel is the one another object uses for the same sub-path below itself
+        /// (rejection for destination-on-rejection), else the segment in camel case.
+        /// </summary>
+        void LinkFromOwner(string href)
+        {
+            string sub = href, owner = Parent(href);
+            if (!_objects.ContainsKey(owner))
+                owner = Parent(sub = owner);
+            if (!_objects.TryGetValue(owner, out JObject o)) return;
+            JArray links = o["links"] as JArray ?? (JArray)(o["links"] = new JArray());
+            if (links.OfType<JObject>().Any(l => Canon((string)l["href"]).Equals(sub, StringComparison.OrdinalIgnoreCase))) return;
+            string segment = LastSegment(sub);
+            string rel = _objects.Values.SelectMany(x => (x["links"] as JArray ?? new JArray()).OfType<JObject>()
+                    .Where(l => Canon((string)l["href"]).Equals((string)x["href"] + "/" + segment, StringComparison.OrdinalIgnoreCase)))
+                .Select(l => (string)l["rel"]).FirstOrDefault()
+                ?? System.Text.RegularExpressions.Regex.Replace(segment, "-([a-z])", m => m.Groups[1].Value.ToUpperInvariant());
+            links.Add(new JObject { ["rel"] = rel, ["href"] = sub });
         }
 
         /// <summary>Orders numeric keys by value, all others ordinally after them.</summary>

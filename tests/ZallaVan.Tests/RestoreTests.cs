@@ -126,6 +126,20 @@ namespace ZallaVan.Tests
                     Assert.Equal("/api/customers/K1234/targets/phone-extensions/101", Ablehnungsziel("skill-services"));
                     string zeit = (string)Finden("K1234", "targets/time-control-services", "Geschäftszeiten", nfon)["href"];
                     Assert.Contains(nfon.Items(zeit + "/inbound-trunk-numbers"), n => n["data"].Any(d => (string)d["value"] == "+49 30 123456 900"));
+
+                    // Eine zweite Sicherung findet die wiederhergestellten Unterobjekte über die Links ihrer Objekte
+                    using (var restore = new Restore2())
+                    {
+                        Testumgebung.Aufrufen(restore, "BackupLaden", Sichern(nfon));
+                        var namen = Directory.GetFiles(restore.Tempordner).Select(Path.GetFileName).ToList();
+                        foreach (string sammlung in new[] { "queue-services", "skill-services" })
+                        {
+                            string nummer = ((string)Finden("K1234", "targets/" + sammlung, "Support", nfon)["href"]).Split('/').Last();
+                            foreach (string unterobjekt in new[] { "members", "timeout", "destination-on-rejection" })
+                                Assert.Contains($"api_customers_K1234_targets_{sammlung}_{nummer}_{unterobjekt}_{nummer}_page_0.txt", namen);
+                        }
+                        Assert.Contains("api_customers_K1234_targets_time-control-services_900_inbound-trunk-numbers_900_page_0.txt", namen);
+                    }
                 }
                 finally { Testumgebung.Anmelden(false); }
             }
