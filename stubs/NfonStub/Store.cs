@@ -186,7 +186,7 @@ namespace NfonStub
                 string other = TenantRelative((string)o["href"]);
                 if (!string.IsNullOrEmpty(rel) && other != null && other.StartsWith(rel + "/", StringComparison.OrdinalIgnoreCase))
                     return true;
-                if ((o["links"] as JArray)?.Any(l => l is JObject && Canon((string)l["href"]).Equals(coll, StringComparison.OrdinalIgnoreCase)) == true)
+                if (LinkTo(o, coll) != null)
                     return true;
             }
             return false;
@@ -299,14 +299,18 @@ namespace NfonStub
             if (!_objects.ContainsKey(owner))
                 owner = Parent(sub = owner);
             if (!_objects.TryGetValue(owner, out JObject o)) return;
-            JArray links = o["links"] as JArray ?? (JArray)(o["links"] = new JArray());
-            if (links.OfType<JObject>().Any(l => Canon((string)l["href"]).Equals(sub, StringComparison.OrdinalIgnoreCase))) return;
+            if (LinkTo(o, sub) != null) return;
             string segment = LastSegment(sub);
-            string rel = _objects.Values.SelectMany(x => (x["links"] as JArray ?? new JArray()).OfType<JObject>()
-                    .Where(l => Canon((string)l["href"]).Equals((string)x["href"] + "/" + segment, StringComparison.OrdinalIgnoreCase)))
-                .Select(l => (string)l["rel"]).FirstOrDefault()
+            string rel = _objects.Values.Select(x => (string)LinkTo(x, (string)x["href"] + "/" + segment)?["rel"]).FirstOrDefault(r => r != null)
                 ?? System.Text.RegularExpressions.Regex.Replace(segment, "-([a-z])", m => m.Groups[1].Value.ToUpperInvariant());
+            JArray links = o["links"] as JArray ?? (JArray)(o["links"] = new JArray());
             links.Add(new JObject { ["rel"] = rel, ["href"] = sub });
+        }
+
+        /// <summary>The object's first link to href, or null.</summary>
+        static JObject LinkTo(JObject o, string href)
+        {
+            return (o["links"] as JArray)?.OfType<JObject>().FirstOrDefault(l => Canon((string)l["href"]).Equals(href, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>Orders numeric keys by value, all others ordinally after them.</summary>
