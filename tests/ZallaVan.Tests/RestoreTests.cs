@@ -146,6 +146,35 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Vorhandene_Gruppen_Warteschlangen_und_Skills_werden_nicht_verdoppelt()
+        {
+            // Ein eigener Stand-in, weil "Ja" die vorhandenen Objekte durch neue mit anderer Nummer ersetzt
+            using (var nfon = new StubServer(StubServer.FreePort()))
+            {
+                nfon.Start();
+                try
+                {
+                    string tw = Sichern(nfon);
+                    foreach (var antwort in new[] { DialogResult.No, DialogResult.Yes })
+                        foreach (var (kategorie, codes, sammlung) in new[] { ("Gruppen", new[] { "700", "701" }, "group-services"), ("Warteschlangen", new[] { "800", "802" }, "queue-services"), ("Skills", new[] { "600", "865" }, "skill-services") })
+                        {
+                            var namen = new System.Collections.Generic.List<string>();
+                            using (var restore = Laden(kategorie, false, "K1234", null, tw, nfon))
+                            {
+                                foreach (ListViewItem zeile in Testumgebung.Feld<ListView>(restore, "listView2").Items)
+                                    if (zeile.Checked = codes.Contains(zeile.Text)) namen.Add(zeile.SubItems[1].Text);
+                                Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"), antwort);
+                            }
+                            // Jeder Name steht nach "Nein" wie nach "Ja" genau einmal in der Anlage
+                            foreach (string name in namen)
+                                Assert.Single(nfon.Items("/api/customers/K1234/targets/" + sammlung), o => o["data"].Any(d => (string)d["name"] == "name" && (string)d["value"] == name));
+                        }
+                }
+                finally { Testumgebung.Anmelden(false); }
+            }
+        }
+
+        [Fact]
         public void Ohne_Auswahl_aendert_sich_nichts()
         {
             using (var restore = Laden("Gruppen", false, "K1234", null))

@@ -464,8 +464,7 @@ namespace ZallaVan.Module.Restore
                     string name = item.SubItems[1].Text;
 
 
-                    // For groups, declining the replacement does not skip the item: gruppeanlegen
-                    // still runs below.
+                    // For groups, declining the replacement skips the item.
                     if ((ExistiertInAnlageGP(name) == true))
                     {
 
@@ -476,6 +475,10 @@ namespace ZallaVan.Module.Restore
                             // field, so this order is required.
                             gruppefinden(name);
                             gruppeloeschen(GPServivcecode);
+                        }
+                        else
+                        {
+                            continue;
                         }
 
                     }
@@ -589,8 +592,7 @@ namespace ZallaVan.Module.Restore
                     string serviceOldId = item.SubItems[0].Text;
                     string name = item.SubItems[1].Text;
 
-                    // As with groups, declining still goes on to create a queue with the same
-                    // name.
+                    // As with groups, declining skips the item.
                     if ((ExistiertInAnlageWS(name) == true))
                     {
 
@@ -598,6 +600,10 @@ namespace ZallaVan.Module.Restore
                         {
                             warteschlangefinden(name);
                             warteschlangeloeschen(WSServiceCode);
+                        }
+                        else
+                        {
+                            continue;
                         }
 
                     }
@@ -745,7 +751,7 @@ namespace ZallaVan.Module.Restore
                     string serviceOldId = item.SubItems[0].Text;
                     string name = item.SubItems[1].Text;
 
-                    // For skills, declining still goes on to create a skill with the same name.
+                    // For skills, declining skips the item.
                     if ((ExistiertInAnlageskill(name) == true))
                     {
 
@@ -753,6 +759,10 @@ namespace ZallaVan.Module.Restore
                         {
                             skillfinden(name);
                             skillloeschen(SkillServiceCode);
+                        }
+                        else
+                        {
+                            continue;
                         }
 
                     }

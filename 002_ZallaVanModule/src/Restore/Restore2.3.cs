@@ -16,8 +16,7 @@ namespace ZallaVan.Module.Restore
     {
         /// <summary>
         /// These existence checks only search the cached lists. Those lists are filled by the
-        /// matching *auslesennachkategorie method and emptied by several finder methods, so the
-        /// result is only current right after a read.
+        /// matching *auslesennachkategorie method, so objects created after that read are missing.
         /// </summary>
         private bool ExistiertInAnlageGP(string name)
         {
@@ -160,10 +159,6 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                // This clears the cached group list that ExistiertInAnlageGP reads, even though
-                // this method never refills it. Run Gruppenauslesennachkategorie again before the
-                // next existence check.
-                AlleGruppen.Clear();
 
                 do
                 {
@@ -211,9 +206,6 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                // This clears AlleGruppen, not a fax list. Every fax lookup therefore empties the
-                // cached groups.
-                AlleGruppen.Clear();
 
                 do
                 {
@@ -443,7 +435,6 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                Allewarteschlangen.Clear();
 
                 do
                 {
@@ -583,7 +574,6 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                Allewskills.Clear();
 
                 do
                 {
@@ -649,9 +639,7 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                // This clears the skill cache, not Allezeit. Calling zeitfinden leaves
-                // ExistiertInAnlageskill checking an empty list until skills are read again.
-                Allewskills.Clear();
+                ZeitServiceCode = "";
 
                 do
                 {
