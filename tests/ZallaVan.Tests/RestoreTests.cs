@@ -175,6 +175,36 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Listen_der_Anlage_enthalten_bei_mehr_als_100_Objekten_jedes_einmal()
+        {
+            using (var nfon = new StubServer(StubServer.FreePort()))
+            {
+                nfon.Start();
+                try
+                {
+                    Testumgebung.Anmelden(false, auf: nfon);
+                    string[] sammlungen = { "group-services", "queue-services", "skill-services", "time-control-services", "ivr-services", "virtual-fax-extensions" };
+                    foreach (string sammlung in sammlungen)
+                        for (int i = 0; i < 120; i++)
+                            nfon.Set($"/api/customers/K1234/targets/{sammlung}/{3000 + i}", JObject.Parse("{\"links\":[],\"data\":[{\"name\":\"name\",\"value\":\"Objekt " + i + "\"},{\"name\":\"serviceNumber\",\"value\":\"" + (3000 + i) + "\"}]}"));
+                    using (var restore = new Restore2())
+                    {
+                        restore.Gruppenauslesennachkategorie();
+                        restore.Warteschlangenauslesennachkategorie();
+                        restore.skillauslesennachkategorie();
+                        restore.Zeitsteuerungauslesennachkategorie();
+                        restore.Sprachdialogauslesennachkategorie();
+                        restore.faxauslesennachkategorie();
+                        var listen = new[] { restore.AlleGruppen, restore.Allewarteschlangen, restore.Allewskills, restore.Allezeit, restore.AlleSprachdialoge, restore.AlleFax };
+                        for (int i = 0; i < sammlungen.Length; i++)
+                            Assert.Equal(nfon.Items("/api/customers/K1234/targets/" + sammlungen[i]).Count(), listen[i].Count);
+                    }
+                }
+                finally { Testumgebung.Anmelden(false); }
+            }
+        }
+
+        [Fact]
         public void Ohne_Auswahl_aendert_sich_nichts()
         {
             using (var restore = Laden("Gruppen", false, "K1234", null))

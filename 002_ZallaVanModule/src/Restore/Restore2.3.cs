@@ -120,7 +120,7 @@ namespace ZallaVan.Module.Restore
                 do
                 {
                     URLerweiterung = $"/api/customers/{KundenAnlage}/targets/group-services" +
-                                     $"?_offset={offset}&_pagesize={150000}";
+                                     $"?_offset={offset}&_pagesize={100}";
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
@@ -140,10 +140,8 @@ namespace ZallaVan.Module.Restore
                         }
                     }
 
-                    // The offset steps by 100 while the request asks for a page size of 150000.
-                    // With a total of 250 the loop asks for offsets 0, 100 and 200, so every page
-                    // after the first starts inside rows already read. The listing only stays free
-                    // of repeats if the first response already holds every item.
+                    // The offset steps by the page size of 100. With a total of 250 the loop asks
+                    // for offsets 0, 100 and 200.
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
                 while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
@@ -404,7 +402,7 @@ namespace ZallaVan.Module.Restore
                 do
                 {
                     URLerweiterung = $"/api/customers/{KundenAnlage}/targets/queue-services" +
-                                     $"?_offset={offset}&_pagesize={150000}";
+                                     $"?_offset={offset}&_pagesize={100}";
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
@@ -506,7 +504,7 @@ namespace ZallaVan.Module.Restore
                 do
                 {
                     URLerweiterung = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions" +
-                                     $"?_offset={offset}&_pagesize={150000}";
+                                     $"?_offset={offset}&_pagesize={100}";
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
@@ -543,7 +541,7 @@ namespace ZallaVan.Module.Restore
                 do
                 {
                     URLerweiterung = $"/api/customers/{KundenAnlage}/targets/skill-services" +
-                                     $"?_offset={offset}&_pagesize={150000}";
+                                     $"?_offset={offset}&_pagesize={100}";
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
@@ -684,7 +682,7 @@ namespace ZallaVan.Module.Restore
                 do
                 {
                     URLerweiterung = $"/api/customers/{KundenAnlage}/targets/time-control-services" +
-                                     $"?_offset={offset}&_pagesize={150000}";
+                                     $"?_offset={offset}&_pagesize={100}";
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();

@@ -74,7 +74,7 @@ namespace ZallaVan.Module.Restore
 
             do
             {
-                URLerweiterung = "/api/customers/" + KundenAnlage + $"/targets/ivr-services?_offset={offset}&_pagesize=150000";
+                URLerweiterung = "/api/customers/" + KundenAnlage + $"/targets/ivr-services?_offset={offset}&_pagesize=100";
                 var data = FetchDataFromApi<ZallaVan.Klaase.Klasse1Datum.Rootobject>();
 
                 GesamtNebenstellen = data?.total.ToString() ?? "0";
