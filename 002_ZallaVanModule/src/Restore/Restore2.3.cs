@@ -124,10 +124,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    // rootobject is dereferenced before the null check below. A failed fetch makes
-                    // this line throw, and the catch then ends the whole read silently with the
-                    // list only partly filled.
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -146,8 +143,9 @@ namespace ZallaVan.Module.Restore
                 }
                 while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine($"[FEHLER] Gruppen lesen: {ex.Message}");
             }
         }
         //GrupppenServiceCode
@@ -364,9 +362,10 @@ namespace ZallaVan.Module.Restore
             }
             catch (Exception ex)
             {
-                // Errors from a member POST are written to the log here and not passed up. The
-                // catch in memberauslesen therefore only sees exceptions thrown before this try.
+                // Errors from a member POST are written to the log here and passed up to the
+                // catch in memberauslesen.
                 log.LogFehler("Gruppenmembers", $"Fehler beim Anlegen der Members", ex);
+                throw;
             }
         }
         public void warteschlangeanlegen(string name)
@@ -580,8 +579,8 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    // This is the only finder that survives a null response: the total falls back
-                    // to "0", so the loop ends after one pass instead of throwing.
+                    // A null response does not throw: the total falls back to "0", so the loop
+                    // ends after one pass.
                     GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
 
 
@@ -646,8 +645,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    // A null response throws here, and the error is swallowed by the empty catch.
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
 
                     if (rootobject != null && rootobject.items != null)
                     {
