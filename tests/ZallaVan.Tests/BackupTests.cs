@@ -56,15 +56,14 @@ namespace ZallaVan.Tests
             return texte;
         }
 
-        // Umkehrung von DateiAESVerschluesseln: Schlüssel und IV aus PBKDF2 (Platzhalter-Passwort und -Salz, 50000 Runden),
-        // die ersten 16 Bytes der Datei sind der IV, der Rest AES-CBC mit PKCS7.
+        // Umkehrung von DateiAESVerschluesseln (wie Restore): Schlüssel aus PBKDF2 (Platzhalter-Passwort und -Salz,
+        // 50000 Runden), die ersten 16 Bytes der Datei sind der IV, der Rest AES-CBC mit PKCS7.
         static byte[] Entschluesseln(byte[] tw)
         {
             using (var aes = Aes.Create())
             using (var key = new Rfc2898DeriveBytes("BACKUP_PASSWORD_PLACEHOLDER", Encoding.UTF8.GetBytes("<SALT_PLACEHOLDER>"), 50000))
             {
                 aes.Key = key.GetBytes(32);
-                Assert.Equal(key.GetBytes(16), tw.Take(16).ToArray());
                 aes.IV = tw.Take(16).ToArray();
                 using (var dec = aes.CreateDecryptor())
                     return dec.TransformFinalBlock(tw, 16, tw.Length - 16);
@@ -130,6 +129,11 @@ namespace ZallaVan.Tests
                 // 16 Bytes IV, dann 100 Bytes auf 112 aufgefüllt (PKCS7)
                 Assert.Equal(16 + 112, datei.Length);
                 Assert.Equal(inhalt, Entschluesseln(datei));
+                // Jede Datei bekommt ihren eigenen IV: derselbe Inhalt ergibt eine andere Datei
+                using (var backup = new Backup())
+                    Testumgebung.Aufrufen(backup, "DateiAESVerschluesseln", zip, tw, "BACKUP_PASSWORD_PLACEHOLDER");
+                Assert.NotEqual(datei.Take(16), File.ReadAllBytes(tw).Take(16));
+                Assert.Equal(inhalt, Entschluesseln(File.ReadAllBytes(tw)));
             }
             finally
             {

@@ -111,11 +111,10 @@ namespace ZallaVan.Module.Backup
             using (Aes aes = Aes.Create())
             using (var key = new Rfc2898DeriveBytes(passwort, salt, 50000))
             {
-                // Key and IV come from one PBKDF2 stream: the first 32 bytes are the key and the
-                // next 16 the IV. Decryption has to derive them in this order, with the same salt
-                // and 50000 iterations.
+                // The key is the first 32 bytes of the PBKDF2 stream; decryption has to derive it
+                // with the same salt and 50000 iterations. The IV is random for every file.
                 aes.Key = key.GetBytes(32);
-                aes.IV = key.GetBytes(16);
+                aes.GenerateIV();
 
                 using (var fsOut = new FileStream(ausgabeDatei, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
