@@ -90,8 +90,8 @@ namespace ZallaVan.Module.Backup
 
         private void ProcessLinks(string pfad, string JsonRequest, string nebenstelle, int maxDepth = 200, int currentDepth = 0)
         {
-            // Every nested fetch passes currentDepth + 1. The default of 200 bounds the recursion
-            // over cyclic links.
+            // Every nested fetch passes currentDepth + 1. A link already fetched for this target is
+            // skipped, so cyclic links end; the default of 200 bounds the depth.
             if (currentDepth >= maxDepth)
                 return;
 
@@ -118,12 +118,16 @@ namespace ZallaVan.Module.Backup
                 try
                 {
                     string apiPath = NormalisiereApiPfad(href);
+                    // processedLinks is reset for each target by the callers; the prefix keeps these
+                    // entries apart from the hrefs FetchAndSaveLink marks.
+                    if (!processedLinks.Add("ProcessLinks:" + apiPath))
+                        continue;
                     string JsonResponse = ApiGetText(apiPath, timeoutMs: 30000);
 
                     // Erstellen eines Dateinamens für die abzurufende Ressource
-                    string DateiNameFormated = CleanFileName(rel);
-                    // The file name depends only on rel and extension. A later link with the same
-                    // rel, at any depth, overwrites the earlier file.
+                    string DateiNameFormated = CleanFileName(rel + "_" + apiPath.Replace("/", "_"));
+                    // The file name holds rel and the link's path, so links with the same rel do not
+                    // overwrite each other.
                     string datei = DateiNameFormated + "_" + nebenstelle + ".txt";
 
                     // Speichern der abgerufenen JSON-Daten in einer Datei
