@@ -116,6 +116,33 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Backup_meldet_Fehler_beim_Telefonbuch()
+        {
+            // Ein eigener Stand-in ohne Telefonbücher: die Liste antwortet 404
+            using (var nfon = new NfonStub.StubServer(NfonStub.StubServer.FreePort()))
+            {
+                nfon.Start();
+                Testumgebung.Anmelden(false, auf: nfon);
+                nfon.Delete("/api/customers/K1234/targets/phone-books");
+                string ordner = Path.Combine(Path.GetTempPath(), "zv-backup-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(ordner);
+                try
+                {
+                    using (var backup = new Backup())
+                    {
+                        backup.Show();
+                        Assert.Contains(BackupStarten(backup, ordner), t => t.StartsWith("Telefonbuch: "));
+                    }
+                }
+                finally
+                {
+                    Directory.Delete(ordner, true);
+                    Testumgebung.Anmelden(false);
+                }
+            }
+        }
+
+        [Fact]
         public void Tw_Format_ist_IV_und_AES_CBC_des_Zips()
         {
             string zip = Path.GetTempFileName(), tw = zip + ".tw";

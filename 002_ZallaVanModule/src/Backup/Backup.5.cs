@@ -151,10 +151,13 @@ namespace ZallaVan.Module.Backup
                     count++;
                 }
 
-                // An exception anywhere above goes to the outer catch and skips this call.
                 HideProgress();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                HideProgress();
+                MessageBox.Show("Telefonbuch: " + ex.Message);
+            }
         }
     }
 }
