@@ -120,8 +120,8 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
-                // Any exception ends the whole backup. HideProgress is skipped, and files already
-                // written stay on disk.
+                // Any exception ends the skill backup. Files already written stay on disk.
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

@@ -106,6 +106,7 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

@@ -162,6 +162,7 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

@@ -86,6 +86,7 @@ namespace ZallaVan.Module.Backup {
 				HideProgress();
 			} catch( Exception ex ) {
 				// Any failure ends the whole backup, and files already written stay on disk.
+				HideProgress();
 				MessageBox.Show("Nebenstellen "+ex.Message);
 			}
 		}

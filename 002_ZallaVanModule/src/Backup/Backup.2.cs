@@ -103,6 +103,7 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Ansagen: " + ex.Message);
             }
         }

@@ -115,6 +115,7 @@ namespace ZallaVan.Module.Backup
             catch (Exception ex)
             {
                 // Any exception ends the backup for all remaining extensions and pages.
+                HideProgress();
                 MessageBox.Show("Voicemail-Ansagen: " + ex.Message);
             }
         }

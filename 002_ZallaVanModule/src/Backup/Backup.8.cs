@@ -127,7 +127,8 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
-                // Any exception ends the whole backup, and HideProgress is then not called.
+                // Any exception ends the time control backup.
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

@@ -138,6 +138,7 @@ namespace ZallaVan.Module.Backup
             catch (Exception ex)
             {
                 // Any exception ends the whole backup; files already written stay on disk.
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

@@ -109,6 +109,7 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }

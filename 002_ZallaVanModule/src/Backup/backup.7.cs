@@ -111,6 +111,7 @@ namespace ZallaVan.Module.Backup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Nebenstellen " + ex.Message);
             }
         }
