@@ -69,8 +69,8 @@ namespace ZallaVan.Module.Backup
                     foreach (var page in result.items)
                     {
                         string link = null;
-                        // If an entry repeats, its last value wins. skillname is not reset per
-                        // item.
+                        skillname = "";
+                        // If an entry repeats, its last value wins.
                         foreach (var item in page.data)
                         {
                             if (item.name == "serviceNumber")

@@ -61,6 +61,7 @@ namespace ZallaVan.Module.Backup
                     foreach (dynamic item in (IEnumerable)response.items)
                     {
                         string extensionNumber = null;
+                        extensionName = "";
                         foreach (dynamic entry in (IEnumerable)item.data)
                         {
                             if (entry.name == "extensionNumber")

@@ -50,6 +50,7 @@ namespace ZallaVan.Module.Backup {
 					File.WriteAllText( jsonFilePath, JsonConvert.SerializeObject( jsonObj ) );
 					foreach( dynamic item in jsonObj.items ) {
 						string queueServiceNumber = null;
+						queueName = "";
 						foreach( dynamic dataEntry in item.data ) {
 							if( dataEntry.name == "serviceNumber" ) {
 								queueServiceNumber = dataEntry.value;

@@ -110,9 +110,8 @@ namespace ZallaVan.Module.Backup
                     // Telefonbücher auslesen und Telefonbuch anhand der ID herausnehmen und Dateinamen bilden
                     foreach (var telefonbuch in phoneBooks.items)
                     {
-                        // filename is declared outside the loop, so an entry without a "name"
-                        // field shows the previous entry's name in the progress text.
                         string phonebookID = null;
+                        filename = "";
                         foreach (var data in telefonbuch.data)
                         {
                             if (data.name == "serviceNumber")

@@ -70,6 +70,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var item in jsonData.items)
                     {
                         string newLink = null;
+                        firstName = "";
 
 
                         foreach (var v in item.data)

@@ -82,6 +82,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var item in data.items)
                     {
                         string serviceNumber = null;
+                        Bepennung = "";
                         foreach (var detail in item.data)
                         {
                             if (detail.name == "serviceNumber")

@@ -62,6 +62,7 @@ namespace ZallaVan.Module.Backup
                     foreach (dynamic ausgabe in response.items)
                     {
                         string id = null;
+                        name = "";
                         // An item without an extensionNumber keeps id null and is skipped without
                         // being counted.
                         foreach (dynamic eintrag in ausgabe.data)

@@ -67,6 +67,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var datasets in response.items)
                     {
                         string cstarget = null;
+                        cust = "";
                         // Each item is a list of name/value pairs. "service" gives the id for the
                         // detail URL, while "name" only labels the progress text.
                         foreach (var data in datasets.data)
