@@ -168,6 +168,11 @@ namespace ZallaVan.Module.Backup
                     // Zieldatei im ausgewählten Ordner
                     zipdatei = folderBrowserDialog1.SelectedPath + "\\Backup-" + KundenAnlage + "-" + xx + ".zip";
 
+                    // Leftovers of an earlier run that failed before its cleanup are removed so
+                    // they do not end up in this archive.
+                    if (Directory.Exists(Path.Combine("Backup", KundenAnlage)))
+                        Directory.Delete(Path.Combine("Backup", KundenAnlage), true);
+
                     // Generierungsteil
                     NebenstellenAuslesenUndLinksVerarbeiten();
 
