@@ -409,10 +409,11 @@ namespace ZallaVan.Module.Backup
             foreach (string servicePfad in servicePfade)
             {
                 // The path must lie under one of the listed service areas followed by the current
-                // target ID. If nebenstellezumabarbeiten is null or empty, every target in those
-                // areas is accepted.
+                // target ID and then its end, '/' or '?', so ID 10 does not take 100. If
+                // nebenstellezumabarbeiten is null or empty, every target in those areas is accepted.
                 string erwarteterPrefix = basislinie + servicePfad + "/" + aktuelleNebenstelle;
-                if (apiPfad.StartsWith(erwarteterPrefix, StringComparison.OrdinalIgnoreCase))
+                if (apiPfad.StartsWith(erwarteterPrefix, StringComparison.OrdinalIgnoreCase)
+                    && (aktuelleNebenstelle == "" || apiPfad.Length == erwarteterPrefix.Length || "/?".IndexOf(apiPfad[erwarteterPrefix.Length]) >= 0))
                     return true;
             }
             return false;
