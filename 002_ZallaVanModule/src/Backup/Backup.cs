@@ -432,6 +432,7 @@ namespace ZallaVan.Module.Backup
 
             ShowProgress("Erstelle und verschlüssele Backup...", 1);
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+            button1.Enabled = false;
 
             try
             {
@@ -451,6 +452,7 @@ namespace ZallaVan.Module.Backup
             {
                 // Runs on the UI thread after the await, whether the backup succeeded or failed.
                 progressBar1.Visible = false;
+                button1.Enabled = true;
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
             }
         }
