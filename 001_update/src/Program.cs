@@ -61,6 +61,18 @@ namespace update
             bytesumgewandelt = Convert.ToBase64String(result);
 
         }
+        private static string Encrypt(string plainText)
+        {
+            byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
+
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes(encryptionKey);
+                aes.IV = new byte[16];
+
+                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plainBytes, 0, plainBytes.Length));
+            }
+        }
         private static string Decrypt(string encryptedText)
         {
             byte[] cipherBytes = Convert.FromBase64String(encryptedText);
@@ -106,6 +118,7 @@ namespace update
                 string encryptedJson = File.ReadAllText(filePath);
                 string json = Decrypt(encryptedJson);
                 var updateListe = JsonSerializer.Deserialize<List<UpdateEintrag>>(json);
+                var fehlgeschlagen = new List<UpdateEintrag>();
 
                 foreach (var eintrag in updateListe)
                 {
@@ -145,10 +158,15 @@ namespace update
                     catch (Exception ex)
                     {
                         Log("Fehler bei " + eintrag.Name + ": " + ex.Message + " ");
+                        fehlgeschlagen.Add(eintrag);
                     }
                 }
 
-                File.Delete(filePath);
+                // Fehlgeschlagene Einträge bleiben für den nächsten Lauf in der Datei.
+                if (fehlgeschlagen.Count == 0)
+                    File.Delete(filePath);
+                else
+                    File.WriteAllText(filePath, Encrypt(JsonSerializer.Serialize(fehlgeschlagen)));
             }
             catch (Exception ex)
             {

@@ -42,6 +42,17 @@ namespace ZallaVan.Tests
             }
         }
 
+        static string Entschluesseln(string text)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes("<ENCRYPTION_KEY>");
+                aes.IV = new byte[16];
+                byte[] bytes = Convert.FromBase64String(text);
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+            }
+        }
+
         static JObject Eintrag(string name, string mac, string telefon) => new JObject
         {
             ["KundenAnlage"] = "K1234", ["ApiKey"] = Testumgebung.AltKey, ["SecretKey"] = Testumgebung.AltSecret, ["Name"] = name,
@@ -63,11 +74,16 @@ namespace ZallaVan.Tests
                 Assert.Contains(log, z => z.EndsWith(" - Gerät Empfang erfolgreich aktualisiert."));
                 Assert.Contains(log, z => z.Contains(" - Fehler bei Lager: ") && z.Contains("404"));
                 Assert.Null(server.Get("/api/customers/K1234/devices/0015650dead0/101"));
+                Assert.Equal(new JArray(Eintrag("Lager", "0015650DEAD0", "101")).ToString(), JArray.Parse(Entschluesseln(File.ReadAllText(datei))).ToString());
+                // der nächste Lauf holt das fehlgeschlagene Update nach und löscht die Datei
+                server.Set("/api/customers/K1234/devices/0015650dead0/101", JObject.Parse("{links: [], data: []}"));
+                Assert.Contains(Starten("K1234"), z => z.EndsWith(" - Gerät Lager erfolgreich aktualisiert."));
                 Assert.False(File.Exists(datei));
             }
             finally
             {
                 server.Delete(Geraet);
+                server.Delete("/api/customers/K1234/devices/0015650dead0/101");
                 File.Delete(datei);
             }
         }
