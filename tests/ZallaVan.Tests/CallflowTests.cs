@@ -18,10 +18,13 @@ namespace ZallaVan.Tests
         public void Callflow_zeigt_Ziele_der_Rufnummern_und_404_als_Warnung()
         {
             const string umleitung = "/api/customers/K1234/targets/phone-extensions/103/call-forwards/1";
+            // 100 leitet bei besetzt auf 103, 103 immer zurück auf 100: eine Schleife
+            const string zurueck = "/api/customers/K1234/targets/phone-extensions/103/call-forwards/2";
             foreach (bool neu in new[] { false, true })
             {
                 var server = Testumgebung.Anmelden(neu);
                 server.Set(umleitung, JObject.Parse("{links:[{rel:'destination',href:'/api/customers/K1234/targets/group-services/799'}],data:[{name:'type',value:'UNAVAILABLE'}]}"));
+                server.Set(zurueck, JObject.Parse("{links:[{rel:'destination',href:'/api/customers/K1234/targets/phone-extensions/100'}],data:[{name:'type',value:'ALWAYS'}]}"));
                 try
                 {
                     using (var main = new MainForm())
@@ -37,7 +40,7 @@ namespace ZallaVan.Tests
                         }));
                         var baum = Testumgebung.Feld<TreeView>(cf, "treeView1").Nodes;
                         var texte = Texte(baum).ToList();
-                        foreach (string t in new[] { "100 (Amtsleitung: +49 30 123456 100)", "Empfang (Nebenstelle 100)", "BUSY: Lager (Nebenstelle 103, Ziel über: BUSY)", "Voicemail: Voicemail 100 (Mailbox)", "Mitglied: Max Mustermann (Nebenstelle 101)" })
+                        foreach (string t in new[] { "100 (Amtsleitung: +49 30 123456 100)", "Empfang (Nebenstelle 100)", "BUSY: Lager (Nebenstelle 103, Ziel über: BUSY)", "Voicemail: Voicemail 100 (Mailbox)", "Mitglied: Max Mustermann (Nebenstelle 101)", "ALWAYS: Empfang (Nebenstelle 100, Ziel über: ALWAYS)" })
                             Assert.Contains(t, texte);
                         var vertrieb = baum.Cast<TreeNode>().SelectMany(k => k.Nodes.Cast<TreeNode>()).First(k => k.Text.StartsWith("Vertrieb ("));
                         Assert.Contains("Timeout: Empfang (Nebenstelle 100, Ziel über: Timeout)", vertrieb.Nodes.Cast<TreeNode>().Select(k => k.Text));
@@ -45,7 +48,7 @@ namespace ZallaVan.Tests
                         Assert.Contains(Testumgebung.Feld<ListBox>(cf, "listBox1").Items.Cast<string>(), w => w.Contains("group-services/799/members") && w.Contains("404"));
                     }
                 }
-                finally { server.Delete(umleitung); }
+                finally { server.Delete(umleitung); server.Delete(zurueck); }
             }
         }
     }

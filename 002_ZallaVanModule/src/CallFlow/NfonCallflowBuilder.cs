@@ -23,10 +23,16 @@ namespace ZallaVan.Module.CallFlow
         /// <summary>
         /// Holds node ids that have already been expanded. It is keyed by node id, not by target
         /// number, because node ids embed the path that reached them. The same extension reached
-        /// through two routes is therefore expanded twice, but a node id is never expanded twice,
-        /// which stops loops such as a forward pointing back to its own group.
+        /// through two routes is therefore expanded twice, but a node id is never expanded twice.
         /// </summary>
         private readonly HashSet<string> _expandedTargets = new HashSet<string>();
+
+        /// <summary>
+        /// Holds the targets ("group:700") being expanded on the current path. A target reached again
+        /// below itself, such as a forward pointing back to its own group, stays a leaf, which stops
+        /// such loops although every hop yields a new, longer node id.
+        /// </summary>
+        private readonly HashSet<string> _activeTargets = new HashSet<string>();
 
         public NfonCallflowBuilder(NfonApiClient api, string customer, IProgress<CallflowProgressInfo> progress = null)
         {
@@ -48,6 +54,7 @@ namespace ZallaVan.Module.CallFlow
             // State is reset on every build so that expansion marks from an earlier run do not
             // suppress nodes in a new result.
             _expandedTargets.Clear();
+            _activeTargets.Clear();
 
             Report(5, "Lade Rufnummern auf Nebenstellen...");
             await LoadInboundForPhoneExtensionsAsync();
@@ -273,7 +280,7 @@ namespace ZallaVan.Module.CallFlow
         /// </summary>
         private async Task ExpandPhoneExtensionAsync(string extension, string phoneNodeId)
         {
-            if (_expandedTargets.Contains(phoneNodeId))
+            if (_expandedTargets.Contains(phoneNodeId) || !_activeTargets.Add("phone:" + extension))
                 return;
 
             // The node is marked before any awaits, so recursion back into the same node through a
@@ -282,11 +289,12 @@ namespace ZallaVan.Module.CallFlow
 
             await LoadCallForwardsAsync(extension, phoneNodeId);
             await LoadVoicemailAsync(extension, phoneNodeId);
+            _activeTargets.Remove("phone:" + extension);
         }
 
         private async Task ExpandGroupAsync(string groupNumber, string groupNodeId)
         {
-            if (_expandedTargets.Contains(groupNodeId))
+            if (_expandedTargets.Contains(groupNodeId) || !_activeTargets.Add("group:" + groupNumber))
                 return;
 
             _expandedTargets.Add(groupNodeId);
@@ -300,6 +308,7 @@ namespace ZallaVan.Module.CallFlow
                 "/api/customers/" + _customer + "/targets/group-services/" + groupNumber + "/timeout",
                 groupNodeId,
                 "Timeout");
+            _activeTargets.Remove("group:" + groupNumber);
         }
 
         /// <summary>
@@ -309,7 +318,7 @@ namespace ZallaVan.Module.CallFlow
         /// </summary>
         private async Task ExpandQueueAsync(string queueNumber, string queueNodeId)
         {
-            if (_expandedTargets.Contains(queueNodeId))
+            if (_expandedTargets.Contains(queueNodeId) || !_activeTargets.Add("queue:" + queueNumber))
                 return;
 
             _expandedTargets.Add(queueNodeId);
@@ -383,6 +392,7 @@ namespace ZallaVan.Module.CallFlow
             AddEdge(queueNodeId, rejectNodeId, "Ablehnung");
 
             await LoadRejectDestinationAsync(queueNumber, rejectNodeId);
+            _activeTargets.Remove("queue:" + queueNumber);
         }
 
         /// <summary>
@@ -392,7 +402,7 @@ namespace ZallaVan.Module.CallFlow
         /// </summary>
         private async Task ExpandTimeControlAsync(string timeNumber, string timeNodeId)
         {
-            if (_expandedTargets.Contains(timeNodeId))
+            if (_expandedTargets.Contains(timeNodeId) || !_activeTargets.Add("time:" + timeNumber))
                 return;
 
             _expandedTargets.Add(timeNodeId);
@@ -462,6 +472,7 @@ namespace ZallaVan.Module.CallFlow
             {
                 _result.Warnings.Add("Zeitsteuerung konnte nicht geladen werden: " + timeNumber + " / " + ex.Message);
             }
+            _activeTargets.Remove("time:" + timeNumber);
         }
 
         /// <summary>
@@ -707,7 +718,7 @@ namespace ZallaVan.Module.CallFlow
 
         private async Task ExpandIvrAsync(string ivrNumber, string ivrNodeId)
         {
-            if (_expandedTargets.Contains(ivrNodeId))
+            if (_expandedTargets.Contains(ivrNodeId) || !_activeTargets.Add("ivr:" + ivrNumber))
                 return;
 
             _expandedTargets.Add(ivrNodeId);
@@ -745,6 +756,10 @@ namespace ZallaVan.Module.CallFlow
             catch (Exception ex)
             {
                 _result.Warnings.Add("Sprachdialog konnte nicht geladen werden: " + ivrNumber + " / " + ex.Message);
+            }
+            finally
+            {
+                _activeTargets.Remove("ivr:" + ivrNumber);
             }
         }
 
