@@ -822,8 +822,15 @@ namespace ZallaVan.Module.Gruppe
             panelOptionen.Visible = true;
 
             gridMitglieder.Rows.Clear();
-            pickup(service);
-            timeout(service);
+            try
+            {
+                pickup(service);
+                timeout(service);
+            }
+            catch (Exception ex)
+            {
+                ZeigeFehler("Die Gruppeneinstellungen konnten nicht geladen werden.", ex);
+            }
             members(service);
         }
 
@@ -910,6 +917,10 @@ namespace ZallaVan.Module.Gruppe
             }
             catch (Exception ex)
             {
+                // A form closed meanwhile has nothing left to show the error on.
+                if (this.IsDisposed)
+                    return;
+
                 // The exception is captured by the closure and shown on the UI thread.
                 Action fehlerAnzeigen = new Action(() => ZeigeFehler("Die verfügbaren Timeout-Ziele konnten nicht geladen werden.", ex));
 
