@@ -137,7 +137,8 @@ namespace ZallaVan.Module.Geraete
 
             using (HttpRequestMessage request = new HttpRequestMessage(method, requestUrl))
             {
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", _accessToken);
+                string accessToken = _accessToken;
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
                 request.Headers.TryAddWithoutValidation("User-Agent", "ZallaVan-Geraete/1.0");
 
                 if (jsonBody != null)
@@ -151,10 +152,12 @@ namespace ZallaVan.Module.Geraete
 
                     // A 401 drops the cached token and repeats the request exactly once with
                     // retryToken false, so a second 401 falls through to the exception instead of
-                    // recursing.
+                    // recursing. Only the token this request sent is dropped, not one another
+                    // request has fetched meanwhile.
                     if (response.StatusCode == HttpStatusCode.Unauthorized && retryToken)
                     {
-                        ResetAccessToken();
+                        if (_accessToken == accessToken)
+                            ResetAccessToken();
                         // The original path is passed again, not the normalized one, because the
                         // recursive call normalizes it itself.
                         return await SendNewApiAsync(method, path, jsonBody, false).ConfigureAwait(false);
@@ -302,6 +305,8 @@ namespace ZallaVan.Module.Geraete
             request.Method = method;
             request.Accept = "*/*";
             request.ContentType = OldContentType;
+            // Timeout and ReadWriteTimeout hold only for the synchronous calls, so the request is
+            // sent and read with those, on the thread pool.
             request.Timeout = 120000;
             request.ReadWriteTimeout = 120000;
             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
@@ -316,9 +321,9 @@ namespace ZallaVan.Module.Geraete
             {
                 request.ContentLength = bodyBytes.Length;
 
-                using (var requestStream = await request.GetRequestStreamAsync())
+                using (var requestStream = await Task.Run(() => request.GetRequestStream()))
                 {
-                    await requestStream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
+                    await Task.Run(() => requestStream.Write(bodyBytes, 0, bodyBytes.Length));
                 }
             }
             else if (
@@ -332,11 +337,11 @@ namespace ZallaVan.Module.Geraete
             {
                 // Non-success status codes surface as WebException here, and
                 // CreateOldApiExceptionAsync reads the error body from it.
-                using (HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync())
+                using (HttpWebResponse response = (HttpWebResponse)await Task.Run(() => request.GetResponse()))
                 using (var stream = response.GetResponseStream())
                 using (var reader = new System.IO.StreamReader(stream, Encoding.UTF8))
                 {
-                    return await reader.ReadToEndAsync();
+                    return await Task.Run(() => reader.ReadToEnd());
                 }
             }
             catch (WebException ex)
