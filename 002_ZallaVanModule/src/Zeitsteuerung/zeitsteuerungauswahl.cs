@@ -689,7 +689,15 @@ namespace ZallaVan.Module.Zeitsteuerung
         {
             // Checks the settings before any request, so missing settings stop the load before the
             // network is touched.
-            EinstellungenPruefen();
+            try
+            {
+                EinstellungenPruefen();
+            }
+            catch (InvalidOperationException ex)
+            {
+                ZeigeFehler("Die Zeitsteuerungen konnten nicht geladen werden.", ex);
+                return;
+            }
             zeitsteuerungenauslesen();
         }
 
