@@ -131,8 +131,9 @@ namespace ZallaVan.Module.Hauptmenue
             ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox7, ZallaVan.Klaase.UiStyle.AreaSkills);
             ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox8, ZallaVan.Klaase.UiStyle.AreaBackup);
             ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox9, ZallaVan.Klaase.UiStyle.AreaBackup);
-            ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox10, ZallaVan.Klaase.UiStyle.AreaGeraete);
-            ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox11, ZallaVan.Klaase.UiStyle.AreaAnsagen);
+            ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox10, ZallaVan.Klaase.UiStyle.AreaBackup);
+            ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox11, ZallaVan.Klaase.UiStyle.AreaGeraete);
+            ZallaVan.Klaase.UiStyle.ApplyAreaHeader(groupBox12, ZallaVan.Klaase.UiStyle.AreaAnsagen);
 
             ZallaVan.Klaase.UiStyle.ApplyGroupBoxIcon(groupBox1, ZallaVan.Properties.Resources.kunden);
             ZallaVan.Klaase.UiStyle.ApplyGroupBoxIcon(groupBox2, ZallaVan.Properties.Resources.nebenstellen);
