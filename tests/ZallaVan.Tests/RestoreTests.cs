@@ -205,6 +205,32 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Vorhandenes_Fax_wird_mit_seinen_Rufnummern_ersetzt()
+        {
+            // Ein eigener Stand-in, damit Fax 150 den anderen Tests bleibt
+            using (var nfon = new StubServer(StubServer.FreePort()))
+            {
+                nfon.Start();
+                try
+                {
+                    string tw = Sichern(nfon);
+                    int faxe = nfon.Items("/api/customers/K1234/targets/virtual-fax-extensions").Count();
+                    using (var restore = Laden("fax", false, "K1234", "150", tw, nfon))
+                    {
+                        var meldungen = Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"), DialogResult.Yes);
+                        Assert.Contains(meldungen, m => m.Contains("'Fax Buchhaltung' existiert bereits"));
+                        Assert.Equal("", Testumgebung.Feld<TextBox>(restore, "textBox1").Text);
+                    }
+
+                    Assert.Equal(faxe, nfon.Items("/api/customers/K1234/targets/virtual-fax-extensions").Count());
+                    JObject nummer = nfon.Items("/api/customers/K1234/targets/virtual-fax-extensions/150/inbound-trunk-numbers").Single();
+                    Assert.Contains(nummer["data"], d => (string)d["name"] == "trunkNumber" && (string)d["value"] == "0049.30.123456");
+                }
+                finally { Testumgebung.Anmelden(false); }
+            }
+        }
+
+        [Fact]
         public void Ohne_Auswahl_aendert_sich_nichts()
         {
             using (var restore = Laden("Gruppen", false, "K1234", null))

@@ -1137,11 +1137,10 @@ namespace ZallaVan.Module.Restore
                     string alteServiceCode = item.SubItems[0].Text;
                     string name = item.SubItems[1].Text;
 
-                    // The fax branch checks for existence with the skill lookup.
-                    if ((ExistiertInAnlageskill(name) == true))
+                    if (AlleFax.Any(e => e.Name.Equals(name, StringComparison.OrdinalIgnoreCase)))
                     {
 
-                        if (MessageBox.Show("Die Warteschlange '" + name + "' existiert bereits in der Anlage. Soll diese durch die Sicherung ersetzt werden", "Gruppe existiert schon", MessageBoxButtons.YesNo, MessageBoxIcon.Stop) == DialogResult.Yes)
+                        if (MessageBox.Show("Das Fax '" + name + "' existiert bereits in der Anlage. Soll dieses durch die Sicherung ersetzt werden", "Fax existiert schon", MessageBoxButtons.YesNo, MessageBoxIcon.Stop) == DialogResult.Yes)
                         {
                             faxfinden(name);
 
@@ -1157,21 +1156,21 @@ namespace ZallaVan.Module.Restore
                         continue;
                     }
 
+                    string emailValue = null;
                     try
                     {
                         var content = File.ReadAllText(backupDatei);
 
                         var backupObj = JObject.Parse(content);
-                        var emailValue = backupObj["data"]
+                        emailValue = backupObj["data"]
                             ?.FirstOrDefault(d => d["name"]?.ToString() == "email")?["value"]?.ToString();
 
                         if (!string.IsNullOrEmpty(emailValue))
                         {
                             Console.WriteLine("Gefundene Fax-Mail: " + emailValue);
                             // The extension number from the backup is reused, and a fixed password
-                            // is set at creation. Name and e-mail go into the JSON unescaped, so
-                            // quotes in them break the body.
-                            string jsonFax = "{\"data\": [{\"name\": \"extensionNumber\",\"value\": \"" + alteServiceCode + "\"}, {\"name\": \"displayName\",\"value\": \"" + name + "\"}, {\"name\": \"email\",\"value\": \"" + emailValue + "\"  }, {\"name\": \"password\",\"value\": \"1234\"}]}";
+                            // is set at creation.
+                            string jsonFax = "{\"data\": [{\"name\": \"extensionNumber\",\"value\": \"" + alteServiceCode + "\"}, {\"name\": \"displayName\",\"value\": " + JsonConvert.ToString(name) + "}, {\"name\": \"email\",\"value\": " + JsonConvert.ToString(emailValue) + "  }, {\"name\": \"password\",\"value\": \"1234\"}]}";
                             string faxUrl = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions";
                             schreibentest(faxUrl, jsonFax);
                             faxfinden(name);
@@ -1185,8 +1184,8 @@ namespace ZallaVan.Module.Restore
                     {
                         Console.WriteLine("Fehler beim Auslesen: " + ex.Message);
                     }
-                    // This block runs even when the creation above was skipped or failed; it still
-                    // posts a full body to the collection URL.
+                    // This block also runs when the creation above was skipped for lack of an
+                    // e-mail; the full body posted to the collection URL then creates the fax.
                     try
                     {
                         faxfinden(name);
@@ -1235,7 +1234,8 @@ namespace ZallaVan.Module.Restore
                         Console.WriteLine(restoreBody.ToString(Newtonsoft.Json.Formatting.Indented));
 
                         string url = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions";
-                        schreibentest(url, restoreBody.ToString(Newtonsoft.Json.Formatting.None));
+                        if (string.IsNullOrEmpty(emailValue))
+                            schreibentest(url, restoreBody.ToString(Newtonsoft.Json.Formatting.None));
                         faxfinden(name);
                         var links2 = backupObj["links"] as JArray;
                         var neueLinksArr = new JArray();
@@ -1270,10 +1270,8 @@ namespace ZallaVan.Module.Restore
                             string urlRestar = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}";
                             schreibentest(urlRestar, restarDatenRestoreBody.ToString(Newtonsoft.Json.Formatting.None));
                         }
-                        string url1 = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/";
-                        // Unlike the other services, the fax call passes the new service code as
-                        // the first argument and a URL that ends in a slash.
-                        WiederherstellenInboundTrunk(FaxServiceCode, url1, "virtual-fax-extensions");
+                        string url1 = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}/inbound-trunk-numbers";
+                        WiederherstellenInboundTrunk(alteServiceCode, url1, "virtual-fax-extensions");
                     }
                     catch (Exception ex)
                     {
