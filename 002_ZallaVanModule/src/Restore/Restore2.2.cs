@@ -214,13 +214,12 @@ namespace ZallaVan.Module.Restore
                                     if (rel == "devices")
                                     {
                                         // On the same system devices are always restored; on
-                                        // another system only when checkBox2 is ticked. If both
-                                        // conditions hold, the call runs twice.
+                                        // another system only when checkBox2 is ticked.
                                         if (anderanlage != "Ja")
                                         {
                                             WiederherstellenDevices(nebenstelleoldid);
                                         }
-                                        if (checkBox2.Checked)
+                                        else if (checkBox2.Checked)
                                         {
                                             WiederherstellenDevices(nebenstelleoldid);
                                         }
@@ -228,13 +227,12 @@ namespace ZallaVan.Module.Restore
                                     if (rel == "inboundTrunkNumbers")
                                     {
                                         string inboundTrunkPath = $"/api/customers/{KundenAnlage.Trim()}/targets/phone-extensions/{nebenstelleoldid}/inbound-trunk-numbers";
-                                        // The same rule as for devices, using checkBox1: the call
-                                        // can run twice on the same system when the box is ticked.
+                                        // The same rule as for devices, using checkBox1.
                                         if (anderanlage != "Ja")
                                         {
                                             WiederherstellenInboundTrunk(nebenstelleoldid, inboundTrunkPath, "phone-extensions");
                                         }
-                                        if (checkBox1.Checked)
+                                        else if (checkBox1.Checked)
                                         {
                                             WiederherstellenInboundTrunk(nebenstelleoldid, inboundTrunkPath, "phone-extensions");
                                         }
