@@ -225,6 +225,14 @@ namespace ZallaVan.Tests
                     Assert.Equal(faxe, nfon.Items("/api/customers/K1234/targets/virtual-fax-extensions").Count());
                     JObject nummer = nfon.Items("/api/customers/K1234/targets/virtual-fax-extensions/150/inbound-trunk-numbers").Single();
                     Assert.Contains(nummer["data"], d => (string)d["name"] == "trunkNumber" && (string)d["value"] == "0049.30.123456");
+
+                    // Wer das Ersetzen ablehnt, behält sein Fax wie es ist
+                    JObject fax = nfon.Get("/api/customers/K1234/targets/virtual-fax-extensions/150");
+                    fax["data"].Single(d => (string)d["name"] == "language")["value"] = "en";
+                    nfon.Set((string)fax["href"], fax);
+                    using (var restore = Laden("fax", false, "K1234", "150", tw, nfon))
+                        Testumgebung.MitMeldungen(() => Testumgebung.Klick(restore, "button2_Click"), DialogResult.No);
+                    Assert.Contains(nfon.Get("/api/customers/K1234/targets/virtual-fax-extensions/150")["data"], d => (string)d["name"] == "language" && (string)d["value"] == "en");
                 }
                 finally { Testumgebung.Anmelden(false); }
             }

@@ -1144,6 +1144,11 @@ namespace ZallaVan.Module.Restore
 
                             faxloeschen(FaxServiceCode);
                         }
+                        else
+                        {
+                            // The fax keeps its number, so going on would write the backup onto it.
+                            continue;
+                        }
 
                     }
                     string pattern = $"Fax_{alteServiceCode}_page_*";
