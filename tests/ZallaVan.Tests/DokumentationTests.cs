@@ -152,7 +152,7 @@ namespace ZallaVan.Tests
         [Fact]
         public void Geraeteseite_mit_Fehler_haelt_das_Blaettern_nicht_auf()
         {
-            // Über 100 Geräte, darunter Einträge ohne Typ/MAC im Pfad: jede Seite bricht ab, das Blättern geht weiter.
+            // Über 100 Geräte, darunter Einträge ohne Typ/MAC im Pfad: jede Seite bricht ab, wird gemeldet, das Blättern geht weiter.
             var server = Anmelden();
             var hrefs = Enumerable.Range(0, 101).Select(i => "/api/customers/K4711/devices/kaputt" + i).ToList();
             hrefs.ForEach(h => server.Set(h, new Newtonsoft.Json.Linq.JObject()));
@@ -160,7 +160,7 @@ namespace ZallaVan.Tests
             {
                 using (var doku = new Dokumentation())
                 {
-                    doku.geraete();
+                    Assert.Equal(2, Testumgebung.MitMeldungen(doku.geraete).Count);
                     Assert.Equal("200", doku.offset);
                 }
             }
@@ -168,6 +168,26 @@ namespace ZallaVan.Tests
             {
                 hrefs.ForEach(h => server.Delete(h));
             }
+        }
+
+        [Fact]
+        public void Fehler_bei_einem_Geraet_wird_gemeldet_und_die_uebrigen_folgen()
+        {
+            // Ein Mobilteil ohne '-' in der ID vor dem Telefon und ein Eintrag ohne Typ/MAC im Pfad am Ende der Liste
+            var server = Anmelden();
+            const string mobilteil = "/api/customers/K4711/devices/handset/0004F2AAAA00", kaputt = "/api/customers/K4711/devices/kaputt";
+            server.Set(mobilteil, Newtonsoft.Json.Linq.JObject.Parse("{data:[{name:'deviceId',value:'0004F2AAAA00'},{name:'deviceType',value:'Mobilteil'}," +
+                "{name:'extension',value:'111'},{name:'site',value:'München'},{name:'deviceMasterCategory',value:'HANDSET'}],links:[]}"));
+            server.Set(kaputt, new Newtonsoft.Json.Linq.JObject());
+            try
+            {
+                var meldungen = Erstellen(out PdfReader pdf, "Geräte");
+
+                Assert.Equal(3, meldungen.Count);
+                Assert.Equal("Die Dokumentation wurde erfolgreich erstellt.", meldungen[2]);
+                FelderPruefen(pdf, new[] { "Engeraetetyp_0004F2AABB01=Poly VVX 450" });
+            }
+            finally { server.Delete(mobilteil); server.Delete(kaputt); }
         }
 
         [Fact]

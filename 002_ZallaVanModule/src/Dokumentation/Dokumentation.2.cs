@@ -569,8 +569,9 @@ namespace ZallaVan.Module.Dokumentation
 
                 
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (Titelseite)");
             }
         }
 
@@ -645,22 +646,24 @@ namespace ZallaVan.Module.Dokumentation
 
                 // Erstelle den HTTP-GET-Request
                 HttpWebRequest requestuebersicht = this.CreateApiGetRequest(this.URLerweiterung);
-                // A 3 second timeout per request. A timeout throws, and the empty catch below then
-                // leaves the list as it is.
+                // A 3 second timeout per request. A timeout throws, and the catch below then
+                // reports it and leaves the list as it is.
                 requestuebersicht.Timeout = 3000;
 
                 // Abrufen der API-Antwort
-                HttpWebResponse responsegeraete = (HttpWebResponse)requestuebersicht.GetResponse();
+                string json;
+                using (HttpWebResponse responsegeraete = (HttpWebResponse)requestuebersicht.GetResponse())
+                {
+                    // Streamreader erstellen und JSON-Daten lesen
+                    Stream receiveStream = responsegeraete.GetResponseStream();
+                    StreamReader read = new StreamReader(receiveStream, Encoding.UTF8);
+                    json = NormalizeJsonForLegacyModels(read.ReadToEnd());
 
-                // Streamreader erstellen und JSON-Daten lesen
-                Stream receiveStream = responsegeraete.GetResponseStream();
-                StreamReader read = new StreamReader(receiveStream, Encoding.UTF8);
-                string json = NormalizeJsonForLegacyModels(read.ReadToEnd());
-
-                // Stream schließen
-                read.Close();
-                receiveStream.Close();
-                responsegeraete.Close();
+                    // Stream schließen
+                    read.Close();
+                    receiveStream.Close();
+                    responsegeraete.Close();
+                }
 
                 // JSON-Inhalt in ein C#-Objekt umwandeln
                 ZallaVan.Klaase.Klasse1Datum.Rootobject echteDaten = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(json);
@@ -720,7 +723,7 @@ namespace ZallaVan.Module.Dokumentation
                         // The href is split on '/'. For "/api/customers/K/devices/A/B" the parts
                         // are "", "api", "customers", "K", "devices", "A", "B", so part[5]/part[6]
                         // yields "A/B". Fewer than seven segments throws and ends the loop through
-                        // the catch.
+                        // the catch, which reports it.
                         string[] part = href.Split(new char[] { '/' });
                         macidzumweiterbearbeiten = part[5] + "/" + part[6];
 
@@ -736,9 +739,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message + " (Geräte)");
             }
         }
         /// <summary>
@@ -847,9 +850,11 @@ namespace ZallaVan.Module.Dokumentation
                         offset = offsetzähler.ToString().Trim();
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // A page that fails is skipped, so a repeating error cannot hold the loop.
+                        // A page that fails is reported and skipped, so a repeating error cannot
+                        // hold the loop.
+                        MessageBox.Show(ex.Message + " (Geräte)");
                         offset = (Convert.ToInt32(offset) + 100).ToString();
                     }
                 }
@@ -881,6 +886,9 @@ namespace ZallaVan.Module.Dokumentation
                     // geht die zeilen der Gerätetabelle durch
                     for (int i = 0; i < geraetelist.Items.Count; i++)
                     {
+                        try
+                        {
+                        Ueberwachung = "";
                         // mac adresse für api
                         macadresse = geraetelist.Items[i].SubItems[3].Text.Trim();
                         // Type zur mac adresse
@@ -888,7 +896,7 @@ namespace ZallaVan.Module.Dokumentation
 
                         // A handset id has the form "<base>-<handset>". The request then goes to
                         // base/<base>/handsets/<handset>. An id without '-' makes teile[1] throw,
-                        // which ends the whole step through the outer catch.
+                        // which the catch below reports before it goes on with the next device.
                         if (type == "handset")
                         {
                             // "J" marks the current row as a handset so the site-option and PDF
@@ -916,6 +924,7 @@ namespace ZallaVan.Module.Dokumentation
                         active = "";
                         deactivated = "";
                         geraetesite = "";
+                        devicelinksite = "";
 
                         deviceMasterCategory = "";
                         deviceCategory = "";
@@ -1073,6 +1082,11 @@ namespace ZallaVan.Module.Dokumentation
                                 // gathered.
                                 geraetesiteauslesen(macadresse, type);
                                 pdferstellengeraete2();
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message + " (Geräte)");
                         }
                     }
                 }
@@ -1297,16 +1311,16 @@ namespace ZallaVan.Module.Dokumentation
                     if (link.rel == "timezone")
                     {
                         // A link that starts with "/" is a path whose last segment is
-                        // "<region>.<zone>". For ".../A.B" this gives region "A" and zone "B". An
-                        // empty href throws here, and a segment without '.' throws on
-                        // timezone1[1]; both end in the catch.
+                        // "<region>.<zone>". For ".../A.B" this gives region "A" and zone "B"; a
+                        // segment without '.' is both. An empty href throws here and ends in the
+                        // catch.
                         if (link.href.Substring(0, 1) == "/")
                         {
                             string[] timezone = link.href.Split(new char[] { '/' });
                             string[] timezone1 = timezone[timezone.Length - 1].Split(new char[] { '.' });
                             
                             regiongeraete = timezone1[0];
-                            timezonegeraete = timezone1[1];
+                            timezonegeraete = timezone1[timezone1.Length - 1];
                         }
                         else
                         {
@@ -1411,8 +1425,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (Geräte)");
             }
         }
 
