@@ -191,6 +191,27 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Gruppe_ohne_Timeoutwerte_zeigt_nicht_die_der_vorigen()
+        {
+            // Gruppe 711 nach 710, ihr Timeout ohne Verzögerung und Ziel
+            var server = Anmelden();
+            const string href = "/api/customers/K4711/targets/group-services/711";
+            var gruppe = server.Get("/api/customers/K4711/targets/group-services/710");
+            foreach (var feld in gruppe["data"].Where(d => (string)d["value"] == "710"))
+                feld["value"] = "711";
+            server.Set(href, gruppe);
+            server.Set(href + "/timeout", Newtonsoft.Json.Linq.JObject.Parse("{data:[],links:[]}"));
+            try
+            {
+                var meldungen = Erstellen(out PdfReader pdf, "Gruppen");
+
+                Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
+                FelderPruefen(pdf, new[] { "Text25_710=25", "Text18_711=Vertrieb München", "Text25_711=", "Text24_711=" });
+            }
+            finally { server.Delete(href); }
+        }
+
+        [Fact]
         public void Ohne_Auswahl_entsteht_keine_Datei()
         {
             // "alle auswählen" und wieder "alle abwählen"

@@ -157,7 +157,7 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message + " (Geräte)"); }
         }
 
 
@@ -240,9 +240,8 @@ namespace ZallaVan.Module.Dokumentation
                         foreach (Klaase.klasse7.Datum k in data.items[a].data)
                         {
                             // Name and value are joined with "\n\r" and split on '\n', so split[1]
-                            // starts with '\r'. That is why serviceCode and serviceNumber are
-                            // trimmed. The type value is trimmed only where it is compared against
-                            // "GROUP".
+                            // starts with '\r'. That is why type, serviceCode and serviceNumber are
+                            // trimmed.
                             string text = k.name + "\n\r" + k.value;
                             string[] split = text.Split(new Char[] { '\n' });
 
@@ -260,7 +259,7 @@ namespace ZallaVan.Module.Dokumentation
 
                             if (split[0] == "type")
                             {
-                                type = split[1];
+                                type = split[1].Trim();
                             }
                             if (split[0] == "serviceCode")
                             {
@@ -287,14 +286,14 @@ namespace ZallaVan.Module.Dokumentation
                             type = "GRUPPE";
                         }
 
-                        // servicenumber is not cleared after each row, unlike the other fields. An
-                        // item without a serviceNumber therefore shows the number from the item
-                        // before it.
+                        // The fields are cleared after each row, so an item without one of them
+                        // does not show the value of the item before it.
                         listView2.Items.Add(new ListViewItem(new[] { name, extensionsnumber, type, servicenumber }));
                         name = "";
                         extensionsnumber = "";
                         type = "";
                         servicecode = "";
+                        servicenumber = "";
                         a++;
 
 
@@ -330,9 +329,9 @@ namespace ZallaVan.Module.Dokumentation
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message + " (Gruppen)");
             }
         }
 
@@ -388,17 +387,17 @@ namespace ZallaVan.Module.Dokumentation
 
                             if (split[0] == "name")
                             {
-                                name = split[1];
+                                name = split[1].Trim();
                             }
 
                             if (split[0] == "extensionNumber")
                             {
-                                extensionsnumber = split[1];
+                                extensionsnumber = split[1].Trim();
                             }
 
                             if (split[0] == "type")
                             {
-                                type = split[1];
+                                type = split[1].Trim();
                             }
                             if (split[0] == "serviceCode")
                             {
@@ -428,6 +427,7 @@ namespace ZallaVan.Module.Dokumentation
                         extensionsnumber = "";
                         type = "";
                         servicecode = "";
+                        servicenumber = "";
                         a++;
 
 
@@ -437,8 +437,10 @@ namespace ZallaVan.Module.Dokumentation
                     }
 
                     // Runs once for every page and walks every row of listView2 each time. The two
-                    // combined strings are not cleared between pages, so rows from earlier pages
-                    // are appended again on each later page.
+                    // combined strings are cleared first, so rows from earlier pages are not
+                    // appended again on each later page.
+                    gruppennamegesamt = "";
+                    gruppennebengesamt = "";
                     for (int u = 0; u < listView2.Items.Count; u++)
                     {
                         if (gruppennamegesamt == "")
@@ -604,11 +606,13 @@ namespace ZallaVan.Module.Dokumentation
 
                 ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse5);
 
-                // gpmembername and gpmemberextension are not reset for each member. A member that
-                // lacks displayName or extensionNumber repeats the previous member's value, so the
-                // name and extension lines stay one per member.
+                // gpmembername and gpmemberextension are reset for each member. A member that
+                // lacks displayName or extensionNumber gets an empty line, so the name and
+                // extension lines stay one per member.
                 for (int i = 0; i < data.total; i++)
                 {
+                    gpmembername = "";
+                    gpmemberextension = "";
                     foreach (ZallaVan.Klaase.Klasse1Datum.Datum d in data.items[i].data)
                     {
                         if (d.name == "displayName")
@@ -763,9 +767,11 @@ namespace ZallaVan.Module.Dokumentation
 
                 ZallaVan.Klaase.Klasse2.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(webResponse5);
 
-                // gptimeoutdelay and gptimeoutdestination are not cleared at the start of this
-                // method. A group without timeoutDelay, or without a destinationOnTimeout link,
-                // keeps the values from the group processed before it.
+                // gptimeoutdelay and gptimeoutdestination are cleared first, so a group without
+                // timeoutDelay, or without a destinationOnTimeout link, does not keep the values
+                // from the group processed before it.
+                gptimeoutdelay = "";
+                gptimeoutdestination = "";
                 foreach (ZallaVan.Klaase.Klasse2.Datum d in data.data)
                 {
                     if (d.name == "timeoutDelay")
@@ -806,6 +812,9 @@ namespace ZallaVan.Module.Dokumentation
             try
             {
                 URLerweiterung = url2.Trim();
+                gpdestname = "";
+                gpdestextension = "";
+                gpdesttype = "";
                
                 HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
 
@@ -832,9 +841,7 @@ namespace ZallaVan.Module.Dokumentation
 
                     if (d.name == "extensionNumber")
                     {
-                        // An empty extension leaves gpdestextension at its previous value rather
-                        // than clearing it. The combined text can therefore show another target's
-                        // extension.
+                        // An empty extension leaves gpdestextension empty, as it was cleared above.
                         if (string.IsNullOrEmpty(d.value.ToString()))
                         {
 
@@ -942,8 +949,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (Gruppen)");
             }
         }
 
@@ -1018,8 +1026,8 @@ namespace ZallaVan.Module.Dokumentation
 
                 ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse5);
 
-                // Only konexte is reset after each item. Any other field an item lacks keeps the
-                // previous conference's value.
+                // The fields are reset after each item, so a field an item lacks does not keep
+                // the previous conference's value.
                 for (int i = 0; i < data.total; i++)
                 {
                     foreach (ZallaVan.Klaase.Klasse1Datum.Datum d in data.items[i].data)
@@ -1054,11 +1062,15 @@ namespace ZallaVan.Module.Dokumentation
                     listView3.Items.Add(new ListViewItem(new[] { konname, konservicenumber, konservicecode, konexte, kontyp }));
 
                     konexte = "";
+                    konname = "";
+                    konservicenumber = "";
+                    konservicecode = "";
+                    kontyp = "";
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message + " (Telefonkonferenzen)");
             }
         }
 
@@ -1208,17 +1220,14 @@ namespace ZallaVan.Module.Dokumentation
                     }
 
                     pdferstellenkonferenz(code);
-
-                    // The progress dialog is hidden after each conference and on each error, yet
-                    // the loop continues and keeps calling UpdateProgress.
-                    HideProgress(); // Schließt den Dialog
                 }
                 catch (Exception msg)
                 {
                     MessageBox.Show(msg.Message + "KOn");
-                    HideProgress(); // Schließt den Dialog bei Fehler
                 }
             }
+            // The progress dialog is hidden once all conferences are done.
+            HideProgress(); // Schließt den Dialog
         }
     }
 }
