@@ -191,6 +191,27 @@ namespace ZallaVan.Tests
         }
 
         [Fact]
+        public void Fax_mit_Zeitzone_ohne_Punkt_haelt_die_uebrigen_nicht_auf()
+        {
+            // Fax 893 vor 895 mit der Zeitzone /api/time-zones/UTC
+            var server = Anmelden();
+            const string href = "/api/customers/K4711/targets/virtual-fax-extensions/893";
+            var fax = server.Get("/api/customers/K4711/targets/virtual-fax-extensions/895");
+            foreach (var feld in fax["data"].Where(d => (string)d["value"] == "895"))
+                feld["value"] = "893";
+            fax["links"].First(l => (string)l["rel"] == "timezone")["href"] = "/api/time-zones/UTC";
+            server.Set(href, fax);
+            try
+            {
+                var meldungen = Erstellen(out PdfReader pdf, "Faxe");
+
+                Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
+                FelderPruefen(pdf, new[] { "Text10_893=UTC", "Text11_893=UTC", "Text16_895=Nur Inland" });
+            }
+            finally { server.Delete(href); }
+        }
+
+        [Fact]
         public void Gruppe_ohne_Timeoutwerte_zeigt_nicht_die_der_vorigen()
         {
             // Gruppe 711 nach 710, ihr Timeout ohne Verzögerung und Ziel

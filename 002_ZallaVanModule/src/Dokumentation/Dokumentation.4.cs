@@ -179,8 +179,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (Telefonkonferenzen)");
             }
         }
 
@@ -271,9 +272,13 @@ namespace ZallaVan.Module.Dokumentation
                     }
                     listView4.Items.Add(new ListViewItem(new[] { faxname, faxservicenumber, faxservicecode, faxexte,faxtyp}));
                     n++;
-                    // Only faxexte is cleared after each row. This way the fallback above tests
-                    // the next item's own extension and not the previous one.
+                    // The fields are cleared after each row. This way the fallback above tests
+                    // the next item's own extension, and no row shows the previous one's values.
                     faxexte = "";
+                    faxname = "";
+                    faxservicenumber = "";
+                    faxservicecode = "";
+                    faxtyp = "";
                 }
 
             }
@@ -288,7 +293,7 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// For every fax row in listView4, loads the details, resolves the linked trunks, profile
         /// and timezone, then writes one PDF. Progress is shown per fax and hidden on completion or
-        /// on any exception.
+        /// on any exception; a fax that fails is reported and the next one follows.
         /// </summary>
         public void faxdaten()
         {
@@ -299,7 +304,8 @@ namespace ZallaVan.Module.Dokumentation
 
                 for (int i = 0; i < listView4.Items.Count; i++)
                 {
-                   
+                    try
+                    {
                     // All per-fax fields are cleared before each item so the next PDF cannot carry
                     // over values from the previous fax when a key is absent.
                     this.extensionNumber = "";
@@ -459,13 +465,13 @@ namespace ZallaVan.Module.Dokumentation
                         {
                             // An href that starts with "/" is a path whose last segment is
                             // "region.zone". For example, a last segment "Europe.Berlin" gives
-                            // region "Europe" and zone "Berlin". A segment without a dot makes
-                            // tz[1] throw, which ends all remaining faxes through the outer catch.
+                            // region "Europe" and zone "Berlin". A segment without a dot, such as
+                            // "UTC", is both region and zone.
                             if (link1.href.Substring(0, 1) == "/")
                             {
                                 string[] words = link1.href.Trim().Split('/');
                                 string[] tz = words[words.Length - 1].Split('.');
-                                timezonefax = tz[1];
+                                timezonefax = tz[tz.Length - 1];
                                 regionfax = tz[0];
 
                             }
@@ -488,7 +494,11 @@ namespace ZallaVan.Module.Dokumentation
                     // The PDF is written only after every link has been handled, because it reads
                     // the fields those handlers filled.
                     pdferstellenfax(code);
-                    
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message + "FAX");
+                    }
 
 
 
@@ -593,8 +603,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + "FAX");
             }
         }
 
@@ -970,13 +981,13 @@ namespace ZallaVan.Module.Dokumentation
                             type = "Warteschlange";
                         }
                         listView5.Items.Add(new ListViewItem(new[] { name, extensionsnumber, type, serviceNumber }));
-                        // name, extension, type and servicecode are cleared per item.
-                        // serviceNumber is not cleared, so an item without one shows the previous
-                        // item's number.
+                        // name, extension, type, servicecode and serviceNumber are cleared per
+                        // item, so an item without one does not show the previous item's value.
                         name = "";
                         extensionsnumber = "";
                         type = "";
                         servicecode = "";
+                        serviceNumber = "";
                         n++;
 
 
@@ -1101,6 +1112,7 @@ namespace ZallaVan.Module.Dokumentation
                                 extensionsnumber = "";
                                 type = "";
                                 servicecode = "";
+                                serviceNumber = "";
                                 n++;
 
 
