@@ -136,7 +136,7 @@ namespace ZallaVan.Tests
             const string href = "/api/customers/K4711/targets/time-control-services/991";
             var zweite = server.Get("/api/customers/K4711/targets/time-control-services/990");
             var werte = new Dictionary<string, string> { ["name"] = "Sonderzeiten", ["displayName"] = "Sonderzeiten", ["extensionNumber"] = "991",
-                ["serviceNumber"] = "991", ["referralAllowed"] = "[\"Mar 3, 2031\"]", ["referralDenied"] = "[\"Apr 01, 2031\"]" };
+                ["serviceNumber"] = "991", ["referralAllowed"] = "[\"Mar 3, 2031\"]", ["referralDenied"] = "[\"Apr 01, 2031\", \"2031-05-02\"]" };
             foreach (var feld in zweite["data"].Where(d => werte.ContainsKey((string)d["name"])))
                 feld["value"] = werte[(string)feld["name"]];
             server.Set(href, zweite);
@@ -144,7 +144,7 @@ namespace ZallaVan.Tests
             {
                 Erstellen(out PdfReader pdf, "Zeitsteuerung");
                 FelderPruefen(pdf, new[] { "TageErlaubt_990=Dec 27, 2030", "TageVerweigert_990=24.12.2030\n31.12.2030",
-                    "TageErlaubt_991=Mar 3, 2031", "TageVerweigert_991=01.04.2031" });
+                    "TageErlaubt_991=Mar 3, 2031", "TageVerweigert_991=01.04.2031\n02.05.2031" });
             }
             finally { server.Delete(href); }
         }

@@ -19,8 +19,8 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// Walks every queue row in listView5 and, for each, fetches its settings, announcements
         /// and members, then writes one PDF per queue through the memberswarte → timeoutwarte →
-        /// inboundwarte → pdferstellenwarte chain. Any exception ends the whole loop, so later
-        /// queues are skipped once one request fails.
+        /// inboundwarte → pdferstellenwarte chain. A queue whose request fails is reported and the
+        /// loop goes on with the next one.
         /// </summary>
         public void wartefunktion()
         {
@@ -31,6 +31,8 @@ namespace ZallaVan.Module.Dokumentation
 
                 for (int index = 0; index < listView5.Items.Count; index++)
                 {
+                    try
+                    {
                     // All per-queue fields are shared form members, so they are cleared first;
                     // otherwise a value missing from this queue's response would carry over from
                     // the previous queue into its PDF.
@@ -59,13 +61,14 @@ namespace ZallaVan.Module.Dokumentation
                     warteretryTimeout = "";
                     wartememberWrapUpTime = "";
                     wartereportHoldTime = "";
+                    wartes = "";
                     // The list row supplies a fallback name and the extension; a "name" entry in
                     // the API data below overwrites the name.
                     wartename = listView5.Items[index].SubItems[0].Text.Trim();
                     wartenebenstelle = listView5.Items[index].SubItems[1].Text.Trim();
                     // Column 3 holds the queue code that every queue-services URL below is built
-                    // from; the row must have at least four columns or this throws and aborts the
-                    // loop.
+                    // from; the row must have at least four columns or this throws, and the catch
+                    // below reports it.
                     string code = listView5.Items[index].SubItems[3].Text.Trim();
                     URLerweiterung = "/api/customers/" + KundenAnlage +
                         "/targets/queue-services/" + code + "?_offset=0&_pagesize=150000";
@@ -169,6 +172,11 @@ namespace ZallaVan.Module.Dokumentation
                     // memberswarte continues the chain; the PDF for this queue is written only if
                     // that chain reaches pdferstellenwarte.
                     memberswarte(code);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message + " (Warteschlangen)");
+                    }
                 }
                 HideProgress();
             }
@@ -398,12 +406,14 @@ namespace ZallaVan.Module.Dokumentation
                     // entries throw, and the catch ends the chain.
                     while (index < rootobject.total)
                     {
+                        memberpenalty = "";
+                        memberdisplayname = "";
+                        memberextension = "";
 
                         foreach (Klaase.klasse4.Datum datum in rootobject.items[index].data)
                         {
-                            // The member fields are not reset per member, so a member that lacks
-                            // one of these entries repeats the previous member's value in that
-                            // column.
+                            // The member fields are reset per member, so a member that lacks one
+                            // of these entries leaves that line of the column empty.
                             if (datum.name == "penalty")
                             {
                                 memberpenalty = datum.value.ToString();
@@ -810,9 +820,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-               
+                MessageBox.Show(ex.Message + " (Warteschlangen)");
             }
         }
 
@@ -881,9 +891,8 @@ namespace ZallaVan.Module.Dokumentation
                             }
                         }
 
-                        // extension2 and serviceCode are reset per item, but comboname and combonr
-                        // are not. An item missing name or serviceNumber reuses the previous
-                        // item's value.
+                        // extension2, serviceCode, comboname and combonr are reset per item, so an
+                        // item missing one of them does not reuse the previous item's value.
                         index++;
                         string combon1 = combonr.Trim();
                         string combona1 = comboname.Trim();
@@ -896,6 +905,8 @@ namespace ZallaVan.Module.Dokumentation
                         listView6.Items.Add(new ListViewItem(new string[] { combon1, combona1, extension2 }));
                         extension2 = "";
                         serviceCode = "";
+                        comboname = "";
+                        combonr = "";
                     }
 
                 }
@@ -1010,13 +1021,12 @@ namespace ZallaVan.Module.Dokumentation
                         {
                             // Strips brackets and line breaks from the date array, e.g.
                             // ["2024-12-24", "2024-12-25"]. The separator '", ' is rewritten to
-                            // '"-' so it can be split on '-'. Because ISO dates also contain '-',
-                            // the split yields year, month and day fragments rather than whole
-                            // dates.
+                            // '"-' and split on as a whole, so ISO dates, which contain '-'
+                            // themselves, stay whole dates.
                             string result = (datum.value).ToString().Replace(']', ' ').Replace('[', ' ').Replace("\r", "").Replace("\n", "").Trim();
                             referralallowed = result;
                             string result2 = result.Replace("\", ", "\"-");
-                            string[] array = result2.Split('-');
+                            string[] array = result2.Split(new[] { "\"-" }, StringSplitOptions.None);
 
                             foreach (string data in array)
                             {
@@ -1063,7 +1073,7 @@ namespace ZallaVan.Module.Dokumentation
                             string result = (datum.value).ToString().Replace(']', ' ').Replace('[', ' ').Replace("\r", "").Replace("\n", "").Trim();
                             referraldenied = result;
                             string result2 = result.Replace("\", ", "\"-");
-                            string[] array = result2.Split('-');
+                            string[] array = result2.Split(new[] { "\"-" }, StringSplitOptions.None);
                             foreach (string data in array)
                             {
                                 if (data == "\n")
@@ -1147,7 +1157,7 @@ namespace ZallaVan.Module.Dokumentation
 
                             // A leading '/' marks a link to a timezone resource whose last segment
                             // is region.zone. It is split on '.': zone first, then the part before
-                            // it as region. Without a '.' the index throws. An empty href throws
+                            // it as region. Without a '.' the segment is both. An empty href throws
                             // in Substring.
                             string first = link.href.Substring(0, 1);
                             if (first == "/")
@@ -1157,7 +1167,7 @@ namespace ZallaVan.Module.Dokumentation
                                 string[] newvalue = urlname[urlname.Length - 1].Split('.');
 
 
-                                timezone = newvalue[1];
+                                timezone = newvalue[newvalue.Length - 1];
                                 region = newvalue[0];
                             }
                             else
