@@ -179,8 +179,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (Nebenstellen)");
             }
         }
 
@@ -429,8 +430,9 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + " (" + titel + ")");
             }
         }
 
