@@ -766,7 +766,7 @@ namespace ZallaVan.Module.Dokumentation
 
                     try
                     {
-                        URLerweiterung = "/api/customers/" + KundenAnlage + "/devices?_offset=" + offset + "&_pagesize=150000";
+                        URLerweiterung = "/api/customers/" + KundenAnlage + "/devices?_offset=" + offset + "&_pagesize=100";
 
                         // Erstelle den HTTP-GET-Request
                         HttpWebRequest requestuebersicht = this.CreateApiGetRequest(this.URLerweiterung);

@@ -338,8 +338,8 @@ namespace ZallaVan.Module.Dokumentation
 
         public void MehrGruppen()
         {
-            // Pages advance by 100 per pass while each request asks for a page size of 150000, so
-            // with a total of 250 the offsets requested are 0, 100 and 200. Every item each
+            // Pages advance by 100 per pass, the page size each request asks for, so with a total
+            // of 250 the offsets requested are 0, 100 and 200. Every item each
             // response returns is added to listView2.
             while (Convert.ToInt32(offset) <= Convert.ToInt32(GesamtNebenstellen))
             {
@@ -350,7 +350,7 @@ namespace ZallaVan.Module.Dokumentation
                 if (Convert.ToInt32(GesamtNebenstellen) > Convert.ToInt32(offset))
                 {
 
-                    URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services?_offset=" + offset + "&_pagesize=150000";
+                    URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services?_offset=" + offset + "&_pagesize=100";
                     HttpWebRequest webRequest2 = CreateApiGetRequest(URLerweiterung);
 
                     HttpWebResponse httpWebResponse2 = (HttpWebResponse)webRequest2.GetResponse();

@@ -1051,9 +1051,9 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         if (Convert.ToInt32(GesamtNebenstellen) > Convert.ToInt32(offset))
                         {
-                            // The page size sent is 150000, but the offset only advances by 100.
-                            // Rows from each response are appended as returned.
-                            URLerweiterung = "/api/customers/" + this.KundenAnlage + "/targets/queue-services?_offset=" + offset + "&_pagesize=150000";
+                            // The page size sent is 100, the step of the offset. Rows from each
+                            // response are appended as returned.
+                            URLerweiterung = "/api/customers/" + this.KundenAnlage + "/targets/queue-services?_offset=" + offset + "&_pagesize=100";
                             HttpWebRequest Request = CreateApiGetRequest(URLerweiterung);
                             HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
                             Stream ResponseStream = Response.GetResponseStream();
