@@ -1125,6 +1125,8 @@ namespace ZallaVan.Module.Dokumentation
                 uacstaServer = "";
                 uacstaPort = "";
                 uacstaProtocol = "";
+                regiongeraete = "";
+                timezonegeraete = "";
                 // url festglegen mit der passenden mac adresse
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/devices/" + type + "/" + macadresse + "/site-options?_offset=0&_pagesize=150000";
                 // connection aufmachen

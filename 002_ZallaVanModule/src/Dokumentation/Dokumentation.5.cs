@@ -950,8 +950,10 @@ namespace ZallaVan.Module.Dokumentation
                     listView7.Items.Clear();
                     listView8.Items.Clear();
                     // Cleared so the fallback from list column 2 below applies when the response
-                    // has no extensionNumber.
+                    // has no extensionNumber, and so a missing destination link stays empty.
                     extensionNumber = "";
+                    destinationallowd = "";
+                    destinationdenied = "";
                     URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/time-control-services/" + zeitsteuerungsnummer + "?_offset=0&_pagesize=150000";
                     UpdateProgress(index + 1, $"Verarbeite Zeitsteuerung: {zeitsteuerungsname} (Code: {zeitsteuerungsnummer})");
 
