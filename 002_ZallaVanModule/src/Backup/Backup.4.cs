@@ -170,8 +170,9 @@ namespace ZallaVan.Module.Backup
 
                     // Leftovers of an earlier run that failed before its cleanup are removed so
                     // they do not end up in this archive.
-                    if (Directory.Exists(Path.Combine("Backup", KundenAnlage)))
-                        Directory.Delete(Path.Combine("Backup", KundenAnlage), true);
+                    string tempBackupOrdner = Path.Combine("Backup", KundenAnlage);
+                    if (Directory.Exists(tempBackupOrdner))
+                        Directory.Delete(tempBackupOrdner, true);
 
                     // Generierungsteil
                     NebenstellenAuslesenUndLinksVerarbeiten();

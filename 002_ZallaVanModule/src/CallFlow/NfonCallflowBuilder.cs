@@ -757,10 +757,7 @@ namespace ZallaVan.Module.CallFlow
             {
                 _result.Warnings.Add("Sprachdialog konnte nicht geladen werden: " + ivrNumber + " / " + ex.Message);
             }
-            finally
-            {
-                _activeTargets.Remove("ivr:" + ivrNumber);
-            }
+            _activeTargets.Remove("ivr:" + ivrNumber);
         }
 
         /// <summary>
