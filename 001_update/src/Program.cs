@@ -24,7 +24,7 @@ namespace update
         }
         public static string url = System.Configuration.ConfigurationManager.AppSettings["url"] ?? "https://portal-api.nfon.net:8090"; 
         public static string contenttype = "application/Json";
-        public static string sbstring = "";
+        public static string contentMd5 = "";
         public static string ApiKey = "";   
         public static string SecretKey = "";   
         public static string Anlage = "";
@@ -33,32 +33,32 @@ namespace update
         public static string methodepost = "POST";
         public static string zeit = "";
         public static string URLerweiterung = "";
-        public static string bytesumgewandelt = "";
+        public static string signatur = "";
         public static string Kundenanlage = "";
 
         private static readonly string encryptionKey = "<ENCRYPTION_KEY>";
         public static void MD5put(string hashstring)
         {
             MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] buffer = System.Text.Encoding.Default.GetBytes(hashstring);
+            byte[] buffer = Encoding.Default.GetBytes(hashstring);
             byte[] hash = md5.ComputeHash(buffer);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < hash.Length; i++)
             {
                 sb.Append(hash[i].ToString("x2"));
             }
-            sbstring = sb.ToString();
+            contentMd5 = sb.ToString();
             zeit = string.Format("{0:r}", DateTime.Now.ToUniversalTime());
 
 
             byte[] secretkey = Encoding.Default.GetBytes(SecretKey);
 
-            string data = methodeput + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string data = methodeput + "\n" + contentMd5 + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
-            HMACSHA1 samples = new HMACSHA1(secretkey);
-            byte[] datas = Encoding.Default.GetBytes(data);
-            byte[] result = samples.ComputeHash(datas);
-            bytesumgewandelt = Convert.ToBase64String(result);
+            HMACSHA1 hmac = new HMACSHA1(secretkey);
+            byte[] dataBytes = Encoding.Default.GetBytes(data);
+            byte[] result = hmac.ComputeHash(dataBytes);
+            signatur = Convert.ToBase64String(result);
 
         }
         private static string Encrypt(string plainText)
@@ -133,25 +133,22 @@ namespace update
 
                         MD5put(body);
 
-                        string xmlString = body;
+                        HttpWebRequest request = WebRequest.CreateHttp(url + URLerweiterung);
+                        request.Method = methodeput;
+                        request.ContentType = contenttype;
+                        request.Host = url.Substring(8);
+                        request.Accept = "*/*";
+                        request.Headers.Add("x-nfon-date: " + zeit);
+                        request.ContentLength = body.Length;
+                        request.Headers.Add("Content-MD5", contentMd5);
 
-                        HttpWebRequest req1 = (HttpWebRequest)WebRequest.CreateHttp(url + URLerweiterung);
-                        req1.Method = "PUT";
-                        req1.ContentType = "application/Json";
-                        req1.Host = url.Substring(8);
-                        req1.Accept = "*/*";
-                        req1.Headers.Add("x-nfon-date: " + zeit);
-                        req1.ContentLength = xmlString.Length;
-                        req1.Headers.Add("Content-MD5", sbstring);
-
-                        req1.Headers.Add("Authorization", "NFON-API " + ApiKey + ":" + bytesumgewandelt);
-                        req1.SendChunked = true;
-                        using (StreamWriter stOut = new StreamWriter(req1.GetRequestStream()))
+                        request.Headers.Add("Authorization", "NFON-API " + ApiKey + ":" + signatur);
+                        request.SendChunked = true;
+                        using (StreamWriter stOut = new StreamWriter(request.GetRequestStream()))
                         {
-                            stOut.Write(xmlString.Trim());
+                            stOut.Write(body.Trim());
                         }
-                        HttpWebResponse httpWebResponse2 = req1.GetResponse() as HttpWebResponse;
-                        httpWebResponse2.Close();
+                        request.GetResponse().Close();
 
                         Log("Gerät " + eintrag.Name + " erfolgreich aktualisiert.");
                     }
