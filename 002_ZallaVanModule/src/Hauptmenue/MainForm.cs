@@ -443,11 +443,11 @@ namespace ZallaVan.Module.Hauptmenue
 
         private void button21_Click(object sender, EventArgs e)
         {
-            Dokumentation.Dokumentation kopieren = new Dokumentation.Dokumentation();
+            Dokumentation.Dokumentation dokumentation = new Dokumentation.Dokumentation();
             panel3.Controls.Clear();
-            kopieren.TopLevel = false;
-            panel3.Controls.Add(kopieren);
-            kopieren.Show();
+            dokumentation.TopLevel = false;
+            panel3.Controls.Add(dokumentation);
+            dokumentation.Show();
         }
 
         private void button20_Click(object sender, EventArgs e)
@@ -467,11 +467,11 @@ namespace ZallaVan.Module.Hauptmenue
 
         private void button16_Click(object sender, EventArgs e)
         {
-            Module.Backup.Backup restore = new Module.Backup.Backup();
+            Module.Backup.Backup backup = new Module.Backup.Backup();
             panel3.Controls.Clear();
-            restore.TopLevel = false;
-            panel3.Controls.Add(restore);
-            restore.Show();
+            backup.TopLevel = false;
+            panel3.Controls.Add(backup);
+            backup.Show();
         }
 
         private void button11_Click(object sender, EventArgs e)
@@ -536,11 +536,11 @@ namespace ZallaVan.Module.Hauptmenue
 
         private void button8_Click(object sender, EventArgs e)
         {
-            ansagenerstellen Ansagen = new ansagenerstellen();
+            ansagenerstellen ansagenerstellen = new ansagenerstellen();
             panel3.Controls.Clear();
-            Ansagen.TopLevel = false;
-            panel3.Controls.Add(Ansagen);
-            Ansagen.Show();
+            ansagenerstellen.TopLevel = false;
+            panel3.Controls.Add(ansagenerstellen);
+            ansagenerstellen.Show();
         }
 
         private void button6_Click(object sender, EventArgs e)
@@ -615,22 +615,22 @@ namespace ZallaVan.Module.Hauptmenue
 
         private void button17_Click_1(object sender, EventArgs e)
         {
-            externedatei ad = new externedatei();
+            externedatei externeDatei = new externedatei();
             panel3.Controls.Clear();
-            ad.TopLevel = false;
-            ad.FormBorderStyle = FormBorderStyle.None;
-            panel3.Controls.Add(ad);
-            ad.Show();
+            externeDatei.TopLevel = false;
+            externeDatei.FormBorderStyle = FormBorderStyle.None;
+            panel3.Controls.Add(externeDatei);
+            externeDatei.Show();
         }
 
         private void button20_Click_1(object sender, EventArgs e)
         {
-            Whitlistening ad = new Whitlistening();
+            Whitlistening whitlistening = new Whitlistening();
             panel3.Controls.Clear();
-            ad.TopLevel = false;
-            ad.FormBorderStyle = FormBorderStyle.None;
-            panel3.Controls.Add(ad);
-            ad.Show();
+            whitlistening.TopLevel = false;
+            whitlistening.FormBorderStyle = FormBorderStyle.None;
+            panel3.Controls.Add(whitlistening);
+            whitlistening.Show();
         }
 
         private void panel3_Paint(object sender, PaintEventArgs e)
@@ -640,8 +640,8 @@ namespace ZallaVan.Module.Hauptmenue
 
         private void einstellungenToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            ZallaVan.Module.Einstellungen.Einstellungengesamt eg = new Module.Einstellungen.Einstellungengesamt();
-            eg.ShowDialog();
+            ZallaVan.Module.Einstellungen.Einstellungengesamt einstellungengesamt = new Module.Einstellungen.Einstellungengesamt();
+            einstellungengesamt.ShowDialog();
         }
 
         private void handbuchToolStripMenuItem_Click(object sender, EventArgs e)
