@@ -787,10 +787,10 @@ namespace ZallaVan.Module.Nebenstellen
         /// Inputs are trimmed, and blank ones throw InvalidOperationException, whose message the
         /// caller shows.
         /// </summary>
-        public void inboundschreiben(string inboundneben, string nebe, string trunk)
+        public void inboundschreiben(string durchwahlText, string nebenstelle, string trunk)
         {
-            var durchwahl = (inboundneben ?? string.Empty).Trim();
-            var zielnebenstelle = (nebe ?? string.Empty).Trim();
+            var durchwahl = (durchwahlText ?? string.Empty).Trim();
+            var zielnebenstelle = (nebenstelle ?? string.Empty).Trim();
             var amtsleitung = (trunk ?? string.Empty).Trim();
 
             if (string.IsNullOrWhiteSpace(durchwahl))
