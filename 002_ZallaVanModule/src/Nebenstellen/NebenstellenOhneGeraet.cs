@@ -373,7 +373,7 @@ namespace ZallaVan.Module.Nebenstellen
         /// </summary>
         private static bool IstXcapiGeraet(JToken item)
         {
-            string[] moeglicheWerte = new[]
+            string[] feldnamen = new[]
             {
                 "deviceId",
                 "deviceType",
@@ -383,7 +383,7 @@ namespace ZallaVan.Module.Nebenstellen
                 "manufacturer"
             };
 
-            foreach (string feldname in moeglicheWerte)
+            foreach (string feldname in feldnamen)
             {
                 string wert = WertLesen(
                     item,
