@@ -232,17 +232,17 @@ namespace ZallaVan.Module.CallFlow
 
         private async Task LoadInboundForTimeControlsAsync()
         {
-            var times = await _api.GetItemsAsync("/api/customers/" + _customer + "/targets/time-control-services");
-            var count = times.Count;
+            var timeControls = await _api.GetItemsAsync("/api/customers/" + _customer + "/targets/time-control-services");
+            var count = timeControls.Count;
             var current = 0;
 
-            foreach (var time in times.OfType<JObject>())
+            foreach (var timeControl in timeControls.OfType<JObject>())
             {
                 current++;
                 Report(75 + ((current * 10) / Math.Max(count, 1)), "Prüfe Zeitsteuerung " + current + " von " + count + "...");
 
-                var number = GetValue(time, "serviceNumber");
-                var name = GetFirstValue(time, "displayName", "name");
+                var number = GetValue(timeControl, "serviceNumber");
+                var name = GetFirstValue(timeControl, "displayName", "name");
 
                 if (string.IsNullOrWhiteSpace(number))
                     continue;
@@ -409,13 +409,13 @@ namespace ZallaVan.Module.CallFlow
 
             try
             {
-                var time = await _api.GetObjectAsync("/api/customers/" + _customer + "/targets/time-control-services/" + timeNumber);
+                var timeControl = await _api.GetObjectAsync("/api/customers/" + _customer + "/targets/time-control-services/" + timeNumber);
 
-                var name = GetDataValue(time, "displayName");
-                var fromDay = GetFirstDataValue(time, "fromDay", "fromWeekday", "startDay");
-                var fromTime = GetFirstDataValue(time, "fromTimeOfDay", "fromTime", "startTime");
-                var toDay = GetFirstDataValue(time, "toDay", "toWeekday", "endDay");
-                var toTime = GetFirstDataValue(time, "toTimeOfDay", "toTime", "endTime");
+                var name = GetDataValue(timeControl, "displayName");
+                var fromDay = GetFirstDataValue(timeControl, "fromDay", "fromWeekday", "startDay");
+                var fromTime = GetFirstDataValue(timeControl, "fromTimeOfDay", "fromTime", "startTime");
+                var toDay = GetFirstDataValue(timeControl, "toDay", "toWeekday", "endDay");
+                var toTime = GetFirstDataValue(timeControl, "toTimeOfDay", "toTime", "endTime");
 
                 var subtitle = "Zeitsteuerung " + timeNumber
                     + "\r\nVon: " + FormatDayTime(fromDay, fromTime)
@@ -423,8 +423,8 @@ namespace ZallaVan.Module.CallFlow
 
                 // These may be arrays. GetArrayDataValue joins array items with ", ", for example
                 // ["a","b"] becomes "a, b".
-                var allowedDates = GetArrayDataValue(time, "referralAllowed");
-                var deniedDates = GetArrayDataValue(time, "referralDenied");
+                var allowedDates = GetArrayDataValue(timeControl, "referralAllowed");
+                var deniedDates = GetArrayDataValue(timeControl, "referralDenied");
 
                 if (!string.IsNullOrWhiteSpace(allowedDates))
                     subtitle += "\r\nErlaubt: " + allowedDates;
@@ -439,8 +439,8 @@ namespace ZallaVan.Module.CallFlow
                     string.IsNullOrWhiteSpace(name) ? "Zeitsteuerung " + timeNumber : name,
                     subtitle);
 
-                var allowedHref = FindRelHref(time, "destinationIfAllowed");
-                var deniedHref = FindRelHref(time, "destinationIfDenied");
+                var allowedHref = FindRelHref(timeControl, "destinationIfAllowed");
+                var deniedHref = FindRelHref(timeControl, "destinationIfDenied");
 
                 if (!string.IsNullOrWhiteSpace(allowedHref))
                 {
