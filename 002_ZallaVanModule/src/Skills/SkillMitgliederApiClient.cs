@@ -212,7 +212,7 @@ namespace ZallaVan.Module.Skills
             // same payload that is written to the body, the fixed content type spelled
             // "application/Json", the same date as the x-nfon-date header, and the path without
             // host. Changing any one of these without the others breaks the signature.
-            string stringToSign = method.ToUpperInvariant() + "\n" + contentMd5 + "\napplication/Json\n" + date + "\n" + apiPath;
+            string stringToSign = method.ToUpperInvariant() + "\n" + contentMd5 + "\n" + AlterContentType + "\n" + date + "\n" + apiPath;
             string signature;
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.ASCII.GetBytes(_secretKey)))
             {
