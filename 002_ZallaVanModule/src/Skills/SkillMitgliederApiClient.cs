@@ -235,8 +235,8 @@ namespace ZallaVan.Module.Skills
             request.ContentType = "application/x-www-form-urlencoded";
             request.UserAgent = "ZallaVan-SkillMitglieder/1.0 (" + _tenant + ")";
 
-            string basic = _apiKey + ":" + _secretKey;
-            request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(basic));
+            string credentials = _apiKey + ":" + _secretKey;
+            request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
 
             byte[] data = Encoding.UTF8.GetBytes("grant_type=client_credentials");
             request.ContentLength = data.Length;
