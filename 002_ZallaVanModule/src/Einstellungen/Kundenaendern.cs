@@ -59,7 +59,7 @@ namespace ZallaVan.Module.Einstellungen
 
                 Settings.Default.Kundenanlagennamen = name != null ? name.Value<string>("value") : string.Empty;
                 MainForm.instance.kundenanlage = anlage;
-                MainForm.instance.panel1visible();
+                MainForm.instance.KundenanlageUebernehmen();
                 MainForm.instance.labeltext();
                 Close();
             }
@@ -134,11 +134,11 @@ namespace ZallaVan.Module.Einstellungen
             request.Accept = "*/*";
             request.Headers.Add("Content-MD5", contentMd5);
 
-            String combindHashLoginKeyDatumBereich = "GET\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
+            String signaturText = "GET\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
             string calculatedSignatureHashBase64;
             using (HMACSHA1 hmacSHA1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(combindHashLoginKeyDatumBereich)));
+                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(signaturText)));
             }
 
             request.Headers.Add("x-nfon-date", datum);
