@@ -822,7 +822,7 @@ namespace ZallaVan.Module.Nebenstellen
                 throw new InvalidOperationException("Für die ausgewählte Amtsleitung konnte kein API-Link ermittelt werden.");
             }
 
-            var jsonHead = new JObject
+            var json = new JObject
             {
                 ["links"] = new JArray
                 {
@@ -850,7 +850,7 @@ namespace ZallaVan.Module.Nebenstellen
                 Uri.EscapeDataString(zielnebenstelle) +
                 "/inbound-trunk-numbers";
 
-            var jsonString = jsonHead.ToString(Formatting.None);
+            var jsonString = json.ToString(Formatting.None);
             ApiPost(URLerweiterung, jsonString);
         }
 
