@@ -43,7 +43,7 @@ namespace ZallaVan.Module.Hauptmenue
             instance = this;
         }
 
-        public void panel1visible()
+        public void KundenanlageUebernehmen()
         {
             Properties.Settings.Default.KundenAnlage = kundenanlage;
             panel1.Visible = true;
