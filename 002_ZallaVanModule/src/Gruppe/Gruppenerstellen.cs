@@ -108,12 +108,12 @@ namespace ZallaVan.Module.Gruppe
             // The string to sign is method, body MD5 hex, content type, date and path, joined by
             // "\n". The server must be able to rebuild exactly this string from the headers it
             // receives.
-            String combindHashLoginKeyDatumBereich = methode.ToUpperInvariant() + "\n" + sbstring + "\n" + AlterContentType + "\n" + zeit + "\n" + URLerweiterung;
+            String stringToSign = methode.ToUpperInvariant() + "\n" + sbstring + "\n" + AlterContentType + "\n" + zeit + "\n" + URLerweiterung;
 
             // Berechnung des Signatures (Hash) mit HMACSHA1
             using (HMACSHA1 hmacSHA1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(combindHashLoginKeyDatumBereich)));
+                bytesumgewandelt = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 
@@ -226,11 +226,11 @@ namespace ZallaVan.Module.Gruppe
             request.Headers.Add("Content-MD5", contentMd5);
 
             // apiPath comes from PathAndQuery, so any query string is signed along with the path.
-            String combindHashLoginKeyDatumBereich = method.ToUpperInvariant() + "\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
+            String stringToSign = method.ToUpperInvariant() + "\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
             string calculatedSignatureHashBase64;
             using (HMACSHA1 hmacSHA1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(combindHashLoginKeyDatumBereich)));
+                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
 
             request.Headers.Add("x-nfon-date", datum);

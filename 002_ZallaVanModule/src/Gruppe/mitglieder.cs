@@ -177,7 +177,7 @@ namespace ZallaVan.Module.Gruppe
             sbstring = Md5Hex(body ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
-            string hashstring = methode.ToUpperInvariant() + "\n" +
+            string stringToSign = methode.ToUpperInvariant() + "\n" +
                                 sbstring + "\n" +
                                 AlterContentType + "\n" +
                                 zeit + "\n" +
@@ -185,7 +185,7 @@ namespace ZallaVan.Module.Gruppe
 
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(hashstring)));
+                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 

@@ -114,7 +114,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             sbstring = Md5Hex(hashstring ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
-            string amazoncanonicalp = methode.ToUpperInvariant() + "\n" +
+            string stringToSign = methode.ToUpperInvariant() + "\n" +
                                       sbstring + "\n" +
                                       "application/Json" + "\n" +
                                       zeit + "\n" +
@@ -122,7 +122,7 @@ namespace ZallaVan.Module.Zeitsteuerung
 
             using (var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(amazoncanonicalp)));
+                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 
