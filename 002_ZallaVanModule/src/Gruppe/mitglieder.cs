@@ -290,7 +290,7 @@ namespace ZallaVan.Module.Gruppe
 
         private void AlteApiAuthentifizierungSetzen(HttpWebRequest request, string method, string apiPath, string body)
         {
-            string zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
+            string datum = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
             string md5 = Md5Hex(body ?? string.Empty);
             // The signature uses AlterContentType exactly as it is written here, so this header
             // must carry the same string, including its case.
@@ -304,7 +304,7 @@ namespace ZallaVan.Module.Gruppe
             string stringToSign = method.ToUpperInvariant() + "\n" +
                                   md5 + "\n" +
                                   AlterContentType + "\n" +
-                                  zeit + "\n" +
+                                  datum + "\n" +
                                   apiPath;
 
             string signature;
@@ -313,7 +313,7 @@ namespace ZallaVan.Module.Gruppe
                 signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
 
-            request.Headers.Add("x-nfon-date", zeit);
+            request.Headers.Add("x-nfon-date", datum);
             request.Headers[HttpRequestHeader.Authorization] = "NFON-API " + ApiKey + ":" + signature;
         }
 
