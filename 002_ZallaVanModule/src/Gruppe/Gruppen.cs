@@ -30,9 +30,9 @@ namespace ZallaVan.Module.Gruppe
         public string pickupgruppe { get; set; }
         public string memberdisplayName { get; set; }
         public string memberextension { get; set; }
-        public string timoutdestinationname { get; set; }
-        public string timoutdestinationtype { get; set; }
-        public string timoutdestinationextension { get; set; }
+        public string timeoutdestinationname { get; set; }
+        public string timeoutdestinationtype { get; set; }
+        public string timeoutdestinationextension { get; set; }
         public string destinationonTimeout { get; set; }
 
         /// <summary>
@@ -931,7 +931,7 @@ namespace ZallaVan.Module.Gruppe
             }
         }
 
-        public void mehravaible(string zielOffset, string gesamtavaible)
+        public void mehravailable(string zielOffset, string gesamtavailable)
         {
             LoadAllTimeoutDestinations();
         }

@@ -360,8 +360,8 @@ namespace ZallaVan.Module.Zeitsteuerung
         private static string TenantPraefixErsetzen(string kompletterPfad, string quellWurzel, string zielPraefix)
         {
             int ersteSelbstId = quellWurzel.Length;
-            int naechsterSchragstrich = kompletterPfad.IndexOf('/', ersteSelbstId);
-            if (naechsterSchragstrich < 0)
+            int naechsterSchraegstrich = kompletterPfad.IndexOf('/', ersteSelbstId);
+            if (naechsterSchraegstrich < 0)
             {
                 int queryStart = kompletterPfad.IndexOf('?', ersteSelbstId);
                 if (queryStart >= 0)
@@ -370,7 +370,7 @@ namespace ZallaVan.Module.Zeitsteuerung
                 }
                 return zielPraefix;
             }
-            return zielPraefix + kompletterPfad.Substring(naechsterSchragstrich);
+            return zielPraefix + kompletterPfad.Substring(naechsterSchraegstrich);
         }
 
         private static string PfadAusUrlErmitteln(string resource)

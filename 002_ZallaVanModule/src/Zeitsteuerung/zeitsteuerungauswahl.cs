@@ -324,8 +324,8 @@ namespace ZallaVan.Module.Zeitsteuerung
         private static string TenantPraefixErsetzen(string kompletterPfad, string quellWurzel, string zielPraefix)
         {
             int ersteSelbstId = quellWurzel.Length;
-            int naechsterSchragstrich = kompletterPfad.IndexOf('/', ersteSelbstId);
-            if (naechsterSchragstrich < 0)
+            int naechsterSchraegstrich = kompletterPfad.IndexOf('/', ersteSelbstId);
+            if (naechsterSchraegstrich < 0)
             {
                 int queryStart = kompletterPfad.IndexOf('?', ersteSelbstId);
                 if (queryStart >= 0)
@@ -334,7 +334,7 @@ namespace ZallaVan.Module.Zeitsteuerung
                 }
                 return zielPraefix;
             }
-            return zielPraefix + kompletterPfad.Substring(naechsterSchragstrich);
+            return zielPraefix + kompletterPfad.Substring(naechsterSchraegstrich);
         }
 
         private static string PfadAusUrlErmitteln(string resource)
@@ -603,15 +603,15 @@ namespace ZallaVan.Module.Zeitsteuerung
                 foreach (JToken item in alleItems)
                 {
                     string zeitsteuerungsname = DatenwertLesen(item, "name", "displayName");
-                    string serviccenummer = DatenwertLesen(item, "serviceNumber", "serviceCode", "extensionNumber");
+                    string servicenummer = DatenwertLesen(item, "serviceNumber", "serviceCode", "extensionNumber");
 
                     // Rows without a service number are left out, because a double-click hands
                     // over only the second column.
-                    if (string.IsNullOrWhiteSpace(serviccenummer))
+                    if (string.IsNullOrWhiteSpace(servicenummer))
                         continue;
 
                     var zeile = new ListViewItem(zeitsteuerungsname);
-                    zeile.SubItems.Add(serviccenummer);   
+                    zeile.SubItems.Add(servicenummer);   
                     listView1.Items.Add(zeile);
                 }
 
