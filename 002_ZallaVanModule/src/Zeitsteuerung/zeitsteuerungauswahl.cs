@@ -323,11 +323,11 @@ namespace ZallaVan.Module.Zeitsteuerung
         /// </summary>
         private static string TenantPraefixErsetzen(string kompletterPfad, string quellWurzel, string zielPraefix)
         {
-            int ersteSelbstId = quellWurzel.Length;
-            int naechsterSchraegstrich = kompletterPfad.IndexOf('/', ersteSelbstId);
+            int tenantStart = quellWurzel.Length;
+            int naechsterSchraegstrich = kompletterPfad.IndexOf('/', tenantStart);
             if (naechsterSchraegstrich < 0)
             {
-                int queryStart = kompletterPfad.IndexOf('?', ersteSelbstId);
+                int queryStart = kompletterPfad.IndexOf('?', tenantStart);
                 if (queryStart >= 0)
                 {
                     return zielPraefix + kompletterPfad.Substring(queryStart);
