@@ -56,7 +56,7 @@ namespace ZallaVan.Module.Gruppe
         public string SKNummer = Settings.Default.SKNummer;
 
         public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
-        public string contenttype = "application/Json";
+        public string contenttype = AlterContentType;
         public string sbstring = "";
         public string Anlage = "";
         public string methodeget = "GET";

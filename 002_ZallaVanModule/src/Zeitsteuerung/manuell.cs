@@ -89,7 +89,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             string tosign =
                 methode.ToUpperInvariant() + "\n" +
                 sbstring + "\n" +
-                "application/Json\n" +
+                AlterContentType + "\n" +
                 zeit + "\n" +
                 URLerweiterung;
 

@@ -55,7 +55,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string zeitnummer { get; set; }
 
         public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
-        public string contenttype = "application/Json";
+        public string contenttype = AlterContentType;
         public string sbstring = "";
         public string ApiKey = Settings.Default.ApiKey;
         public string SecretKey = Settings.Default.SecretKey;
@@ -116,7 +116,7 @@ namespace ZallaVan.Module.Zeitsteuerung
 
             string stringToSign = methode.ToUpperInvariant() + "\n" +
                                       sbstring + "\n" +
-                                      "application/Json" + "\n" +
+                                      AlterContentType + "\n" +
                                       zeit + "\n" +
                                       URLerweiterung;
 
