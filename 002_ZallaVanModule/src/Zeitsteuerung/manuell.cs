@@ -518,7 +518,7 @@ namespace ZallaVan.Module.Zeitsteuerung
                     result.Add(item.DeepClone());
                 }
 
-                int total = (int?)root.Value<int?>("total")
+                int total = root.Value<int?>("total")
                            ?? root.Value<int?>("count")
                            ?? 0;
 
