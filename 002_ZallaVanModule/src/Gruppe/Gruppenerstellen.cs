@@ -55,7 +55,7 @@ namespace ZallaVan.Module.Gruppe
         public string KundenAnlage = Settings.Default.KundenAnlage;
         public string SKNummer = Settings.Default.SKNummer;
 
-        public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
         public string sbstring = "";
         public string Anlage = "";

@@ -54,7 +54,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string zeitname { get; set; }
         public string zeitnummer { get; set; }
 
-        public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
+        public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
         public string sbstring = "";
         public string ApiKey = Settings.Default.ApiKey;
