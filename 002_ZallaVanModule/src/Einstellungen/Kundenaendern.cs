@@ -134,11 +134,11 @@ namespace ZallaVan.Module.Einstellungen
             request.Accept = "*/*";
             request.Headers.Add("Content-MD5", contentMd5);
 
-            String signaturText = "GET\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
+            String stringToSign = "GET\n" + contentMd5 + "\n" + AlterContentType + "\n" + datum + "\n" + apiPath;
             string calculatedSignatureHashBase64;
             using (HMACSHA1 hmacSHA1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(signaturText)));
+                calculatedSignatureHashBase64 = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
 
             request.Headers.Add("x-nfon-date", datum);
