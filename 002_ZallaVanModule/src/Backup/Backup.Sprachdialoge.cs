@@ -17,7 +17,7 @@ namespace ZallaVan.Module.Backup
                 // i numbers the pages, and y counts saved dialogs across all pages.
                 int i = 0;
                 int y = 0;
-                string Bepennung = "";
+                string Benennung = "";
 
                 int pagesize = 100;
                 // This is a relative path, resolved against the current working directory.
@@ -82,7 +82,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var item in data.items)
                     {
                         string serviceNumber = null;
-                        Bepennung = "";
+                        Benennung = "";
                         foreach (var detail in item.data)
                         {
                             if (detail.name == "serviceNumber")
@@ -92,7 +92,7 @@ namespace ZallaVan.Module.Backup
 
                             if (detail.name == "name")
                             {
-                                Bepennung = detail.value;
+                                Benennung = detail.value;
                             }
                         }
 
@@ -101,7 +101,7 @@ namespace ZallaVan.Module.Backup
                         {
                             y++;
                             // Ladebanter updaten
-                            UpdateProgress(y, $"Sprachdialog {serviceNumber} ({Bepennung}) wird gesichert...");
+                            UpdateProgress(y, $"Sprachdialog {serviceNumber} ({Benennung}) wird gesichert...");
                             // Reset for each dialog, so links already visited for one dialog do
                             // not block fetching them for the next.
                             processedLinks = new HashSet<string>();
