@@ -40,7 +40,7 @@ namespace ZallaVan.Module.Backup
                 offset = "0";
                 int pageIndex = 0;
                 int pageSize = 100;
-                string Endansage = "";
+                string gruppenName = "";
 
                 int counter = 0;
 
@@ -96,7 +96,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var group in response.items)
                     {
                         string servicenummer = null;
-                        Endansage = "";
+                        gruppenName = "";
 
                         // Datenfelder der Gruppe verarbeiten
                         foreach (var service in group.data)
@@ -110,7 +110,7 @@ namespace ZallaVan.Module.Backup
                             }
                             if (service.name == "name")
                             {
-                                Endansage = service.value;
+                                gruppenName = service.value;
                             }
                         }
 
@@ -121,12 +121,12 @@ namespace ZallaVan.Module.Backup
                         {
                             counter++;
                             // falls Name leer ist (passiert manchmal)
-                            if (string.IsNullOrEmpty(Endansage))
+                            if (string.IsNullOrEmpty(gruppenName))
                             {
-                                Endansage = "";
+                                gruppenName = "";
                             }
 
-                            UpdateProgress(counter, "Gruppe " + servicenummer + " " + Endansage + " wird gesichert...");
+                            UpdateProgress(counter, "Gruppe " + servicenummer + " " + gruppenName + " wird gesichert...");
 
                             // Reset per group, so a link already saved under one group is fetched
                             // again under another.
@@ -134,9 +134,9 @@ namespace ZallaVan.Module.Backup
 
                             string apiUrl = "/api/customers/" + KundenAnlage + "/targets/group-services/" + servicenummer;
 
-                            string dateipfadRegeln = Path.Combine(Gruppenordner, $"Gruppe_{servicenummer}.txt");
+                            string dateipfadGruppe = Path.Combine(Gruppenordner, $"Gruppe_{servicenummer}.txt");
                             nebenstellezumabarbeiten = servicenummer;
-                            FetchAndSaveLink(apiUrl, dateipfadRegeln, 0, 5); // Max. 5 Ebenen tief
+                            FetchAndSaveLink(apiUrl, dateipfadGruppe, 0, 5); // Max. 5 Ebenen tief
 
 
                         }
