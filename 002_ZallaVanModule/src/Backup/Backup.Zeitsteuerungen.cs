@@ -21,9 +21,9 @@ namespace ZallaVan.Module.Backup
             {
 
                 offset = "0";
-                int currentOffset = 0;
+                int counter = 0;
                 int Nummer = 0;
-                string firstName = "";
+                string zeitsteuerungName = "";
                 int pageSize = 100;
 
                 // Relative path, so the folder lands under the current working directory.
@@ -69,20 +69,20 @@ namespace ZallaVan.Module.Backup
 
                     foreach (var item in jsonData.items)
                     {
-                        string newLink = null;
-                        firstName = "";
+                        string serviceNumber = null;
+                        zeitsteuerungName = "";
 
 
                         foreach (var v in item.data)
                         {
                             if (v.name == "serviceNumber")
                             {
-                                newLink = (string)v.value;
+                                serviceNumber = (string)v.value;
 
                             }
                             if (v.name == "name")
                             {
-                                firstName = (string)v.value;
+                                zeitsteuerungName = (string)v.value;
 
                             }
                         }
@@ -91,17 +91,17 @@ namespace ZallaVan.Module.Backup
 
                         // Items without a serviceNumber are skipped and do not advance the
                         // progress count.
-                        if (!string.IsNullOrEmpty(newLink))
+                        if (!string.IsNullOrEmpty(serviceNumber))
                         {
-                            currentOffset++;
-                            UpdateProgress(currentOffset, "Zeitsteuerung " + newLink + " (" + firstName + ") wird gesichert...");
+                            counter++;
+                            UpdateProgress(counter, "Zeitsteuerung " + serviceNumber + " (" + zeitsteuerungName + ") wird gesichert...");
                             // Each service starts with an empty set of processed links.
                             processedLinks = new HashSet<string>();
 
-                            string linkcurrentS0 = $"/api/customers/{KundenAnlage}/targets/time-control-services/{newLink}";
-                            string timefilePath = Path.Combine(folderPath, "Zeitsteuerung_" + newLink + ".txt");
-                            nebenstellezumabarbeiten = newLink;
-                            FetchAndSaveLink(linkcurrentS0, timefilePath, 0, 5);
+                            string zeitsteuerungUrl = $"/api/customers/{KundenAnlage}/targets/time-control-services/{serviceNumber}";
+                            string timefilePath = Path.Combine(folderPath, "Zeitsteuerung_" + serviceNumber + ".txt");
+                            nebenstellezumabarbeiten = serviceNumber;
+                            FetchAndSaveLink(zeitsteuerungUrl, timefilePath, 0, 5);
 
 
 
