@@ -29,10 +29,10 @@ namespace ZallaVan.Module.Backup
                 int skillCounter = 0;
 
                 // Überprüfen, ob der Ordner für die Kundendaten existiert, und ggf. erstellen
-                string kundendatenLinks = Path.Combine("Backup", KundenAnlage);
-                if (!Directory.Exists(kundendatenLinks))
+                string backupFolder = Path.Combine("Backup", KundenAnlage);
+                if (!Directory.Exists(backupFolder))
                 {
-                    Directory.CreateDirectory(kundendatenLinks);
+                    Directory.CreateDirectory(backupFolder);
                 }
 
                 while (true)
@@ -62,20 +62,20 @@ namespace ZallaVan.Module.Backup
 
                     // JSON-Datei für die aktuelle Seite speichern
                     var filename = $"Skills_{counter}.txt";
-                    var skillFilePath = Path.Combine(kundendatenLinks, filename);
+                    var skillFilePath = Path.Combine(backupFolder, filename);
                     File.WriteAllText(skillFilePath, JsonConvert.SerializeObject(result));
 
                     // Extrahiere Links aus den abgerufenen Daten
-                    foreach (var page in result.items)
+                    foreach (var skill in result.items)
                     {
-                        string link = null;
+                        string serviceNumber = null;
                         skillname = "";
                         // If an entry repeats, its last value wins.
-                        foreach (var item in page.data)
+                        foreach (var item in skill.data)
                         {
                             if (item.name == "serviceNumber")
                             {
-                                link = item.value;
+                                serviceNumber = item.value;
                             }
                             if (item.name == "name")
                             {
@@ -85,21 +85,21 @@ namespace ZallaVan.Module.Backup
 
                         // Items without a serviceNumber are kept only in the page file. They get
                         // no detail file and no progress step.
-                        if (!string.IsNullOrEmpty(link))
+                        if (!string.IsNullOrEmpty(serviceNumber))
                         {
                             skillCounter++;
-                            UpdateProgress(skillCounter, $"Skill {link} ({skillname}) wird gesichert...");
+                            UpdateProgress(skillCounter, $"Skill {serviceNumber} ({skillname}) wird gesichert...");
 
                             // Link-Set bei jedem neuen Skill zurücksetzen
                             processedLinks = new HashSet<string>();
 
                             // Linkpfad für Backup aufbauen
-                            string linkUrl = $"/api/customers/{KundenAnlage}/targets/skill-services/{link}";
+                            string linkUrl = $"/api/customers/{KundenAnlage}/targets/skill-services/{serviceNumber}";
                             // Files are named by service number, so a repeated number overwrites
                             // the earlier file.
-                            string linkFilePath = Path.Combine(kundendatenLinks, $"Skill_{link}.txt");
+                            string linkFilePath = Path.Combine(backupFolder, $"Skill_{serviceNumber}.txt");
 
-                            nebenstellezumabarbeiten = link;
+                            nebenstellezumabarbeiten = serviceNumber;
 
                             // Link abrufen und in den API-Link_Storage speichern
                             FetchAndSaveLink(linkUrl, linkFilePath, 0, 5);
