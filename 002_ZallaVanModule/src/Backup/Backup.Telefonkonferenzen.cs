@@ -23,7 +23,7 @@ namespace ZallaVan.Module.Backup
                 offset = "0";
                 int processCount = 0;
                 int processedCount = 0;
-                string cust = "";
+                string konferenzName = "";
                 int pagesize = 100;
                 string backupDirectory = System.IO.Path.Combine("Backup", KundenAnlage);
                 if (!Directory.Exists(backupDirectory))
@@ -64,13 +64,13 @@ namespace ZallaVan.Module.Backup
                     var filePath = System.IO.Path.Combine(backupDirectory, fileName);
                     File.WriteAllText(filePath, JsonConvert.SerializeObject(response));
 
-                    foreach (var datasets in response.items)
+                    foreach (var konferenz in response.items)
                     {
                         string cstarget = null;
-                        cust = "";
+                        konferenzName = "";
                         // Each item is a list of name/value pairs. "service" gives the id for the
                         // detail URL, while "name" only labels the progress text.
-                        foreach (var data in datasets.data)
+                        foreach (var data in konferenz.data)
                         {
                             if (data.name == "service")
                             {
@@ -78,7 +78,7 @@ namespace ZallaVan.Module.Backup
                             }
                             if (data.name == "name")
                             {
-                                cust = data.value;
+                                konferenzName = data.value;
                             }
                         }
                         // Items without a "service" entry are kept only in the page file and are
@@ -86,12 +86,12 @@ namespace ZallaVan.Module.Backup
                         if (!string.IsNullOrEmpty(cstarget))
                         {
                             processedCount++;
-                            UpdateProgress(processedCount, $"Telefonkonferenz {cstarget} ({cust}) wird gesichert...");
+                            UpdateProgress(processedCount, $"Telefonkonferenz {cstarget} ({konferenzName}) wird gesichert...");
                             processedLinks = new HashSet<string>();
-                            var linkid = "/api/customers/" + KundenAnlage + "/targets/conference-services/" + cstarget;
+                            var konferenzUrl = "/api/customers/" + KundenAnlage + "/targets/conference-services/" + cstarget;
                             string currentFilePath = System.IO.Path.Combine(backupDirectory, $"Telefonkonferenz_{cstarget}.txt");
                             nebenstellezumabarbeiten = cstarget;
-                            FetchAndSaveLink(linkid, currentFilePath, 0, 5);
+                            FetchAndSaveLink(konferenzUrl, currentFilePath, 0, 5);
 
                         }
                     }
