@@ -29,8 +29,8 @@ namespace ZallaVan.Module.Backup
                 // Setze Offset auf 0, um sicherzustellen, dass wir die Telefonbucheinträge von Anfang an laden
                 offset = "0";
 
-                int counterInsertAlltoSQL = 0;
-                string filename = "";
+                int telefonbuchZaehler = 0;
+                string telefonbuchName = "";
                 int count = 0;
                 int fetchsize = 100;
 
@@ -64,7 +64,7 @@ namespace ZallaVan.Module.Backup
                     // Fortschritt anzeigen
                     if (count == 0)
                         ShowProgress("Telefonbuch wird gesichert...", total);
-                    // This runs for every page and resets the bar, while counterInsertAlltoSQL
+                    // This runs for every page and resets the bar, while telefonbuchZaehler
                     // keeps counting across pages.
                     SafeInvoke(() =>
                     {
@@ -111,7 +111,7 @@ namespace ZallaVan.Module.Backup
                     foreach (var telefonbuch in phoneBooks.items)
                     {
                         string phonebookID = null;
-                        filename = "";
+                        telefonbuchName = "";
                         foreach (var data in telefonbuch.data)
                         {
                             if (data.name == "serviceNumber")
@@ -120,7 +120,7 @@ namespace ZallaVan.Module.Backup
                             }
                             if (data.name == "name")
                             {
-                                filename = data.value;
+                                telefonbuchName = data.value;
                             }
                         }
 
@@ -128,8 +128,8 @@ namespace ZallaVan.Module.Backup
                         // backed up.
                         try
                         {
-                            counterInsertAlltoSQL++;
-                            UpdateProgress(counterInsertAlltoSQL, "Telefonbuch " + phonebookID + " (" + filename + ") wird gesichert...");
+                            telefonbuchZaehler++;
+                            UpdateProgress(telefonbuchZaehler, "Telefonbuch " + phonebookID + " (" + telefonbuchName + ") wird gesichert...");
 
                             // Durchlaufe alle Phonebook-Einträge und hinterlege Links
                             ProcessItemLinksIterativ(telefonbuch, phonebookID, path);
