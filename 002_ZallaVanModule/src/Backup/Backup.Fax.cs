@@ -59,13 +59,13 @@ namespace ZallaVan.Module.Backup
                     File.WriteAllText(filePath, JsonConvert.SerializeObject(response));
 
                     /* Abarbeitung */
-                    foreach (dynamic ausgabe in response.items)
+                    foreach (dynamic fax in response.items)
                     {
                         string id = null;
                         name = "";
                         // An item without an extensionNumber keeps id null and is skipped without
                         // being counted.
-                        foreach (dynamic eintrag in ausgabe.data)
+                        foreach (dynamic eintrag in fax.data)
                         {
                             if (eintrag.name == "extensionNumber")
                             {
@@ -87,11 +87,11 @@ namespace ZallaVan.Module.Backup
                             processedLinks = new HashSet<string>();
 
                             // Abarbeitung: Fax
-                            string FaxAbarbeiten =
+                            string faxUrl =
                                 $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{id}";
-                            string FolderpathNebenstelle = Path.Combine(fullFolderPath, $"Fax_{id}.txt");
+                            string faxDateipfad = Path.Combine(fullFolderPath, $"Fax_{id}.txt");
                             nebenstellezumabarbeiten = id;
-                            FetchAndSaveLink(FaxAbarbeiten, FolderpathNebenstelle, 0, 5);
+                            FetchAndSaveLink(faxUrl, faxDateipfad, 0, 5);
                         }
                     }
 
