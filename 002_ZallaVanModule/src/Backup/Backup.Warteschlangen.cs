@@ -66,10 +66,10 @@ namespace ZallaVan.Module.Backup {
 							// wieder frisches Set
 							processedLinks = new HashSet<string>();
 							// 3. einzelne Warteschlangen holen
-							string urlqueueserivce = $"/api/customers/{KundenAnlage}/targets/queue-services/{queueServiceNumber}";
-							string jsonFilePathNebenstellen = Path.Combine( backupFolder, $"Warteschlange_{queueServiceNumber}.txt" );
+							string urlQueueService = $"/api/customers/{KundenAnlage}/targets/queue-services/{queueServiceNumber}";
+							string jsonFilePathWarteschlange = Path.Combine( backupFolder, $"Warteschlange_{queueServiceNumber}.txt" );
 							nebenstellezumabarbeiten = queueServiceNumber;
-							FetchAndSaveLink( urlqueueserivce , jsonFilePathNebenstellen ,0, 5 );
+							FetchAndSaveLink( urlQueueService , jsonFilePathWarteschlange ,0, 5 );
 						}
 					}
 					// A page shorter than pageSize is the last one. If the final page is exactly
