@@ -50,50 +50,50 @@ namespace ZallaVan.Module.Backup
                         progressBar.Value = 0;
                     });
 
-                    foreach (var anlage in data.items)
+                    foreach (var nebenstelle in data.items)
                     {
-                        string anlagenId = "";
-                        string anlagenName = "";
-                        foreach (var item in anlage.data)
+                        string nebenstellenId = "";
+                        string nebenstellenName = "";
+                        foreach (var item in nebenstelle.data)
                         {
                             if (item.name == "extensionNumber")
                             {
-                                anlagenId = item.value;
+                                nebenstellenId = item.value;
                             }
 
                             if (item.name == "name")
                             {
-                                anlagenName = item.value;
+                                nebenstellenName = item.value;
                             }
                         }
 
                         // Entries without an extension number are skipped and do not advance the
                         // progress count.
-                        if (String.IsNullOrWhiteSpace(anlagenId))
+                        if (String.IsNullOrWhiteSpace(nebenstellenId))
                             continue;
 
 
                         count++;
-                        UpdateProgress(count, $"Voicemail-Ansagen {anlagenId} ({anlagenName}) werden gesichert...");
+                        UpdateProgress(count, $"Voicemail-Ansagen {nebenstellenId} ({nebenstellenName}) werden gesichert...");
 
 
 
                         // The ID and name are combined before cleaning, e.g. "201_Reception", so
                         // that both can be used in file names.
-                        string anlagenId_Clean = CleanFileName($"{anlagenId}_{anlagenName}");
-                        string url = "/api/customers/" + KundenAnlage + "/targets/phone-extensions/" + anlagenId + "/voice-mail/announcements";
+                        string nebenstellenId_Clean = CleanFileName($"{nebenstellenId}_{nebenstellenName}");
+                        string url = "/api/customers/" + KundenAnlage + "/targets/phone-extensions/" + nebenstellenId + "/voice-mail/announcements";
 
-                        string savePath_Overview = Path.Combine(location, $"VoicemailAnsagen_{anlagenId_Clean}_overview.txt");
+                        string savePath_Overview = Path.Combine(location, $"VoicemailAnsagen_{nebenstellenId_Clean}_overview.txt");
 
                         SaveApiResponseAndReturn(url, savePath_Overview, "application/json");
 
                         foreach (var ansageName in ansagen)
                         {
-                            string url2 = "/api/customers/" + KundenAnlage + "/targets/phone-extensions/" + anlagenId + "/voice-mail/announcements/" + ansageName;
+                            string ansageUrl = "/api/customers/" + KundenAnlage + "/targets/phone-extensions/" + nebenstellenId + "/voice-mail/announcements/" + ansageName;
                             // Greeting files are saved without an extension, and each name ends
                             // with the greeting type.
-                            string savePath2_Overview = Path.Combine(location, $"VoicemailAnsage_{anlagenId_Clean}_{ansageName}");
-                            DownloadBinaryApiFile(url2, savePath2_Overview, "*/*");
+                            string savePath_Ansage = Path.Combine(location, $"VoicemailAnsage_{nebenstellenId_Clean}_{ansageName}");
+                            DownloadBinaryApiFile(ansageUrl, savePath_Ansage, "*/*");
                         }
                     }
 
