@@ -81,13 +81,13 @@ namespace ZallaVan.Module.Backup
                         // name.
                         itemName = CleanFileName(HrefID + "_" + itemName);
                         string path_meta = Path.Combine(targetDir, "Ansage_" + itemName + "_meta.txt");
-                        string vm_filepath = Path.Combine(targetDir, "Ansage_" + itemName);
+                        string ansage_filepath = Path.Combine(targetDir, "Ansage_" + itemName);
 
                         // The same URL is requested twice: once as JSON for the details, once as
                         // WAV for the recording.
                         string downloadUrl = "/api/customers/" + KundenAnlage + "/announcements/" + HrefID;
                         SaveApiResponseAndReturn(downloadUrl, path_meta, "application/json");
-                        DownloadBinaryApiFile(downloadUrl, vm_filepath, "audio/x-wav");
+                        DownloadBinaryApiFile(downloadUrl, ansage_filepath, "audio/x-wav");
                     }
 
                     // Weiter-Logik
