@@ -151,22 +151,22 @@ namespace ZallaVan.Module.Backup
                 if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
                 {
                     // Backup-Ordner vorbereiten
-                    DirectoryInfo Ohun;
+                    DirectoryInfo backupOrdner;
                     // This relative path resolves against the current working directory, not the
                     // chosen folder.
                     if (!Directory.Exists("Backup"))
                     {
-                        Ohun = Directory.CreateDirectory("Backup");
+                        backupOrdner = Directory.CreateDirectory("Backup");
                     }
 
                     // Dateiname mit Zeitstempel
                     DateTime dt = DateTime.Now;
                     // Dots are used instead of colons because ':' is invalid in Windows file
                     // names. Because the day comes first, names do not sort chronologically.
-                    string xx = dt.ToString("dd.MM.yyyy_HH.mm.ss");
+                    string zeitstempel = dt.ToString("dd.MM.yyyy_HH.mm.ss");
 
                     // Zieldatei im ausgewählten Ordner
-                    zipdatei = folderBrowserDialog1.SelectedPath + "\\Backup-" + KundenAnlage + "-" + xx + ".zip";
+                    zipdatei = folderBrowserDialog1.SelectedPath + "\\Backup-" + KundenAnlage + "-" + zeitstempel + ".zip";
 
                     // Leftovers of an earlier run that failed before its cleanup are removed so
                     // they do not end up in this archive.
@@ -177,7 +177,7 @@ namespace ZallaVan.Module.Backup
                     // Generierungsteil
                     NebenstellenAuslesenUndLinksVerarbeiten();
 
-                    string TAX = "Backup\\" + KundenAnlage + "\\";
+                    string zipQuellOrdner = "Backup\\" + KundenAnlage + "\\";
 
                     // Falls kein Pfad, Desktop verwenden
                     if (string.IsNullOrEmpty(zipdatei))
@@ -187,20 +187,20 @@ namespace ZallaVan.Module.Backup
                     }
 
                     // === ZIP DIREKT IN DEN AUSGEWÄHLTEN ORDNER ERSTELLEN ===
-                    ZipFile.CreateFromDirectory(TAX, zipdatei);
+                    ZipFile.CreateFromDirectory(zipQuellOrdner, zipdatei);
 
                     // .zip → .tw umbenennen
-                    File.Move(zipdatei, folderBrowserDialog1.SelectedPath + "\\Backup-" + KundenAnlage + "-" + xx + ".tw");
+                    File.Move(zipdatei, folderBrowserDialog1.SelectedPath + "\\Backup-" + KundenAnlage + "-" + zeitstempel + ".tw");
 
                     Cursor.Current = Cursors.Default;
 
                     // Aufräumen
-                    var dirs = new DirectoryInfo(TAX);
-                    // Only files directly in TAX are deleted. Subfolders and their files remain.
-                    FileInfo[] Dateien = dirs.GetFiles();
-                    foreach (FileInfo InTw in Dateien)
+                    var ordner = new DirectoryInfo(zipQuellOrdner);
+                    // Only files directly in zipQuellOrdner are deleted. Subfolders and their files remain.
+                    FileInfo[] Dateien = ordner.GetFiles();
+                    foreach (FileInfo datei in Dateien)
                     {
-                        InTw.Delete();
+                        datei.Delete();
                     }
 
                     MessageBox.Show("Sicherung wurde erfolgreich gespeichert.", "Sicherung abgeschlossen", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
