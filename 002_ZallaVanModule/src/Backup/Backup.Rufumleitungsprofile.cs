@@ -67,8 +67,8 @@ namespace ZallaVan.Module.Backup
             {
                 // Reads the endpoint from the URLerweiterung field rather than a parameter, with a
                 // 60 s timeout, twice the 30 s used for link fetches.
-                string JsonRequest = ApiGetText(URLerweiterung, timeoutMs: 60000);
-                return JsonConvert.DeserializeObject<T>(JsonRequest);
+                string json = ApiGetText(URLerweiterung, timeoutMs: 60000);
+                return JsonConvert.DeserializeObject<T>(json);
             }
             catch (Exception ex)
             {
@@ -88,7 +88,7 @@ namespace ZallaVan.Module.Backup
             File.WriteAllText(volleDateiPfad, JsonInhalt ?? "", Encoding.UTF8);
         }
 
-        private void ProcessLinks(string pfad, string JsonRequest, string nebenstelle, int maxDepth = 200, int currentDepth = 0)
+        private void ProcessLinks(string pfad, string json, string nebenstelle, int maxDepth = 200, int currentDepth = 0)
         {
             // Every nested fetch passes currentDepth + 1. A link already fetched for this target is
             // skipped, so cyclic links end; the default of 200 bounds the depth.
@@ -96,7 +96,7 @@ namespace ZallaVan.Module.Backup
                 return;
 
             // JSON-String in ein C#-Objekt parsen
-            dynamic eintrag = JsonConvert.DeserializeObject<dynamic>(JsonRequest);
+            dynamic eintrag = JsonConvert.DeserializeObject<dynamic>(json);
 
             // Prüfen, ob im JSON ein 'links'-Arrays vorhanden ist
             if (eintrag == null || eintrag.links == null)
@@ -125,10 +125,10 @@ namespace ZallaVan.Module.Backup
                     string JsonResponse = ApiGetText(apiPath, timeoutMs: 30000);
 
                     // Erstellen eines Dateinamens für die abzurufende Ressource
-                    string DateiNameFormated = CleanFileName(rel + "_" + apiPath.Replace("/", "_"));
+                    string DateiNameFormatiert = CleanFileName(rel + "_" + apiPath.Replace("/", "_"));
                     // The file name holds rel and the link's path, so links with the same rel do not
                     // overwrite each other.
-                    string datei = DateiNameFormated + "_" + nebenstelle + ".txt";
+                    string datei = DateiNameFormatiert + "_" + nebenstelle + ".txt";
 
                     // Speichern der abgerufenen JSON-Daten in einer Datei
                     SpeichereJson(pfad, datei, JsonResponse);
@@ -141,7 +141,7 @@ namespace ZallaVan.Module.Backup
                         // Profile links are therefore followed twice, once by each path.
                         ProcessProfiles(
                             pfad: pfad,
-                            JsonRequest: JsonResponse,
+                            json: JsonResponse,
                             nebenstelle: nebenstelle,
                             maxDepth: maxDepth,
                             currentDepth: currentDepth + 1
@@ -159,9 +159,9 @@ namespace ZallaVan.Module.Backup
         }
 
         // Neue Unterfunktion: Durchläuft die 'items' eines callforward-profiles und ruft nested Links ab.
-        private void ProcessProfiles(string pfad, string JsonRequest, string nebenstelle, int maxDepth, int currentDepth)
+        private void ProcessProfiles(string pfad, string json, string nebenstelle, int maxDepth, int currentDepth)
         {
-            var root = JObject.Parse(JsonRequest);
+            var root = JObject.Parse(json);
             var items = root["items"] as JArray;
             if (items == null || items.Count == 0)
             {
@@ -230,12 +230,12 @@ namespace ZallaVan.Module.Backup
         }
 
 
-        private void ProcessRules(string pfad, string JsonRequest, string profileId, string nebenstelle, int maxDepth, int currentDepth)
+        private void ProcessRules(string pfad, string json, string profileId, string nebenstelle, int maxDepth, int currentDepth)
         {
             // ProcessProfiles has no depth check, so this is the first bound on the rules branch.
             if (currentDepth >= maxDepth) return;
 
-            var rulesRoot = JObject.Parse(JsonRequest);
+            var rulesRoot = JObject.Parse(json);
             var ruleItems = rulesRoot["items"] as JArray;
             // An empty array returns without output. A missing "items" also returns silently,
             // unlike the profile walk, which logs it.
@@ -273,10 +273,10 @@ namespace ZallaVan.Module.Backup
         }
 
 
-        private void ProcessLinksInItems(string pfad, string JsonRequest, string profileId, int itemIndex, string nebenstelle, int maxDepth, int currentDepth)
+        private void ProcessLinksInItems(string pfad, string json, string profileId, int itemIndex, string nebenstelle, int maxDepth, int currentDepth)
         {
             // JSON parsen (wieder tolerant mit JObject)
-            var itemRoot = JObject.Parse(JsonRequest);
+            var itemRoot = JObject.Parse(json);
             var links = itemRoot["links"] as JArray;
             if (links == null) return;
 
