@@ -21,7 +21,7 @@ namespace ZallaVan.Module.Backup
             try
             {
                 offset = "0";
-                int processCount = 0;
+                int pageIndex = 0;
                 int processedCount = 0;
                 string konferenzName = "";
                 int pagesize = 100;
@@ -49,7 +49,7 @@ namespace ZallaVan.Module.Backup
                     }
                     // The progress dialog opens only on the first page. Later pages only reset the
                     // bar.
-                    if (processCount == 0)
+                    if (pageIndex == 0)
                         ShowProgress("Telefonkonferenzen werden gesichert...", total);
 
                     SafeInvoke(() =>
@@ -60,7 +60,7 @@ namespace ZallaVan.Module.Backup
                     });
 
                     // Daten in Datei speichern
-                    var fileName = $"Telefonkonferenzen_{processCount}.txt";
+                    var fileName = $"Telefonkonferenzen_{pageIndex}.txt";
                     var filePath = System.IO.Path.Combine(backupDirectory, fileName);
                     File.WriteAllText(filePath, JsonConvert.SerializeObject(response));
 
@@ -105,7 +105,7 @@ namespace ZallaVan.Module.Backup
                     }
                     // offset is kept as a string, so it goes "0", "100", "200".
                     offset = (Convert.ToInt32(offset)+ pagesize).ToString();
-                    processCount++;
+                    pageIndex++;
                 }
 
                 HideProgress();
