@@ -432,7 +432,7 @@ namespace ZallaVan.Module.Dokumentation
                             // with the real item count.
                             geraete();
                             HideProgress();
-                            gearetefunktion();
+                            geraetefunktion();
                             zaehler++;
                             break;
 
@@ -447,7 +447,7 @@ namespace ZallaVan.Module.Dokumentation
                             listView2.Items.Clear();
                             Gruppen();
                             HideProgress();
-                            gruppenauslessen();
+                            gruppenauslesen();
                             zaehler++;
                             break;
 
@@ -869,7 +869,7 @@ namespace ZallaVan.Module.Dokumentation
         /// non-handsets it also reads the site options and writes the device PDF. The progress
         /// maximum equals the row count.
         /// </summary>
-        public void gearetefunktion()
+        public void geraetefunktion()
         {
             try
             {

@@ -483,7 +483,7 @@ namespace ZallaVan.Module.Dokumentation
         public string gpdisplayName { get; set; }
         public string gppickUpGroup { get; set; }
 
-        public void gruppenauslessen()
+        public void gruppenauslesen()
         {
 
             try
@@ -579,7 +579,7 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// Each step catches its own exception, shows a message and stops there. The later steps of
         /// the chain, and the PDF, are then skipped for this group, while the loop in
-        /// gruppenauslessen moves on to the next group.
+        /// gruppenauslesen moves on to the next group.
         /// </summary>
         public void members(string code)
         {

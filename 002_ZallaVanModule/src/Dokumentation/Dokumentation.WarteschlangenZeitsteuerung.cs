@@ -147,7 +147,7 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         if (link.rel == "initialAnnouncement")
                         {
-                            initilannouncem(link.href.Trim());
+                            initialannouncem(link.href.Trim());
                         }
                         if (link.rel == "periodicAnnouncement")
                         {
@@ -191,7 +191,7 @@ namespace ZallaVan.Module.Dokumentation
         /// headers, and the header values are read from the first response. Any failure leaves
         /// ansage1 empty.
         /// </summary>
-        public void initilannouncem(string link)
+        public void initialannouncem(string link)
         {
             try
             {
@@ -235,7 +235,7 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         /// <summary>
-        /// Same as initilannouncem, but stores the file name in ansage2.
+        /// Same as initialannouncem, but stores the file name in ansage2.
         /// </summary>
         public void periodannouncem(string link)
         {
@@ -278,7 +278,7 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         /// <summary>
-        /// Same as initilannouncem, but stores the file name in ansage4.
+        /// Same as initialannouncem, but stores the file name in ansage4.
         /// </summary>
         public void memberannouncem(string link)
         {
@@ -321,7 +321,7 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         /// <summary>
-        /// Same as initilannouncem without deserializing the body; stores the file name in ansage3.
+        /// Same as initialannouncem without deserializing the body; stores the file name in ansage3.
         /// </summary>
         public void onhold(string link)
         {
