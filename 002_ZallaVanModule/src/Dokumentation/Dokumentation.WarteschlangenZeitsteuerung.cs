@@ -517,18 +517,18 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         string str = link.href;
                         // The last path segment decides the kind of target: a number is a target
-                        // id resolved by te2 to its name, anything else is used literally as the
+                        // id resolved by zielnameauslesen to its name, anything else is used literally as the
                         // destination.
                         string[] newlastlink = str.Split('/');
                         string newvalue = newlastlink[newlastlink.Length - 1];
                         bool isInt = Int32.TryParse(newvalue, out int number);
                         if (isInt == true)
                         {
-                            // wartes is not "J" here unless a previous te2 call failed before
-                            // clearing it, so te2 normally writes destinationontimeout2. ue still
-                            // holds whatever the time-control code last set, so te2 may also
+                            // wartes is not "J" here unless a previous zielnameauslesen call failed before
+                            // clearing it, so zielnameauslesen normally writes destinationontimeout2. ue still
+                            // holds whatever the time-control code last set, so zielnameauslesen may also
                             // overwrite destinationallowd or destinationdenied.
-                            te2(str.Trim());
+                            zielnameauslesen(str.Trim());
                         }
                         else
                         {
@@ -600,7 +600,7 @@ namespace ZallaVan.Module.Dokumentation
         /// "J" means join-empty rejection, otherwise timeout; ue selects allowed or denied. Callers
         /// must set these flags immediately before the call. wartes is cleared only on success.
         /// </summary>
-        public void te2(string link)
+        public void zielnameauslesen(string link)
         {
             try
             {
@@ -659,7 +659,7 @@ namespace ZallaVan.Module.Dokumentation
         public string wartes { get; set; }
         /// <summary>
         /// When joinEmpty is true, the destination text is a fixed placeholder. Otherwise the
-        /// rejection target is resolved through te2 with wartes set to "J", so the name lands in
+        /// rejection target is resolved through zielnameauslesen with wartes set to "J", so the name lands in
         /// joinemtpydestination.
         /// </summary>
         public void destinationonreject(string code)
@@ -699,7 +699,7 @@ namespace ZallaVan.Module.Dokumentation
                                 {
                                     string href = link.href.ToString();
                                     wartes = "J";
-                                    te2(href);
+                                    zielnameauslesen(href);
                                 }
                             }
                         }
@@ -1118,7 +1118,7 @@ namespace ZallaVan.Module.Dokumentation
                         extensionNumber = listView6.Items[index].SubItems[2].Text.Trim();
                     }
 
-                    // As in timeoutwarte, numeric link ends are resolved to names through te2 with
+                    // As in timeoutwarte, numeric link ends are resolved to names through zielnameauslesen with
                     // ue selecting the target field; other link ends are used literally.
                     foreach (Klaase.zeit.Link link in rootobject.links)
                     {
@@ -1130,7 +1130,7 @@ namespace ZallaVan.Module.Dokumentation
                             if (isInt == true)
                             {
 								ue = "allow";
-                                te2(link.href.Trim());
+                                zielnameauslesen(link.href.Trim());
                             }
                             else
                             {
@@ -1145,7 +1145,7 @@ namespace ZallaVan.Module.Dokumentation
                             if (isInt == true)
                             {
                                 ue = "denied";
-                                te2(link.href.Trim());
+                                zielnameauslesen(link.href.Trim());
                             }
                             else
                             {
