@@ -560,11 +560,11 @@ namespace ZallaVan.Module.Dokumentation
                     var fields = form.GetAllFormFields();
 
                     // Werte setzen
-                    le("Text89", KundenAnlage, ref fields);
+                    titelfeldsetzen("Text89", KundenAnlage, ref fields);
                     // The timestamp is taken at fill time, so it can differ by some seconds from
                     // the one in the save file name.
                     string aktuellesDatumUhrzeit = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss");
-                    le("Text90", aktuellesDatumUhrzeit, ref fields);
+                    titelfeldsetzen("Text90", aktuellesDatumUhrzeit, ref fields);
                 }
 
                 
@@ -579,7 +579,7 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// Sets one field of the title page by its name. A name the template lacks is skipped.
         /// </summary>
-        public void le(string name, string wert, ref IDictionary<string, PdfFormField> felder)
+        public void titelfeldsetzen(string name, string wert, ref IDictionary<string, PdfFormField> felder)
         {
             if (felder.ContainsKey(name))
             {
@@ -1348,7 +1348,7 @@ namespace ZallaVan.Module.Dokumentation
         }
 
         /// <summary>
-        /// Second version of PDFNEbenstellen: fills geraete.pdf for the current device with its
+        /// Second version of pdferstellengeraete: fills geraete.pdf for the current device with its
         /// data and the site options geraetesiteauslesen read, and rewrites the device overview
         /// from geraetelist. Field names end in "_" plus the deviceId.
         /// </summary>

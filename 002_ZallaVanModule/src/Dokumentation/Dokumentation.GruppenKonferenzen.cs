@@ -126,7 +126,7 @@ namespace ZallaVan.Module.Dokumentation
         public string externealnumberenabled { get; set; }
 
 
-        public void PDFNEbenstellen()
+        public void pdferstellengeraete()
         {
             try
             {
