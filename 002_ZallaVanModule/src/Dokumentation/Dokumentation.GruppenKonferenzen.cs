@@ -122,8 +122,8 @@ namespace ZallaVan.Module.Dokumentation
         public string rufumleitungfest { get; set; }
 
         public string quelle { get; set; }
-        public string paralellanruf { get; set; }
-        public string externealnumberenabled { get; set; }
+        public string parallelanruf { get; set; }
+        public string externalnumberenabled { get; set; }
 
 
         public void pdferstellengeraete()
@@ -572,7 +572,7 @@ namespace ZallaVan.Module.Dokumentation
         public string gpmemberextension { get; set; }
 
         public string gesamtmembername { get; set; }
-        public string gesamtmembeextension { get; set; }
+        public string gesamtmemberextension { get; set; }
 
 
 
@@ -586,7 +586,7 @@ namespace ZallaVan.Module.Dokumentation
             try
             {
                 gesamtmembername = "";
-                gesamtmembeextension = "";
+                gesamtmemberextension = "";
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services/" + code.Trim() + "/members?_offset=0&_pagesize=150000";
                
                 
@@ -638,13 +638,13 @@ namespace ZallaVan.Module.Dokumentation
                             gesamtmembername = gesamtmembername.Trim()+ System.Environment.NewLine + gpmembername;
                         }
 
-                        if (gesamtmembeextension == "")
+                        if (gesamtmemberextension == "")
                         {
-                            gesamtmembeextension = gpmemberextension;
+                            gesamtmemberextension = gpmemberextension;
                         }
                         else
                         {
-                            gesamtmembeextension = gesamtmembeextension.Trim() + System.Environment.NewLine + gpmemberextension;
+                            gesamtmemberextension = gesamtmemberextension.Trim() + System.Environment.NewLine + gpmemberextension;
                         }
                     
                 }
@@ -913,7 +913,7 @@ namespace ZallaVan.Module.Dokumentation
                         SetFieldWithRename(form, "Text20", gesamtgpinboundtrunk, gpextensionNumber);
                         SetFieldWithRename(form, "Text21", gesamtgpinboundextension, gpextensionNumber);
                         SetFieldWithRename(form, "Text22", gesamtmembername, gpextensionNumber);
-                        SetFieldWithRename(form, "Text23", gesamtmembeextension, gpextensionNumber);
+                        SetFieldWithRename(form, "Text23", gesamtmemberextension, gpextensionNumber);
                         SetFieldWithRename(form, "Text25", gptimeoutdelay, gpextensionNumber);
                         SetFieldWithRename(form, "Text24", gptimeoutdestination, gpextensionNumber);
 
@@ -982,7 +982,7 @@ namespace ZallaVan.Module.Dokumentation
         public string adminSignalJoinLeave { get; set; }
         public string permanentlyMute { get; set; }
         public string userAnnounceUserCount { get; set; }
-        public string userAnnounceJoinsLeavesd { get; set; }
+        public string userAnnounceJoinsLeaves { get; set; }
         public string userSignalJoinLeave { get; set; }
         public string musicIfSingleUser { get; set; }
         public string userPIN { get; set; }
@@ -1164,7 +1164,7 @@ namespace ZallaVan.Module.Dokumentation
 
                         if (d.name == "userAnnounceJoinsLeaves")
                         {
-                            userAnnounceJoinsLeavesd = d.value.ToString().Trim();
+                            userAnnounceJoinsLeaves = d.value.ToString().Trim();
                         }
                         if (d.name == "userAnnounceUserCount")
                         {

@@ -145,7 +145,7 @@ namespace ZallaVan.Module.Dokumentation
                         // "Nein" and "true" becomes "Ja".
                         SetCheckboxField(form, "Kontrollkästchen35", userSignalJoinLeave, code);
                         SetCheckboxField(form, "Kontrollkästchen36", userAnnounceUserCount, code);
-                        SetCheckboxField(form, "Kontrollkästchen37", userAnnounceJoinsLeavesd, code);
+                        SetCheckboxField(form, "Kontrollkästchen37", userAnnounceJoinsLeaves, code);
                         SetCheckboxField(form, "Kontrollkästchen38", permanentlyMute, code);
                         SetCheckboxField(form, "Kontrollkästchen39", adminSignalJoinLeave, code);
                         SetCheckboxField(form, "Kontrollkästchen40", adminAnnounceUserCount, code);

@@ -46,8 +46,8 @@ namespace ZallaVan.Module.Dokumentation
                     gesamtpenalty = "";
                     destinationtimeout = "";
                     timeoutdelay = "";
-                    joinemtpydestination = "";
-                    joinemtpy = "";
+                    joinemptydestination = "";
+                    joinempty = "";
                     wartedirection = "";
                     ansage1 = "";
                     ansage2 = "";
@@ -527,7 +527,7 @@ namespace ZallaVan.Module.Dokumentation
                             // wartes is not "J" here unless a previous zielnameauslesen call failed before
                             // clearing it, so zielnameauslesen normally writes destinationontimeout2. ue still
                             // holds whatever the time-control code last set, so zielnameauslesen may also
-                            // overwrite destinationallowd or destinationdenied.
+                            // overwrite destinationallowed or destinationdenied.
                             zielnameauslesen(str.Trim());
                         }
                         else
@@ -625,7 +625,7 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         if (wartes == "J")
                         {
-                            joinemtpydestination = (datum.value).ToString();
+                            joinemptydestination = (datum.value).ToString();
                         }
                         else
                         {
@@ -633,7 +633,7 @@ namespace ZallaVan.Module.Dokumentation
                         }
                         if (ue == "allow")
                         {
-                            destinationallowd = datum.value.ToString();
+                            destinationallowed = datum.value.ToString();
                         }
                         else if (ue == "denied")
                         {
@@ -652,7 +652,7 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         public string ue { get; set; }
-        public string destinationallowd { get; set; }
+        public string destinationallowed { get; set; }
         public string destinationdenied { get; set; }
         public string innerhalb { get; set; }
         public string ausserhalb { get; set; }
@@ -660,7 +660,7 @@ namespace ZallaVan.Module.Dokumentation
         /// <summary>
         /// When joinEmpty is true, the destination text is a fixed placeholder. Otherwise the
         /// rejection target is resolved through zielnameauslesen with wartes set to "J", so the name lands in
-        /// joinemtpydestination.
+        /// joinemptydestination.
         /// </summary>
         public void destinationonreject(string code)
         {
@@ -686,10 +686,10 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         // Lower-cased so the comparison and the later ToJaNein conversion see
                         // "true"/"false" regardless of the JSON boolean's casing.
-                        joinemtpy = datum.value.ToString().Trim().ToLower();
-                        if (joinemtpy == "true")
+                        joinempty = datum.value.ToString().Trim().ToLower();
+                        if (joinempty == "true")
                         {
-                            joinemtpydestination = "Kein Aktion";
+                            joinemptydestination = "Kein Aktion";
                         }
                         else
                         {
@@ -765,7 +765,7 @@ namespace ZallaVan.Module.Dokumentation
 								SetFieldWithRename(form1, "Text30", gesamtpenalty, code);
 								SetFieldWithRename(form1, "Text31", timeoutdelay, code);
 								SetFieldWithRename(form1, "Text32", destinationontimeout2, code);
-								SetFieldWithRename(form1, "Text33", joinemtpydestination, code);
+								SetFieldWithRename(form1, "Text33", joinemptydestination, code);
 								SetFieldWithRename(form1, "Text34", wartedirection, code);
 								SetFieldWithRename(form1, "Text35", ansage1, code);
 								SetFieldWithRename(form1, "Text36", ansage2, code);
@@ -779,8 +779,8 @@ namespace ZallaVan.Module.Dokumentation
 								SetFieldWithRename(form1, "Text44", warteretryTimeout, code);
 								SetFieldWithRename(form1, "Text45", wartememberWrapUpTime, code);
 								// Checkbox values are converted to the form's yes/no states;
-								// joinemtpy is already lower-cased for this.
-								SetFieldWithRename(form1, "Kontrollkästchen48", ToJaNein(joinemtpy), code);
+								// joinempty is already lower-cased for this.
+								SetFieldWithRename(form1, "Kontrollkästchen48", ToJaNein(joinempty), code);
 								SetFieldWithRename(form1, "Kontrollkästchen47", ToJaNein(wartereportHoldTime), code);
 
                             }
@@ -952,7 +952,7 @@ namespace ZallaVan.Module.Dokumentation
                     // Cleared so the fallback from list column 2 below applies when the response
                     // has no extensionNumber, and so a missing destination link stays empty.
                     extensionNumber = "";
-                    destinationallowd = "";
+                    destinationallowed = "";
                     destinationdenied = "";
                     URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/time-control-services/" + zeitsteuerungsnummer + "?_offset=0&_pagesize=150000";
                     UpdateProgress(index + 1, $"Verarbeite Zeitsteuerung: {zeitsteuerungsname} (Code: {zeitsteuerungsnummer})");
@@ -1134,7 +1134,7 @@ namespace ZallaVan.Module.Dokumentation
                             }
                             else
                             {
-                                destinationallowd = newvalue;
+                                destinationallowed = newvalue;
                             }
 						}
                         if (link.rel == "destinationIfDenied")
@@ -1270,7 +1270,7 @@ namespace ZallaVan.Module.Dokumentation
                 { "BisUhrzeit", totimeofday?.Trim() },
                 { "Region", region },
                 { "Zeitzone", timezone?.Trim() },
-                { "ZielErlaubt", destinationallowd },
+                { "ZielErlaubt", destinationallowed },
                 { "ZielVerweigert", destinationdenied },
                 { "TageErlaubt", erlaubt.Trim() },
                 { "TageVerweigert", verweigert.Trim() },

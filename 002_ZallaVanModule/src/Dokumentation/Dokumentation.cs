@@ -574,14 +574,14 @@ namespace ZallaVan.Module.Dokumentation
         public string devicetype { get; set; }
         public string devicemaster { get; set; }
         public string timeoutdelay { get; set; }
-        public string joinemtpydestination { get; set; }
+        public string joinemptydestination { get; set; }
         public string destinationtimeout { get; set; }
         public string wartetrunk { get; set; }
         public string ansage2 { get; set; }
         public string ansage3 { get; set; }
         public string ansage4 { get; set; }
         public string ansage1 { get; set; }
-        public string joinemtpy { get; set; }
+        public string joinempty { get; set; }
         public string wartetrunkexten { get; set; }
 
         public string gesamtpenalty { get; set; }
