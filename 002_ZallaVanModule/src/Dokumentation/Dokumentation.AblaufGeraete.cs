@@ -888,7 +888,7 @@ namespace ZallaVan.Module.Dokumentation
                     {
                         try
                         {
-                        Ueberwachung = "";
+                        Mobilteilkennung = "";
                         // mac adresse für api
                         macadresse = geraetelist.Items[i].SubItems[3].Text.Trim();
                         // Type zur mac adresse
@@ -902,7 +902,7 @@ namespace ZallaVan.Module.Dokumentation
                             // "J" marks the current row as a handset so the site-option and PDF
                             // steps are skipped for it below. The flag is cleared again after that
                             // check.
-                            Ueberwachung = "J";
+                            Mobilteilkennung = "J";
 
                             string[] teile = macadresse.Split(new char[] { '-' });
 
@@ -1071,9 +1071,9 @@ namespace ZallaVan.Module.Dokumentation
 
                         // die echten daten in der Geräte-Tabelle hinzufügen
                         devicefunktionenlist.Items.Add(new ListViewItem(new string[] { deviceType.Trim(), firmware.Replace("%20"," "), deviceId.Trim(), deviceextension.Trim(), sipUsername, created, deactivated, devicelinksite }));
-                        if (Ueberwachung == "J")
+                        if (Mobilteilkennung == "J")
                         {
-                            Ueberwachung = "";
+                            Mobilteilkennung = "";
                         }
                         else
                         {

@@ -61,7 +61,7 @@ namespace ZallaVan.Module.Dokumentation
                     warteretryTimeout = "";
                     wartememberWrapUpTime = "";
                     wartereportHoldTime = "";
-                    wartes = "";
+                    warteablehnung = "";
                     // The list row supplies a fallback name and the extension; a "name" entry in
                     // the API data below overwrites the name.
                     wartename = listView5.Items[index].SubItems[0].Text.Trim();
@@ -524,8 +524,8 @@ namespace ZallaVan.Module.Dokumentation
                         bool isInt = Int32.TryParse(newvalue, out int number);
                         if (isInt == true)
                         {
-                            // wartes is not "J" here unless a previous zielnameauslesen call failed before
-                            // clearing it, so zielnameauslesen normally writes destinationontimeout2. ue still
+                            // warteablehnung is not "J" here unless a previous zielnameauslesen call failed before
+                            // clearing it, so zielnameauslesen normally writes destinationontimeout2. zeitzielart still
                             // holds whatever the time-control code last set, so zielnameauslesen may also
                             // overwrite destinationallowed or destinationdenied.
                             zielnameauslesen(str.Trim());
@@ -596,9 +596,9 @@ namespace ZallaVan.Module.Dokumentation
             }
         }
         /// <summary>
-        /// Resolves a target link to its name. The shared flags choose the destination: wartes ==
-        /// "J" means join-empty rejection, otherwise timeout; ue selects allowed or denied. Callers
-        /// must set these flags immediately before the call. wartes is cleared only on success.
+        /// Resolves a target link to its name. The shared flags choose the destination: warteablehnung ==
+        /// "J" means join-empty rejection, otherwise timeout; zeitzielart selects allowed or denied. Callers
+        /// must set these flags immediately before the call. warteablehnung is cleared only on success.
         /// </summary>
         public void zielnameauslesen(string link)
         {
@@ -623,7 +623,7 @@ namespace ZallaVan.Module.Dokumentation
                 {
                     if (datum.name == "name")
                     {
-                        if (wartes == "J")
+                        if (warteablehnung == "J")
                         {
                             joinemptydestination = (datum.value).ToString();
                         }
@@ -631,11 +631,11 @@ namespace ZallaVan.Module.Dokumentation
                         {
                             destinationontimeout2 = (datum.value).ToString();
                         }
-                        if (ue == "allow")
+                        if (zeitzielart == "allow")
                         {
                             destinationallowed = datum.value.ToString();
                         }
-                        else if (ue == "denied")
+                        else if (zeitzielart == "denied")
                         {
                             destinationdenied = datum.value.ToString();
                         }
@@ -644,22 +644,22 @@ namespace ZallaVan.Module.Dokumentation
                     }
                 }
 
-                wartes = "";
+                warteablehnung = "";
             }
             catch (Exception)
             {
 
             }
         }
-        public string ue { get; set; }
+        public string zeitzielart { get; set; }
         public string destinationallowed { get; set; }
         public string destinationdenied { get; set; }
         public string innerhalb { get; set; }
         public string ausserhalb { get; set; }
-        public string wartes { get; set; }
+        public string warteablehnung { get; set; }
         /// <summary>
         /// When joinEmpty is true, the destination text is a fixed placeholder. Otherwise the
-        /// rejection target is resolved through zielnameauslesen with wartes set to "J", so the name lands in
+        /// rejection target is resolved through zielnameauslesen with warteablehnung set to "J", so the name lands in
         /// joinemptydestination.
         /// </summary>
         public void destinationonreject(string code)
@@ -698,7 +698,7 @@ namespace ZallaVan.Module.Dokumentation
                                 if (link.rel == "destinationOnRejection")
                                 {
                                     string href = link.href.ToString();
-                                    wartes = "J";
+                                    warteablehnung = "J";
                                     zielnameauslesen(href);
                                 }
                             }
@@ -924,7 +924,7 @@ namespace ZallaVan.Module.Dokumentation
         public string evaluationStrategy { get; set; }
         public string fromDay { get; set; }
         public string fromTimeofDay { get; set; }
-        public string today { get; set; }
+        public string toDay { get; set; }
         public string totimeofday { get; set; }
         public string timezone { get; set; }
         public string referralallowed { get; set; }
@@ -1013,7 +1013,7 @@ namespace ZallaVan.Module.Dokumentation
                         }
                         if (words[0] == "toDay")
                         {
-                            today = words[1];
+                            toDay = words[1];
                         }
                         if (words[0] == "toTimeOfDay")
                         {
@@ -1119,7 +1119,7 @@ namespace ZallaVan.Module.Dokumentation
                     }
 
                     // As in timeoutwarte, numeric link ends are resolved to names through zielnameauslesen with
-                    // ue selecting the target field; other link ends are used literally.
+                    // zeitzielart selecting the target field; other link ends are used literally.
                     foreach (Klaase.zeit.Link link in rootobject.links)
                     {
                         if (link.rel == "destinationIfAllowed")
@@ -1129,7 +1129,7 @@ namespace ZallaVan.Module.Dokumentation
                             bool isInt = Int32.TryParse(newvalue, out int number);
                             if (isInt == true)
                             {
-								ue = "allow";
+								zeitzielart = "allow";
                                 zielnameauslesen(link.href.Trim());
                             }
                             else
@@ -1144,7 +1144,7 @@ namespace ZallaVan.Module.Dokumentation
                             bool isInt = Int32.TryParse(newvalue, out int number);
                             if (isInt == true)
                             {
-                                ue = "denied";
+                                zeitzielart = "denied";
                                 zielnameauslesen(link.href.Trim());
                             }
                             else
@@ -1266,7 +1266,7 @@ namespace ZallaVan.Module.Dokumentation
                 { "Auswertung", evaluationStrategy?.Trim() },
                 { "VonTag", fromDay?.Trim() },
                 { "VonUhrzeit", fromTimeofDay?.Trim() },
-                { "BisTag", today?.Trim() },
+                { "BisTag", toDay?.Trim() },
                 { "BisUhrzeit", totimeofday?.Trim() },
                 { "Region", region },
                 { "Zeitzone", timezone?.Trim() },

@@ -498,7 +498,7 @@ namespace ZallaVan.Module.Dokumentation
         public string deviceId { get; set; }
         public string deviceType { get; set; }
         public string extension { get; set; }
-        public string Ueberwachung { get; set; }
+        public string Mobilteilkennung { get; set; }
         public string site { get; set; }
         public string dialPrefix { get; set; }
         public string language { get; set; }
