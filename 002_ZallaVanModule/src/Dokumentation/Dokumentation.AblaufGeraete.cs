@@ -213,14 +213,14 @@ namespace ZallaVan.Module.Dokumentation
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] Quellemd5 = Encoding.UTF8.GetBytes(hashstring);
             byte[] Zielmd5 = md5.ComputeHash(Quellemd5);
-            StringBuilder md5password = new StringBuilder();
+            StringBuilder md5hex = new StringBuilder();
             for (int i = 0; i < Zielmd5.Length; i++)
             {
-                md5password.Append(Zielmd5[i].ToString("x2"));
+                md5hex.Append(Zielmd5[i].ToString("x2"));
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5password.ToString();
+            sbstring = md5hex.ToString();
             // The "r" format gives an RFC 1123 date in UTC, for example "Mon, 03 Feb 2025 14:05:09
             // GMT". The same zeit value must go out with the request, otherwise the signature
             // cannot match.
@@ -228,14 +228,14 @@ namespace ZallaVan.Module.Dokumentation
             byte[] key = Encoding.Default.GetBytes(SecretKey);
             // The signed text is five lines joined by "\n": method, body MD5, content type, date
             // and path. The order and separators have to match what the server recomputes.
-            string zu_hashner_text = methodepost + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodepost + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
             // HMAC-SHA1 keyed with SecretKey in the system default encoding. The digest is 20
             // bytes, so its Base64 form is always 28 characters.
-            var hmacharmonie = new HMACSHA1(key);
-            var sbuffe5 = Encoding.Default.GetBytes(zu_hashner_text);
-            var passbyte51 = hmacharmonie.ComputeHash(sbuffe5);
-            bytesumgewandelt = Convert.ToBase64String(passbyte51);
+            var hmac = new HMACSHA1(key);
+            var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
+            var signatur = hmac.ComputeHash(textbytes);
+            bytesumgewandelt = Convert.ToBase64String(signatur);
         }
 
 
@@ -248,22 +248,22 @@ namespace ZallaVan.Module.Dokumentation
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] Quellemd5 = Encoding.UTF8.GetBytes(hashstring);
             byte[] Zielmd5 = md5.ComputeHash(Quellemd5);
-            StringBuilder md5password = new StringBuilder();
+            StringBuilder md5hex = new StringBuilder();
             for (int i = 0; i < Zielmd5.Length; i++)
             {
-                md5password.Append(Zielmd5[i].ToString("x2"));
+                md5hex.Append(Zielmd5[i].ToString("x2"));
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5password.ToString();
+            sbstring = md5hex.ToString();
             zeit = string.Format("{0:r}", DateTime.Now.ToUniversalTime());
             byte[] key = Encoding.Default.GetBytes(SecretKey);
-            string zu_hashner_text = methodeput + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodeput + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
-            var hmacharmonie = new HMACSHA1(key);
-            var sbuffe5 = Encoding.Default.GetBytes(zu_hashner_text);
-            var passbyte51 = hmacharmonie.ComputeHash(sbuffe5);
-            bytesumgewandelt = Convert.ToBase64String(passbyte51);
+            var hmac = new HMACSHA1(key);
+            var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
+            var signatur = hmac.ComputeHash(textbytes);
+            bytesumgewandelt = Convert.ToBase64String(signatur);
         }
 
         /// <summary>
@@ -278,24 +278,24 @@ namespace ZallaVan.Module.Dokumentation
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] Quellemd5 = Encoding.UTF8.GetBytes(post);
             byte[] Zielmd5 = md5.ComputeHash(Quellemd5);
-            StringBuilder md5password = new StringBuilder();
+            StringBuilder md5hex = new StringBuilder();
             for (int i = 0; i < Zielmd5.Length; i++)
             {
-                md5password.Append(Zielmd5[i].ToString("x2"));
+                md5hex.Append(Zielmd5[i].ToString("x2"));
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5password.ToString();
+            sbstring = md5hex.ToString();
             zeit = string.Format("{0:r}", DateTime.Now.ToUniversalTime());
             byte[] key = Encoding.Default.GetBytes(SecretKey);
             // Uses methodeget and the current URLerweiterung, so it has to run after the path is
             // set for each request.
-            string zu_hashner_text = methodeget + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodeget + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
-            var hmacharmonie = new HMACSHA1(key);
-            var sbuffe5 = Encoding.Default.GetBytes(zu_hashner_text);
-            var passbyte51 = hmacharmonie.ComputeHash(sbuffe5);
-            bytesumgewandelt = Convert.ToBase64String(passbyte51);
+            var hmac = new HMACSHA1(key);
+            var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
+            var signatur = hmac.ComputeHash(textbytes);
+            bytesumgewandelt = Convert.ToBase64String(signatur);
         }
 
         /// <summary>
