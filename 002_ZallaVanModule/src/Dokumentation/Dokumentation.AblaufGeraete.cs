@@ -1056,8 +1056,8 @@ namespace ZallaVan.Module.Dokumentation
                                 // Firmware is the last path segment of the link, for example
                                 // ".../firmware/v1%202" becomes "v1%202". The %20 is turned into a
                                 // space when the row is added.
-                                string[] firmwarelange = link.href.Split(new char[] { '/' });
-                                firmware = firmwarelange[firmwarelange.Length - 1];
+                                string[] firmwareteile = link.href.Split(new char[] { '/' });
+                                firmware = firmwareteile[firmwareteile.Length - 1];
                             }
                             // Site auslesen
                             if (link.rel == "site")
@@ -1318,11 +1318,11 @@ namespace ZallaVan.Module.Dokumentation
                         // catch.
                         if (link.href.Substring(0, 1) == "/")
                         {
-                            string[] timezone = link.href.Split(new char[] { '/' });
-                            string[] timezone1 = timezone[timezone.Length - 1].Split(new char[] { '.' });
+                            string[] pfadteile = link.href.Split(new char[] { '/' });
+                            string[] zonenteile = pfadteile[pfadteile.Length - 1].Split(new char[] { '.' });
                             
-                            regiongeraete = timezone1[0];
-                            timezonegeraete = timezone1[timezone1.Length - 1];
+                            regiongeraete = zonenteile[0];
+                            timezonegeraete = zonenteile[zonenteile.Length - 1];
                         }
                         else
                         {

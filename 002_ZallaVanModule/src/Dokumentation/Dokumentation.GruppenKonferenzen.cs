@@ -370,7 +370,7 @@ namespace ZallaVan.Module.Dokumentation
                     // The next offset is worked out before the items are read, but it is stored
                     // only after the whole page and the recomputed lists are done. An exception
                     // part way through the page therefore leaves offset unchanged.
-                    int ofst = Convert.ToInt32(offset) + 100;
+                    int naechsteroffset = Convert.ToInt32(offset) + 100;
 
 
 
@@ -462,7 +462,7 @@ namespace ZallaVan.Module.Dokumentation
                         }
                     }
 
-                    offset = ofst.ToString();
+                    offset = naechsteroffset.ToString();
 
 
                 }

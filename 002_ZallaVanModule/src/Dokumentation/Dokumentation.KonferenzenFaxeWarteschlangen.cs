@@ -1066,7 +1066,7 @@ namespace ZallaVan.Module.Dokumentation
                             int n = 0;
                             // The next offset is computed before the page is processed and is
                             // stored only after the page succeeds.
-                            int x = Convert.ToInt32(offset) + 100;
+                            int naechsteroffset = Convert.ToInt32(offset) + 100;
                             while (n < json1.items.Count())
                             {
                                 foreach (var datum in json1.items[n].data)
@@ -1147,7 +1147,7 @@ namespace ZallaVan.Module.Dokumentation
                             }
                             // Advancing the offset here keeps a failed page from being skipped
                             // silently. An exception ends paging through the empty catch.
-                            offset = x.ToString();
+                            offset = naechsteroffset.ToString();
                         }
                         else
                         {

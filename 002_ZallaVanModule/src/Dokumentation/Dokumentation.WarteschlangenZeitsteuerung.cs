@@ -1044,8 +1044,8 @@ namespace ZallaVan.Module.Dokumentation
                                     // prefix, not exact text.
                                     if (foundItem == null)
                                     {
-                                        string doos = data2.Replace("\\", "").Replace('"', ' ');
-                                        if (doos == "")
+                                        string datumtext = data2.Replace("\\", "").Replace('"', ' ');
+                                        if (datumtext == "")
                                         {
                                             continue;
                                         }
@@ -1054,14 +1054,14 @@ namespace ZallaVan.Module.Dokumentation
                                             // Past dates are dropped, so only dates from today
                                             // onward are listed. An unparsable fragment throws and
                                             // aborts the whole zeitdaten loop.
-                                            if (Convert.ToDateTime(doos) < DateTime.Today)
+                                            if (Convert.ToDateTime(datumtext) < DateTime.Today)
                                             {
                                                 continue;
                                             }
                                             else
                                             {
-                                                string doo = data2.Replace("\"", "").Trim();
-                                                listView7.Items.Add(doo.Trim());
+                                                string tag = data2.Replace("\"", "").Trim();
+                                                listView7.Items.Add(tag.Trim());
                                             }
                                         }
                                     }
@@ -1086,24 +1086,24 @@ namespace ZallaVan.Module.Dokumentation
                                 var foundItem = listView8.FindItemWithText(data2);
                                 if (foundItem == null)
                                 {
-                                    string doos = data2.Replace("\\", "").Replace('"', ' ');
-                                    if (doos == "")
+                                    string datumtext = data2.Replace("\\", "").Replace('"', ' ');
+                                    if (datumtext == "")
                                     {
                                         continue;
                                     }
                                     else
                                     {
-                                        if (Convert.ToDateTime(doos) < DateTime.Today)
+                                        if (Convert.ToDateTime(datumtext) < DateTime.Today)
                                         {
                                             continue;
                                         }
                                         else
                                         {
-                                            string doo = data2.Replace("\"", "").Trim();
-                                            DateTime doo2 = DateTime.Parse((doo.Trim()));
+                                            string tag = data2.Replace("\"", "").Trim();
+                                            DateTime tagesdatum = DateTime.Parse((tag.Trim()));
                                             // Denied dates are normalized to dd.MM.yyyy, while
                                             // allowed dates are added as their raw text.
-                                            listView8.Items.Add(doo2.ToString("dd.MM.yyyy"));
+                                            listView8.Items.Add(tagesdatum.ToString("dd.MM.yyyy"));
                                         }
                                     }
                                 }
