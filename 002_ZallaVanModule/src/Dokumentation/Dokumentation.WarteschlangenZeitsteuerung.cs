@@ -515,11 +515,10 @@ namespace ZallaVan.Module.Dokumentation
                 {
                     if (link.rel == "destinationOnTimeout")
                     {
-                        string str = link.href;
                         // The last path segment decides the kind of target: a number is a target
                         // id resolved by zielnameauslesen to its name, anything else is used literally as the
                         // destination.
-                        string[] newlastlink = str.Split('/');
+                        string[] newlastlink = link.href.Split('/');
                         string newvalue = newlastlink[newlastlink.Length - 1];
                         bool isInt = Int32.TryParse(newvalue, out int number);
                         if (isInt == true)
@@ -528,7 +527,7 @@ namespace ZallaVan.Module.Dokumentation
                             // clearing it, so zielnameauslesen normally writes destinationontimeout2. zeitzielart still
                             // holds whatever the time-control code last set, so zielnameauslesen may also
                             // overwrite destinationallowed or destinationdenied.
-                            zielnameauslesen(str.Trim());
+                            zielnameauslesen(link.href.Trim());
                         }
                         else
                         {
