@@ -807,11 +807,11 @@ namespace ZallaVan.Module.Dokumentation
         public string gpdesttype { get; set; }
 
 
-        public void destination(string url2)
+        public void destination(string link)
         {
             try
             {
-                URLerweiterung = url2.Trim();
+                URLerweiterung = link.Trim();
                 gpdestname = "";
                 gpdestextension = "";
                 gpdesttype = "";

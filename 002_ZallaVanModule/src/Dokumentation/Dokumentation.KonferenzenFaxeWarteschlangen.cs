@@ -447,18 +447,18 @@ namespace ZallaVan.Module.Dokumentation
                             if (blacklist == "0")
                             {
                                 blacklist = "/api/customers/" + KundenAnlage + "/0";
-                                black(blacklist);
+                                blacklistprofilauslesen(blacklist);
                             }
                             else
                             {
-                                black(blacklist);
+                                blacklistprofilauslesen(blacklist);
                             }
 
                         }
                         if (link1.rel == "outboundTrunkNumbers")
                         {
                             string out2 = link1.href.ToString().Trim();
-                            outbound2(out2);
+                            faxoutboundnummern(out2);
 
                         }
                         if (link1.rel=="timezone")
@@ -618,7 +618,7 @@ namespace ZallaVan.Module.Dokumentation
         /// outboundtrunk and outboundext, newest first. Both fields are cleared first, and an
         /// exception leaves what was collected so far.
         /// </summary>
-        public void outbound2(string link)
+        public void faxoutboundnummern(string link)
         {
             try
             {
@@ -795,7 +795,7 @@ namespace ZallaVan.Module.Dokumentation
         /// Reads the linked profile and keeps its name in berechtigung. On failure the previous
         /// value is kept.
         /// </summary>
-        public void black(string link)
+        public void blacklistprofilauslesen(string link)
         {
             try
             {
