@@ -212,7 +212,7 @@ namespace ZallaVan.Module.Dokumentation
                 Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<Klasse2.Rootobject>(jsonResponse);
 
                 WebResponse response1 = request.GetResponse();
-                string strtext = "";
+                string dateiname = "";
                 for (int i = 0; i < response1.Headers.Count; i++)
                 {
                     if (response.Headers.Keys[i] == "Content-Disposition")
@@ -221,12 +221,12 @@ namespace ZallaVan.Module.Dokumentation
                         // Splitting on '"' puts the quoted file name at index 1, e.g. attachment;
                         // filename="x.wav" gives x.wav. A header without quotes throws here and
                         // the catch leaves the field empty.
-                        string[] strarray = (response.Headers[i]).Split('"');
-                        strtext = strarray[1];
+                        string[] teile = (response.Headers[i]).Split('"');
+                        dateiname = teile[1];
                     }
                 }
 
-                ansage1 = strtext;
+                ansage1 = dateiname;
                 response1.Close();
             }
             catch (Exception)
@@ -258,18 +258,18 @@ namespace ZallaVan.Module.Dokumentation
                 Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<Klasse2.Rootobject>(jsonResponse);
 
                 WebResponse response1 = request.GetResponse();
-                string strtext = "";
+                string dateiname = "";
                 for (int i = 0; i < response1.Headers.Count; i++)
                 {
                     if (response.Headers.Keys[i] == "Content-Disposition")
                     {
 
-                        string[] strarray = (response.Headers[i]).Split('"');
-                        strtext = strarray[1];
+                        string[] teile = (response.Headers[i]).Split('"');
+                        dateiname = teile[1];
                     }
                 }
 
-                ansage2 = strtext;
+                ansage2 = dateiname;
                 response1.Close();
             }
             catch (Exception)
@@ -301,18 +301,18 @@ namespace ZallaVan.Module.Dokumentation
                 Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<Klasse2.Rootobject>(jsonResponse);
 
                 WebResponse response1 = request.GetResponse();
-                string strtext = "";
+                string dateiname = "";
                 for (int i = 0; i < response1.Headers.Count; i++)
                 {
                     if (response.Headers.Keys[i] == "Content-Disposition")
                     {
 
-                        string[] strarray = (response.Headers[i]).Split('"');
-                        strtext = strarray[1];
+                        string[] teile = (response.Headers[i]).Split('"');
+                        dateiname = teile[1];
                     }
                 }
 
-                ansage4 = strtext;
+                ansage4 = dateiname;
                 response1.Close();
             }
             catch (Exception)
@@ -342,18 +342,18 @@ namespace ZallaVan.Module.Dokumentation
                 response.Close();
 
                 WebResponse response1 = request.GetResponse();
-                string strtext = "";
+                string dateiname = "";
                 for (int i = 0; i < response1.Headers.Count; i++)
                 {
                     if (response.Headers.Keys[i] == "Content-Disposition")
                     {
 
-                        string[] strarray = (response.Headers[i]).Split('"');
-                        strtext = strarray[1];
+                        string[] teile = (response.Headers[i]).Split('"');
+                        dateiname = teile[1];
                     }
                 }
 
-                ansage3 = strtext;
+                ansage3 = dateiname;
                 response1.Close();
             }
             catch (Exception)
@@ -518,8 +518,8 @@ namespace ZallaVan.Module.Dokumentation
                         // The last path segment decides the kind of target: a number is a target
                         // id resolved by zielnameauslesen to its name, anything else is used literally as the
                         // destination.
-                        string[] newlastlink = link.href.Split('/');
-                        string newvalue = newlastlink[newlastlink.Length - 1];
+                        string[] pfadteile = link.href.Split('/');
+                        string newvalue = pfadteile[pfadteile.Length - 1];
                         bool isInt = Int32.TryParse(newvalue, out int number);
                         if (isInt == true)
                         {
