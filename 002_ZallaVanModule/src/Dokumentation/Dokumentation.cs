@@ -251,8 +251,8 @@ namespace ZallaVan.Module.Dokumentation
                     }
 
                     string kundenAnlage = kunde.Substring(0, trenner);
-                    string reststck = kunde.Substring(trenner);
-                    return NeueApiPfad + "/tenants/" + kundenAnlage + reststck;
+                    string reststueck = kunde.Substring(trenner);
+                    return NeueApiPfad + "/tenants/" + kundenAnlage + reststueck;
                 }
 
                 return pfad;
@@ -274,8 +274,8 @@ namespace ZallaVan.Module.Dokumentation
                     }
 
                     string kundenAnlage = mandant.Substring(0, trenner);
-                    string reststck = mandant.Substring(trenner);
-                    return "/api/customers/" + kundenAnlage + reststck;
+                    string reststueck = mandant.Substring(trenner);
+                    return "/api/customers/" + kundenAnlage + reststueck;
                 }
 
                 return pfad;
