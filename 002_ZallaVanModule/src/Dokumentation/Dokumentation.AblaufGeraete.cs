@@ -203,7 +203,7 @@ namespace ZallaVan.Module.Dokumentation
 
         /// <summary>
         /// Builds the signature for a POST request. hashstring is the request body: its MD5 as
-        /// lowercase hex goes into the signed text. The result lands in bytesumgewandelt.
+        /// lowercase hex goes into the signed text. The result lands in signatur.
         /// URLerweiterung must already hold the target path, because it is the last line of the
         /// signed text.
         /// </summary>
@@ -220,7 +220,7 @@ namespace ZallaVan.Module.Dokumentation
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5hex.ToString();
+            contentMd5 = md5hex.ToString();
             // The "r" format gives an RFC 1123 date in UTC, for example "Mon, 03 Feb 2025 14:05:09
             // GMT". The same zeit value must go out with the request, otherwise the signature
             // cannot match.
@@ -228,14 +228,14 @@ namespace ZallaVan.Module.Dokumentation
             byte[] key = Encoding.Default.GetBytes(SecretKey);
             // The signed text is five lines joined by "\n": method, body MD5, content type, date
             // and path. The order and separators have to match what the server recomputes.
-            string zu_hashender_text = methodepost + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodepost + "\n" + contentMd5 + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
             // HMAC-SHA1 keyed with SecretKey in the system default encoding. The digest is 20
             // bytes, so its Base64 form is always 28 characters.
             var hmac = new HMACSHA1(key);
             var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
-            var signatur = hmac.ComputeHash(textbytes);
-            bytesumgewandelt = Convert.ToBase64String(signatur);
+            var signaturBytes = hmac.ComputeHash(textbytes);
+            signatur = Convert.ToBase64String(signaturBytes);
         }
 
 
@@ -255,15 +255,15 @@ namespace ZallaVan.Module.Dokumentation
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5hex.ToString();
+            contentMd5 = md5hex.ToString();
             zeit = string.Format("{0:r}", DateTime.Now.ToUniversalTime());
             byte[] key = Encoding.Default.GetBytes(SecretKey);
-            string zu_hashender_text = methodeput + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodeput + "\n" + contentMd5 + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
             var hmac = new HMACSHA1(key);
             var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
-            var signatur = hmac.ComputeHash(textbytes);
-            bytesumgewandelt = Convert.ToBase64String(signatur);
+            var signaturBytes = hmac.ComputeHash(textbytes);
+            signatur = Convert.ToBase64String(signaturBytes);
         }
 
         /// <summary>
@@ -285,17 +285,17 @@ namespace ZallaVan.Module.Dokumentation
             }
 
             //Start HMAC Coding with SecretKey
-            sbstring = md5hex.ToString();
+            contentMd5 = md5hex.ToString();
             zeit = string.Format("{0:r}", DateTime.Now.ToUniversalTime());
             byte[] key = Encoding.Default.GetBytes(SecretKey);
             // Uses methodeget and the current URLerweiterung, so it has to run after the path is
             // set for each request.
-            string zu_hashender_text = methodeget + "\n" + sbstring + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
+            string zu_hashender_text = methodeget + "\n" + contentMd5 + "\n" + contenttype + "\n" + zeit + "\n" + URLerweiterung;
 
             var hmac = new HMACSHA1(key);
             var textbytes = Encoding.Default.GetBytes(zu_hashender_text);
-            var signatur = hmac.ComputeHash(textbytes);
-            bytesumgewandelt = Convert.ToBase64String(signatur);
+            var signaturBytes = hmac.ComputeHash(textbytes);
+            signatur = Convert.ToBase64String(signaturBytes);
         }
 
         /// <summary>

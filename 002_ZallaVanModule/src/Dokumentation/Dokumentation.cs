@@ -17,7 +17,7 @@ namespace ZallaVan.Module.Dokumentation
     {
         public string url = ZallaVan.Properties.Settings.Default.AlteApiBasisUrl;
         public string contenttype = "application/Json";
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string ApiKey = Properties.Settings.Default.ApiKey;
         public string SecretKey = Properties.Settings.Default.SecretKey;
         public string Anlage = "";
@@ -26,7 +26,7 @@ namespace ZallaVan.Module.Dokumentation
         public string methodepost = "POST";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
         public string SKNummer = Properties.Settings.Default.SKNummer;
         private readonly object _tokenLock = new object();
         private string _accessToken = string.Empty;

@@ -62,7 +62,7 @@ namespace ZallaVan.Module.Gruppe
 
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string Anlage = "";
         public string methodeget = "GET";
         public string methodeput = "PUT";
@@ -70,7 +70,7 @@ namespace ZallaVan.Module.Gruppe
         public string methodedel = "DELETE";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
 
         private string _accessToken = string.Empty;
         private DateTime _accessTokenGueltigBisUtc = DateTime.MinValue;
@@ -187,24 +187,24 @@ namespace ZallaVan.Module.Gruppe
         }
 
         /// <summary>
-        /// Fills sbstring, zeit and bytesumgewandelt using the same scheme as
+        /// Fills contentMd5, zeit and signatur using the same scheme as
         /// AlteApiAuthentifizierungSetzen, but signs the URLerweiterung field instead of a path
         /// that is passed in.
         /// </summary>
         private void LegacySignaturVorbereiten(string methode, string body)
         {
-            sbstring = Md5Hex(body ?? String.Empty);
+            contentMd5 = Md5Hex(body ?? String.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
             string stringToSign = methode.ToUpperInvariant() + "\n"
-                + sbstring + "\n"
+                + contentMd5 + "\n"
                 + AlterContentType + "\n"
                 + zeit + "\n"
                 + URLerweiterung;
 
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? String.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
+                signatur = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 

@@ -57,7 +57,7 @@ namespace ZallaVan.Module.Gruppe
 
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string Anlage = "";
         public string methodeget = "GET";
         public string methodeput = "PUT";
@@ -65,7 +65,7 @@ namespace ZallaVan.Module.Gruppe
         public string methodedel = "DELETE";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
 
         // Access-Token-Cache für die neue API.
         private string _accessToken = string.Empty;
@@ -98,22 +98,22 @@ namespace ZallaVan.Module.Gruppe
         }
 
         /// <summary>
-        /// The results land in sbstring, zeit and bytesumgewandelt. URLerweiterung is signed as the
+        /// The results land in contentMd5, zeit and signatur. URLerweiterung is signed as the
         /// path, so it must be set before this is called.
         /// </summary>
         private void LegacySignaturVorbereiten(string methode, string body)
         {
-            sbstring = Md5Hex(body ?? string.Empty);
+            contentMd5 = Md5Hex(body ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
             // The string to sign is method, body MD5 hex, content type, date and path, joined by
             // "\n". The server must be able to rebuild exactly this string from the headers it
             // receives.
-            String stringToSign = methode.ToUpperInvariant() + "\n" + sbstring + "\n" + AlterContentType + "\n" + zeit + "\n" + URLerweiterung;
+            String stringToSign = methode.ToUpperInvariant() + "\n" + contentMd5 + "\n" + AlterContentType + "\n" + zeit + "\n" + URLerweiterung;
 
             // Berechnung des Signatures (Hash) mit HMACSHA1
             using (HMACSHA1 hmacSHA1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
+                signatur = Convert.ToBase64String(hmacSHA1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 

@@ -58,7 +58,7 @@ namespace ZallaVan.Module.Gruppe
 
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string Anlage = "";
         public string methodeget = "GET";
         public string methodeput = "PUT";
@@ -66,7 +66,7 @@ namespace ZallaVan.Module.Gruppe
         public string methodedel = "DELETE";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
 
         private string _accessToken = string.Empty;
         private DateTime _accessTokenGueltigBisUtc = DateTime.MinValue;
@@ -169,23 +169,23 @@ namespace ZallaVan.Module.Gruppe
 
         /// <summary>
         /// This uses the same signing scheme as AlteApiAuthentifizierungSetzen, but signs
-        /// URLerweiterung and leaves the MD5, date and signature in the fields sbstring, zeit and
-        /// bytesumgewandelt.
+        /// URLerweiterung and leaves the MD5, date and signature in the fields contentMd5, zeit and
+        /// signatur.
         /// </summary>
         private void LegacySignaturVorbereiten(string methode, string body)
         {
-            sbstring = Md5Hex(body ?? string.Empty);
+            contentMd5 = Md5Hex(body ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
             string stringToSign = methode.ToUpperInvariant() + "\n" +
-                                sbstring + "\n" +
+                                contentMd5 + "\n" +
                                 AlterContentType + "\n" +
                                 zeit + "\n" +
                                 URLerweiterung;
 
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
+                signatur = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 

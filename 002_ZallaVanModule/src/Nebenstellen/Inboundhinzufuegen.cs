@@ -54,7 +54,7 @@ namespace ZallaVan.Module.Nebenstellen
 
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string ApiKey = Properties.Settings.Default.ApiKey;
         public string SecretKey = Properties.Settings.Default.SecretKey;
         public string Anlage = "";
@@ -64,7 +64,7 @@ namespace ZallaVan.Module.Nebenstellen
         public string methodedelete = "DELETE";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
         public string SKNummer = Properties.Settings.Default.SKNummer;
         public string KundenAnlage = Properties.Settings.Default.KundenAnlage;
 
@@ -104,26 +104,26 @@ namespace ZallaVan.Module.Nebenstellen
         }
 
         /// <summary>
-        /// Builds the legacy signature into sbstring, zeit and bytesumgewandelt, using
+        /// Builds the legacy signature into contentMd5, zeit and signatur, using
         /// URLerweiterung as the signed path, so URLerweiterung must be set before calling this.
         /// </summary>
         private void GenerateHMAC(string hashstring, string methode)
         {
-            sbstring = Md5Hex(hashstring ?? string.Empty);
+            contentMd5 = Md5Hex(hashstring ?? string.Empty);
             // "R" with the invariant culture gives RFC 1123 GMT text with English day and month
             // names on every OS locale.
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
             var stringToSign =
                 methode.ToUpperInvariant() + "\n" +
-                sbstring + "\n" +
+                contentMd5 + "\n" +
                 AlterContentType + "\n" +
                 zeit + "\n" +
                 URLerweiterung;
 
             using (var sha1 = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(sha1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
+                signatur = Convert.ToBase64String(sha1.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 

@@ -38,7 +38,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string offset { get; set; }
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         /// <summary>
         /// Settings are read once when the form is created; later changes are not seen by this
         /// instance.
@@ -53,7 +53,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string datenwandeln { get; set; }
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
         public string SKNummer = ZallaVan.Properties.Settings.Default.SKNummer;
         public string KundenAnlage = ZallaVan.Properties.Settings.Default.KundenAnlage;
         public manuell()
@@ -83,19 +83,19 @@ namespace ZallaVan.Module.Zeitsteuerung
 
         private void GenerateHmac(string methode, string body)
         {
-            sbstring = Md5Hex(body ?? string.Empty);
+            contentMd5 = Md5Hex(body ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
             string tosign =
                 methode.ToUpperInvariant() + "\n" +
-                sbstring + "\n" +
+                contentMd5 + "\n" +
                 AlterContentType + "\n" +
                 zeit + "\n" +
                 URLerweiterung;
 
             using (HMACSHA1 mac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(mac.ComputeHash(Encoding.ASCII.GetBytes(tosign)));
+                signatur = Convert.ToBase64String(mac.ComputeHash(Encoding.ASCII.GetBytes(tosign)));
             }
         }
 

@@ -56,7 +56,7 @@ namespace ZallaVan.Module.Zeitsteuerung
 
         public string url = AlteApiBasisUrl;
         public string contenttype = AlterContentType;
-        public string sbstring = "";
+        public string contentMd5 = "";
         public string ApiKey = Settings.Default.ApiKey;
         public string SecretKey = Settings.Default.SecretKey;
         public string Anlage = "";
@@ -66,7 +66,7 @@ namespace ZallaVan.Module.Zeitsteuerung
         public string methodedelete = "DELETE";
         public string zeit = "";
         public string URLerweiterung = "";
-        public string bytesumgewandelt = "";
+        public string signatur = "";
         public string SKNummer = Settings.Default.SKNummer;
         public string KundenAnlage = Settings.Default.KundenAnlage;
 
@@ -105,24 +105,24 @@ namespace ZallaVan.Module.Zeitsteuerung
         }
 
         /// <summary>
-        /// Stores the body digest, date and signature in sbstring, zeit and bytesumgewandelt. It
+        /// Stores the body digest, date and signature in contentMd5, zeit and signatur. It
         /// signs URLerweiterung as the path, so that field must be set before calling. ApiRequest
         /// builds its own signature and does not read these fields.
         /// </summary>
         private void GenerateHMAC(string hashstring, string methode)
         {
-            sbstring = Md5Hex(hashstring ?? string.Empty);
+            contentMd5 = Md5Hex(hashstring ?? string.Empty);
             zeit = DateTime.UtcNow.ToString("R", CultureInfo.InvariantCulture);
 
             string stringToSign = methode.ToUpperInvariant() + "\n" +
-                                      sbstring + "\n" +
+                                      contentMd5 + "\n" +
                                       AlterContentType + "\n" +
                                       zeit + "\n" +
                                       URLerweiterung;
 
             using (var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(SecretKey ?? string.Empty)))
             {
-                bytesumgewandelt = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
+                signatur = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(stringToSign)));
             }
         }
 
