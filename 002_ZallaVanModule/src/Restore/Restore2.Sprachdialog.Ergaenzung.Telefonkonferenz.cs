@@ -12,7 +12,7 @@ namespace ZallaVan.Module.Restore
 {
     public partial class Restore2 : Form
     {
-        public void schreibentest(string link, string json)
+        public void schreiben(string link, string json)
         {
             // Only when anderanlage is "Ja" is the link passed through ReplaceCustomerInHref. The
             // *OnlySafe wrappers always pass it through.
@@ -161,7 +161,7 @@ namespace ZallaVan.Module.Restore
                     "/api/customers/" + KundenAnlage.Trim() +
                     "/targets/ivr-services/" + neuerServiceCode + "/timeout";
 
-                schreibentest(link, body.ToString(Formatting.None));
+                schreiben(link, body.ToString(Formatting.None));
             }
         }
 
@@ -191,7 +191,7 @@ namespace ZallaVan.Module.Restore
                         "/api/customers/" + KundenAnlage.Trim() +
                         "/targets/ivr-services/" + neuerServiceCode + "/key-assignments";
 
-                    schreibentest(link, body.ToString(Formatting.None));                    
+                    schreiben(link, body.ToString(Formatting.None));                    
                 }
             }
         }

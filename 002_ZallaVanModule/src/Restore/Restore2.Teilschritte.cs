@@ -214,7 +214,7 @@ namespace ZallaVan.Module.Restore
                 {
                     string id = (geraet["href"]?.ToString() ?? "").TrimEnd('/').Split('/').Last();
                     string link = $"/api/customers/{KundenAnlage.Trim()}/targets/phone-extensions/{nr}/devices/{id}";
-                    schreibentest(link, BaueRestoreBody(geraet, new string[0]).ToString(Formatting.None));
+                    schreiben(link, BaueRestoreBody(geraet, new string[0]).ToString(Formatting.None));
                     Console.WriteLine("[OK] Gerät zugeordnet: " + id + " -> " + nr);
                 }
             }
@@ -289,7 +289,7 @@ namespace ZallaVan.Module.Restore
                 if (((JArray)body["links"]).Count == 0) continue;
 
                 string link = $"/api/customers/{KundenAnlage.Trim()}/targets/phone-extensions/{nr}/callforward-profiles/{teile[1]}";
-                schreibentest(link, new JObject { ["links"] = body["links"] }.ToString(Formatting.None));
+                schreiben(link, new JObject { ["links"] = body["links"] }.ToString(Formatting.None));
             }
         }
 
@@ -307,7 +307,7 @@ namespace ZallaVan.Module.Restore
                 {
                     string id = (taste["href"]?.ToString() ?? "").TrimEnd('/').Split('/').Last();
                     string link = $"/api/customers/{KundenAnlage.Trim()}/targets/phone-extensions/{nr}/function-keys/{id}";
-                    schreibentest(link, BaueRestoreBody(taste, new string[0]).ToString(Formatting.None));
+                    schreiben(link, BaueRestoreBody(taste, new string[0]).ToString(Formatting.None));
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace ZallaVan.Module.Restore
 
                                         try
                                         {
-                                            schreibentest(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
+                                            schreiben(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
                                             Console.WriteLine($"[OK] Stammdaten gesendet: {property["name"]}");
                                         }
                                         catch (Exception ex)
@@ -202,7 +202,7 @@ namespace ZallaVan.Module.Restore
                                             {
                                                 // The data goes to the href taken from the backup,
                                                 // which still contains the customer from the backup.
-                                                schreibentest(href, singleDataWrapper.ToString(Newtonsoft.Json.Formatting.None));
+                                                schreiben(href, singleDataWrapper.ToString(Newtonsoft.Json.Formatting.None));
                                                 Console.WriteLine($"[OK] Wiederhergestellt: {rel} – {singleData["name"]}");
                                             }
                                             catch (Exception ex)
@@ -302,7 +302,7 @@ namespace ZallaVan.Module.Restore
                                                         // for this link see the rewritten path.
                                                         href = cfHref1;
                                                     }
-                                                    schreibentest(href, newData.ToString(Newtonsoft.Json.Formatting.None));
+                                                    schreiben(href, newData.ToString(Newtonsoft.Json.Formatting.None));
                                                     Console.WriteLine($"[OK] CallForward-Profil angelegt: {profileName} (Nr. {originalProfileNumber})");
                                                 }
                                                 catch (Exception ex)
@@ -347,7 +347,7 @@ namespace ZallaVan.Module.Restore
 
                                                     try
                                                     {
-                                                        schreibentest(cfHref, activateData.ToString(Newtonsoft.Json.Formatting.None));
+                                                        schreiben(cfHref, activateData.ToString(Newtonsoft.Json.Formatting.None));
                                                         Console.WriteLine($"[OK] Profil {profileNumber} für {nebenstelleoldid} aktiviert.");
                                                     }
                                                     catch (Exception ex)
@@ -412,7 +412,7 @@ namespace ZallaVan.Module.Restore
 
                                             try
                                             {
-                                                schreibentest(targetUrl, singleLinkData.ToString(Newtonsoft.Json.Formatting.None));
+                                                schreiben(targetUrl, singleLinkData.ToString(Newtonsoft.Json.Formatting.None));
                                                 Console.WriteLine($"[OK] Spezial-Link gesetzt: {rel1}");
                                             }
                                             catch (Exception ex)
@@ -515,7 +515,7 @@ namespace ZallaVan.Module.Restore
 
                                     try
                                     {
-                                        schreibentest(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
+                                        schreiben(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
                                         Console.WriteLine($"[OK] Gruppe gesendet: {property["name"]}");
                                     }
                                     catch (Exception ex)
@@ -560,9 +560,9 @@ namespace ZallaVan.Module.Restore
                                     };
 
                                     // schau is set before writing; its effect lies inside
-                                    // schreibentest.
+                                    // schreiben.
                                     schau = "Ja";
-                                    schreibentest(url, fullJson.ToString(Newtonsoft.Json.Formatting.None)); // kompakt statt JsonFormatting.Indented
+                                    schreiben(url, fullJson.ToString(Newtonsoft.Json.Formatting.None)); // kompakt statt JsonFormatting.Indented
                                     Console.WriteLine("[OK] Timeout-Ziel gesetzt: " + href2);
                                 }
                             }
@@ -640,7 +640,7 @@ namespace ZallaVan.Module.Restore
 
                                     try
                                     {
-                                        schreibentest(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
+                                        schreiben(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
                                         Console.WriteLine($"[OK] Gruppe gesendet: {property["name"]}");
                                     }
                                     catch (Exception ex)
@@ -683,7 +683,7 @@ namespace ZallaVan.Module.Restore
                                     };
 
                                     schau = "Ja";
-                                    schreibentest(url, fullJson.ToString(Newtonsoft.Json.Formatting.None)); // kompakt statt JsonFormatting.Indented
+                                    schreiben(url, fullJson.ToString(Newtonsoft.Json.Formatting.None)); // kompakt statt JsonFormatting.Indented
                                     Console.WriteLine("[OK] Timeout-Ziel gesetzt: " + href2);
                                 }
                             }
@@ -718,7 +718,7 @@ namespace ZallaVan.Module.Restore
                                     ["links"] = new JArray { linkObj },
                                     ["data"] = dataArray
                                 };
-                                schreibentest(url, fullJson.ToString(Newtonsoft.Json.Formatting.None));// kompakt statt JsonFormatting.Inden
+                                schreiben(url, fullJson.ToString(Newtonsoft.Json.Formatting.None));// kompakt statt JsonFormatting.Inden
                                 Console.WriteLine("[OK] Rejection-Ziel gesetzt: " + href2);
                                 schau = "Ja";
                             }
@@ -799,7 +799,7 @@ namespace ZallaVan.Module.Restore
 
                                     try
                                     {
-                                        schreibentest(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
+                                        schreiben(stammdatenUrl, singleData.ToString(Newtonsoft.Json.Formatting.None));
                                         Console.WriteLine($"[OK] Gruppe gesendet: {property["name"]}");
                                     }
                                     catch (Exception ex)
@@ -839,7 +839,7 @@ namespace ZallaVan.Module.Restore
                                     };
 
                                     schau = "Ja";
-                                    schreibentest(url, fullJson.ToString(Formatting.None)); // kompakt statt JsonFormatting.Indented
+                                    schreiben(url, fullJson.ToString(Formatting.None)); // kompakt statt JsonFormatting.Indented
                                     Console.WriteLine("[OK] Timeout-Ziel gesetzt: " + href2);
                                 }
                             }
@@ -870,7 +870,7 @@ namespace ZallaVan.Module.Restore
                                     ["links"] = new JArray { linkObj },
                                     ["data"] = dataArray
                                 };
-                                schreibentest(url, fullJson.ToString(Newtonsoft.Json.Formatting.None));// kompakt statt JsonFormatting.Inden
+                                schreiben(url, fullJson.ToString(Newtonsoft.Json.Formatting.None));// kompakt statt JsonFormatting.Inden
                                 Console.WriteLine("[OK] Rejection-Ziel gesetzt: " + href2);
                                 schau = "Ja";
                             }
@@ -1015,7 +1015,7 @@ namespace ZallaVan.Module.Restore
 
                         string postUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/time-control-services";
 
-                        schreibentest(
+                        schreiben(
                             postUrl,
                             newTimeControlBody.ToString(Newtonsoft.Json.Formatting.None)
                         );
@@ -1175,7 +1175,7 @@ namespace ZallaVan.Module.Restore
                             // is set at creation.
                             string jsonFax = "{\"data\": [{\"name\": \"extensionNumber\",\"value\": \"" + alteServiceCode + "\"}, {\"name\": \"displayName\",\"value\": " + JsonConvert.ToString(name) + "}, {\"name\": \"email\",\"value\": " + JsonConvert.ToString(emailValue) + "  }, {\"name\": \"password\",\"value\": \"1234\"}]}";
                             string faxUrl = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions";
-                            schreibentest(faxUrl, jsonFax);
+                            schreiben(faxUrl, jsonFax);
                             faxfinden(name);
                         }
                         else
@@ -1238,7 +1238,7 @@ namespace ZallaVan.Module.Restore
 
                         string url = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions";
                         if (string.IsNullOrEmpty(emailValue))
-                            schreibentest(url, restoreBody.ToString(Newtonsoft.Json.Formatting.None));
+                            schreiben(url, restoreBody.ToString(Newtonsoft.Json.Formatting.None));
                         faxfinden(name);
                         var links2 = backupObj["links"] as JArray;
                         var neueLinksArr = new JArray();
@@ -1271,7 +1271,7 @@ namespace ZallaVan.Module.Restore
                             };
 
                             string urlRestar = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}";
-                            schreibentest(urlRestar, restarDatenRestoreBody.ToString(Newtonsoft.Json.Formatting.None));
+                            schreiben(urlRestar, restarDatenRestoreBody.ToString(Newtonsoft.Json.Formatting.None));
                         }
                         string url1 = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}/inbound-trunk-numbers";
                         WiederherstellenInboundTrunk(alteServiceCode, url1, "virtual-fax-extensions");
