@@ -195,7 +195,7 @@ namespace ZallaVan.Tests
                         restore.Zeitsteuerungauslesennachkategorie();
                         restore.Sprachdialogauslesennachkategorie();
                         restore.faxauslesennachkategorie();
-                        var listen = new[] { restore.AlleGruppen, restore.Allewarteschlangen, restore.Allewskills, restore.Allezeit, restore.AlleSprachdialoge, restore.AlleFax };
+                        var listen = new[] { restore.AlleGruppen, restore.Allewarteschlangen, restore.AlleSkills, restore.Allezeit, restore.AlleSprachdialoge, restore.AlleFax };
                         for (int i = 0; i < sammlungen.Length; i++)
                             Assert.Equal(nfon.Items("/api/customers/K1234/targets/" + sammlungen[i]).Count(), listen[i].Count);
                     }

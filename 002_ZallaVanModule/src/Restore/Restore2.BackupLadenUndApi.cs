@@ -39,7 +39,7 @@ namespace ZallaVan.Module.Restore
         public List<(string Name, string Nummer)> AlleGruppen = new List<(string Name, string Nummer)>();
         public List<(string Name, string Nummer)> Allewarteschlangen = new List<(string Name, string Nummer)>();
         public List<(string Name, string Nummer)> Allezeit = new List<(string Name, string Nummer)>();
-        public List<(string Name, string Nummer)> Allewskills = new List<(string Name, string Nummer)>();
+        public List<(string Name, string Nummer)> AlleSkills = new List<(string Name, string Nummer)>();
         public List<(string Name, string Nummer)> AlleFax = new List<(string Name, string Nummer)>();
         public List<(string Name, string Nummer)> AlleSprachdialoge = new List<(string Name, string Nummer)>();
 

@@ -469,10 +469,10 @@ namespace ZallaVan.Module.Restore
                         if (MessageBox.Show("Die Gruppe '" + name + "' existiert bereits in der Anlage. Soll diese durch die Sicherung ersetzt werden", "Gruppe existiert schon", MessageBoxButtons.YesNo, MessageBoxIcon.Stop) == DialogResult.Yes)
                         {
 
-                            // gruppefinden fills GPServivcecode, and gruppeloeschen reads that
+                            // gruppefinden fills GPServicecode, and gruppeloeschen reads that
                             // field, so this order is required.
                             gruppefinden(name);
-                            gruppeloeschen(GPServivcecode);
+                            gruppeloeschen(GPServicecode);
                         }
                         else
                         {
@@ -483,7 +483,7 @@ namespace ZallaVan.Module.Restore
 
                     gruppeanlegen(name);
                     // The new group's service code is only known after the search; every URL below
-                    // depends on GPServivcecode.
+                    // depends on GPServicecode.
                     gruppefinden(name);
                     string pattern = $"Gruppe_{serviceOldId}_page_*";
                     string stammdatenDatei = Directory.GetFiles(Tempordner, pattern).FirstOrDefault();
@@ -493,7 +493,7 @@ namespace ZallaVan.Module.Restore
                         var inhalt = File.ReadAllText(stammdatenDatei);
                         JObject obj = JObject.Parse(inhalt);
 
-                        string stammdatenUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServivcecode}";
+                        string stammdatenUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServicecode}";
 
                         JArray data = obj["data"] as JArray;
                         string[] relNames = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
@@ -542,7 +542,7 @@ namespace ZallaVan.Module.Restore
                                 // Timeout targets from the backup are mapped to their counterparts
                                 // on the target system before they are sent.
                                 href2 = MapRestoreHref(href2);
-                                string url = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServivcecode}/timeout";
+                                string url = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServicecode}/timeout";
                                 if (!string.IsNullOrEmpty(href2))
                                 {
                                     var linkObj = new JObject
@@ -572,10 +572,10 @@ namespace ZallaVan.Module.Restore
                             }
                         }
                     }
-                    string url1 = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServivcecode}/inbound-trunk-numbers";
+                    string url1 = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServicecode}/inbound-trunk-numbers";
                     WiederherstellenInboundTrunk(serviceOldId, url1, "group-services");
                     // Members are restored last, so the group and its settings exist first.
-                    url1 = $"/api/customers/{KundenAnlage}/targets/group-services/{GPServivcecode}/members";
+                    url1 = $"/api/customers/{KundenAnlage}/targets/group-services/{GPServicecode}/members";
                     memberauslesen("group-services", serviceOldId, url1);
                 }
                 MessageBox.Show("Gruppen wiederhergestellt");
@@ -1060,15 +1060,15 @@ namespace ZallaVan.Module.Restore
                 foreach (ListViewItem item in listView2.CheckedItems)
                 {
                     string alteServiceCode = item.SubItems[0].Text;
-                    string severicename = item.SubItems[1].Text;
+                    string name = item.SubItems[1].Text;
 
                     try
                     {
-                        if (ExistiertInAnlageSprachdialog(severicename))
+                        if (ExistiertInAnlageSprachdialog(name))
                         {
-                            if (MessageBox.Show("Der Sprachdialog '" + severicename + "' existiert bereits. Soll dieser durch die Sicherung ersetzt werden?", "Sprachdialog existiert schon", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+                            if (MessageBox.Show("Der Sprachdialog '" + name + "' existiert bereits. Soll dieser durch die Sicherung ersetzt werden?", "Sprachdialog existiert schon", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                             {
-                                sprachdialogfinden(severicename);
+                                sprachdialogfinden(name);
 
                                 if (!string.IsNullOrWhiteSpace(SprachdialogServiceCode))
                                 {
@@ -1097,11 +1097,11 @@ namespace ZallaVan.Module.Restore
                         }
 
                         JObject backup = JObject.Parse(File.ReadAllText(backupDatei));
-                        string neuerServiceCode = SprachdialogAnlegenAusBackup(backup, severicename);
+                        string neuerServiceCode = SprachdialogAnlegenAusBackup(backup, name);
 
                         if (string.IsNullOrWhiteSpace(neuerServiceCode))
                         {
-                            Console.WriteLine("[FEHLER] Sprachdialog wurde nicht angelegt: " + severicename);
+                            Console.WriteLine("[FEHLER] Sprachdialog wurde nicht angelegt: " + name);
                             continue;
                         }
 
@@ -1115,11 +1115,11 @@ namespace ZallaVan.Module.Restore
                         string inboundTrunkUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/ivr-services/{SprachdialogServiceCode}/inbound-trunk-numbers";
                         WiederherstellenInboundTrunk(alteServiceCode, inboundTrunkUrl, SprachdialogTarget);
 
-                        Console.WriteLine("[OK] Sprachdialog wiederhergestellt: ALT " + alteServiceCode + " -> NEU " + SprachdialogServiceCode + " / " + severicename);
+                        Console.WriteLine("[OK] Sprachdialog wiederhergestellt: ALT " + alteServiceCode + " -> NEU " + SprachdialogServiceCode + " / " + name);
                     }
                     catch (Exception ex)
                     {
-                        Klaase.log.LogFehler("Sprachdialog", "Fehler beim Wiederherstellen von " + severicename, ex);
+                        Klaase.log.LogFehler("Sprachdialog", "Fehler beim Wiederherstellen von " + name, ex);
                     }
                 }
 

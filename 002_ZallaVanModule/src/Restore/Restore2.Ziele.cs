@@ -34,7 +34,7 @@ namespace ZallaVan.Module.Restore
         }
         private bool ExistiertInAnlageskill(string name)
         {
-            return Allewskills.Any(e => e.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+            return AlleSkills.Any(e => e.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
         }
         public void NebenstellenAuslesen()
         {
@@ -149,7 +149,7 @@ namespace ZallaVan.Module.Restore
             }
         }
         //GrupppenServiceCode
-        public string GPServivcecode { get; set; }
+        public string GPServicecode { get; set; }
         public void gruppefinden(string name)
         {
             try
@@ -180,7 +180,7 @@ namespace ZallaVan.Module.Restore
                                 // The result reaches the caller only through this property. If
                                 // nothing matches, the property keeps its earlier value, so
                                 // callers cannot tell "not found" from an older hit.
-                                GPServivcecode = servicenumber;
+                                GPServicecode = servicenumber;
                                 return;
                             }
                         }
@@ -535,7 +535,7 @@ namespace ZallaVan.Module.Restore
             try
             {
                 offset = "0";
-                Allewskills.Clear();
+                AlleSkills.Clear();
 
                 do
                 {
@@ -553,7 +553,7 @@ namespace ZallaVan.Module.Restore
                             string name = item.data.FirstOrDefault(d => d.name == "name")?.value ?? "";
                             string serviceNumber = item.data.FirstOrDefault(d => d.name == "serviceNumber")?.value ?? "";
 
-                            Allewskills.Add((name, serviceNumber));
+                            AlleSkills.Add((name, serviceNumber));
                         }
                     }
 
