@@ -7,9 +7,9 @@ namespace ZallaVan.Module.Restore
 {
     public partial class Restore2
     {
-        private List<(string barcode, string eventName, string announcementId)> LadeBestehendeAnsagen()
+        private List<(string name, string typ, string href)> LadeBestehendeAnsagen()
         {
-            var ergebnis = new List<(string barcode, string eventName, string announcementId)>();
+            var ergebnis = new List<(string name, string typ, string href)>();
 
             try
             {
@@ -31,8 +31,8 @@ namespace ZallaVan.Module.Restore
                     foreach (var link in antwort.items)
                     {
                         string href = link.href != null ? link.href.ToString() : "";
-                        string eventName = "";
-                        string barcode = "";
+                        string name = "";
+                        string typ = "";
 
                         if (link.data != null)
                         {
@@ -41,22 +41,22 @@ namespace ZallaVan.Module.Restore
                             {
                                 if (feld.name == "name")
                                 {
-                                    eventName = feld.value?.ToString();
+                                    name = feld.value?.ToString();
                                 }
 
                                 if (feld.name == "type")
                                 {
-                                    barcode = feld.value?.ToString();
+                                    typ = feld.value?.ToString();
                                 }
                             }
                         }
 
                         // An entry needs a name, a type and a link. Otherwise it is skipped.
-                        if (!string.IsNullOrWhiteSpace(eventName) &&
-                            !string.IsNullOrWhiteSpace(barcode) &&
+                        if (!string.IsNullOrWhiteSpace(name) &&
+                            !string.IsNullOrWhiteSpace(typ) &&
                             !string.IsNullOrWhiteSpace(href))
                         {
-                            ergebnis.Add((eventName, barcode, href));
+                            ergebnis.Add((name, typ, href));
                         }
                     }
 

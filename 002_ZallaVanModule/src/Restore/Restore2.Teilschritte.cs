@@ -136,7 +136,7 @@ namespace ZallaVan.Module.Restore
                 JObject quelle = JObject.Parse(File.ReadAllText(meta));
                 string name = GetDataValue(quelle, "name");
                 // LadeBestehendeAnsagen gives the name in its first field.
-                if (bestehende.Any(a => string.Equals(a.barcode, name, StringComparison.OrdinalIgnoreCase)))
+                if (bestehende.Any(a => string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase)))
                     continue;
 
                 AnsageAnlegen(meta, quelle, null);
@@ -166,7 +166,7 @@ namespace ZallaVan.Module.Restore
                 {
                     JObject quelle = JObject.Parse(File.ReadAllText(meta));
                     string name = GetDataValue(quelle, "name");
-                    string vorhanden = bestehende.FirstOrDefault(a => string.Equals(a.barcode, name, StringComparison.OrdinalIgnoreCase)).announcementId;
+                    string vorhanden = bestehende.FirstOrDefault(a => string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase)).href;
                     AnsageAnlegen(meta, quelle, vorhanden);
                 }
                 catch (Exception ex)
