@@ -294,13 +294,12 @@ namespace ZallaVan.Module.Restore
                                                     // becomes "/api/customers/B/targets/...".
                                                     if (anderanlage == "Ja")
                                                     {
-                                                        var cfHref = href;
-                                                        var cfHref1 = System.Text.RegularExpressions.Regex.Replace(cfHref, @"^(/api/customers/)([^/]+)", $"$1{KundenAnlage}");
-                                                        Console.WriteLine(cfHref1);
+                                                        var cfHref = System.Text.RegularExpressions.Regex.Replace(href, @"^(/api/customers/)([^/]+)", $"$1{KundenAnlage}");
+                                                        Console.WriteLine(cfHref);
                                                         // href is overwritten, and it is the same variable
                                                         // the surrounding link loop uses, so the later steps
                                                         // for this link see the rewritten path.
-                                                        href = cfHref1;
+                                                        href = cfHref;
                                                     }
                                                     schreiben(href, newData.ToString(Newtonsoft.Json.Formatting.None));
                                                     Console.WriteLine($"[OK] CallForward-Profil angelegt: {profileName} (Nr. {originalProfileNumber})");

@@ -279,11 +279,10 @@ namespace ZallaVan.Module.Restore
         }
         public void memberauslesen(string type, string nebe, string baseur)
         {
-            string members = "members";
             // The pattern expects backup pages named like
             // "<anything>queue_101_members_101_page_<anything>.txt" for type "queue" and nebe
             // "101". The nebe value appears twice, so both places in the file name must match.
-            string pattern = $"*{type}_{nebe}_{members}_{nebe}_page_*.txt";
+            string pattern = $"*{type}_{nebe}_members_{nebe}_page_*.txt";
             string[] pageFiles = Directory.GetFiles(Tempordner, pattern);
             foreach (var file in pageFiles)
             {
@@ -315,7 +314,6 @@ namespace ZallaVan.Module.Restore
 
                         if (string.IsNullOrWhiteSpace(durchwahl))
                             continue;
-                        var baseurl = baseur;
                         try
                         {
                             // Each member is written on its own, so one failed POST does not stop
