@@ -454,11 +454,11 @@ namespace ZallaVan.Module.Restore
                     // full page of 100 then stops the loop after one page. With total 230 the
                     // offsets are 0, 100 and 200.
                     int? total = page?["total"]?.Value<int>();
-                    int shown = total.HasValue ? total.Value : items.Count;
+                    int gesamt = total.HasValue ? total.Value : items.Count;
 
                     offset += pageSize;
 
-                    if (offset >= shown)
+                    if (offset >= gesamt)
                         break;
                 }
             }

@@ -130,13 +130,13 @@ namespace ZallaVan.Module.Restore
                             JArray data = obj["data"] as JArray;
                             // These fields are set when the extension is created or are fixed by
                             // the system, so writing them again is skipped.
-                            string[] relNames = new string[] { "name", "displayName", "extensionNumber", "type" };
+                            string[] festeFelder = new string[] { "name", "displayName", "extensionNumber", "type" };
                             if (data != null)
                             {
                                 foreach (JToken property in data)
                                 {
 
-                                    if (property["name"] != null && relNames.Contains(property["name"].ToString()))
+                                    if (property["name"] != null && festeFelder.Contains(property["name"].ToString()))
                                     {
                                         continue;
                                     }
@@ -495,13 +495,13 @@ namespace ZallaVan.Module.Restore
                         string stammdatenUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/group-services/{GPServicecode}";
 
                         JArray data = obj["data"] as JArray;
-                        string[] relNames = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
+                        string[] festeFelder = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
                         if (data != null)
                         {
                             foreach (JToken property in data)
                             {
 
-                                if (property["name"] != null && relNames.Contains(property["name"].ToString()))
+                                if (property["name"] != null && festeFelder.Contains(property["name"].ToString()))
                                 {
                                     continue;
                                 }
@@ -620,13 +620,13 @@ namespace ZallaVan.Module.Restore
                         string stammdatenUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/queue-services/{WSServiceCode}";
 
                         JArray data = obj["data"] as JArray;
-                        string[] relNames = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
+                        string[] festeFelder = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
                         if (data != null)
                         {
                             foreach (JToken property in data)
                             {
 
-                                if (property["name"] != null && relNames.Contains(property["name"].ToString()))
+                                if (property["name"] != null && festeFelder.Contains(property["name"].ToString()))
                                 {
                                     continue;
                                 }
@@ -779,13 +779,13 @@ namespace ZallaVan.Module.Restore
                         string stammdatenUrl = $"/api/customers/{KundenAnlage.Trim()}/targets/skill-services/{SkillServiceCode}";
 
                         JArray data = obj["data"] as JArray;
-                        string[] relNames = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
+                        string[] festeFelder = new string[] { "name", "displayName", "serviceCode", "serviceNumber", "type" };
                         if (data != null)
                         {
                             foreach (JToken property in data)
                             {
 
-                                if (property["name"] != null && relNames.Contains(property["name"].ToString()))
+                                if (property["name"] != null && festeFelder.Contains(property["name"].ToString()))
                                 {
                                     continue;
                                 }
@@ -1264,13 +1264,13 @@ namespace ZallaVan.Module.Restore
                                 dataItem["value"] = "1234";
                             }
                             // Each data entry is sent to the new fax service on its own.
-                            var restarDatenRestoreBody = new JObject
+                            var einzelDatenBody = new JObject
                             {
                                 ["data"] = new JArray { dataItem }
                             };
 
-                            string urlRestar = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}";
-                            schreiben(urlRestar, restarDatenRestoreBody.ToString(Newtonsoft.Json.Formatting.None));
+                            string datenUrl = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}";
+                            schreiben(datenUrl, einzelDatenBody.ToString(Newtonsoft.Json.Formatting.None));
                         }
                         string url1 = $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{FaxServiceCode}/inbound-trunk-numbers";
                         WiederherstellenInboundTrunk(alteServiceCode, url1, "virtual-fax-extensions");

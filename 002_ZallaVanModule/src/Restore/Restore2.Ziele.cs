@@ -277,12 +277,12 @@ namespace ZallaVan.Module.Restore
 
             ApiPost(URLerweiterung, body.ToString(Newtonsoft.Json.Formatting.None));
         }
-        public void memberauslesen(string type, string nebe, string baseur)
+        public void memberauslesen(string type, string serviceOldId, string membersUrl)
         {
             // The pattern expects backup pages named like
-            // "<anything>queue_101_members_101_page_<anything>.txt" for type "queue" and nebe
-            // "101". The nebe value appears twice, so both places in the file name must match.
-            string pattern = $"*{type}_{nebe}_members_{nebe}_page_*.txt";
+            // "<anything>queue_101_members_101_page_<anything>.txt" for type "queue" and serviceOldId
+            // "101". The serviceOldId value appears twice, so both places in the file name must match.
+            string pattern = $"*{type}_{serviceOldId}_members_{serviceOldId}_page_*.txt";
             string[] pageFiles = Directory.GetFiles(Tempordner, pattern);
             foreach (var file in pageFiles)
             {
@@ -319,7 +319,7 @@ namespace ZallaVan.Module.Restore
                             // Each member is written on its own, so one failed POST does not stop
                             // the others. Files come in the order Directory.GetFiles returns them,
                             // which is not guaranteed to be sorted.
-                            memberschreiben(durchwahl, baseur);
+                            memberschreiben(durchwahl, membersUrl);
                             Console.WriteLine($"[OK] Member mit Durchwahl {durchwahl} wiederhergestellt");
                         }
                         catch (Exception ex)
@@ -334,7 +334,7 @@ namespace ZallaVan.Module.Restore
                 }
             }
         }
-        public void memberschreiben(string nebe, string baseu)
+        public void memberschreiben(string durchwahl, string membersUrl)
         {
             try
             {
@@ -342,9 +342,9 @@ namespace ZallaVan.Module.Restore
                 // customer's system.
                 if (anderanlage == "Ja")
                 {
-                    baseu = ReplaceCustomerInHref(baseu);
+                    membersUrl = ReplaceCustomerInHref(membersUrl);
                 }
-                URLerweiterung = baseu;
+                URLerweiterung = membersUrl;
                 var payload = new JObject
                 {
                     ["links"] = new JArray
@@ -352,7 +352,7 @@ namespace ZallaVan.Module.Restore
                     new JObject
                     {
                         ["rel"] = "phoneExtension",
-                        ["href"] =HrefFuerAktiveApi($"/api/customers/{KundenAnlage}/targets/phone-extensions/{nebe}")
+                        ["href"] =HrefFuerAktiveApi($"/api/customers/{KundenAnlage}/targets/phone-extensions/{durchwahl}")
                     }
                 }
                 };
@@ -514,9 +514,9 @@ namespace ZallaVan.Module.Restore
                             string name = item.data.FirstOrDefault(d => d.name == "name")?.value ?? "";
                             // For fax lines the second field of each pair is the extension number,
                             // not the service number as with the other lists.
-                            string serviceNumber = item.data.FirstOrDefault(d => d.name == "extensionNumber")?.value ?? "";
+                            string durchwahl = item.data.FirstOrDefault(d => d.name == "extensionNumber")?.value ?? "";
 
-                            AlleFax.Add((name, serviceNumber));
+                            AlleFax.Add((name, durchwahl));
                         }
                     }
 
