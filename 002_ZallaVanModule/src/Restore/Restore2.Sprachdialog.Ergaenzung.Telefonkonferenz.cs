@@ -230,8 +230,8 @@ namespace ZallaVan.Module.Restore
         /// </summary>
         private void checkBox3_CheckedChanged(object sender, EventArgs e)
         {
-            vertraegealt(alteanlage, "alte Anlage");
-            vertraegealt(KundenAnlage, "neue Anlage");
+            VertraegeAnzeigen(alteanlage, "alte Anlage");
+            VertraegeAnzeigen(KundenAnlage, "neue Anlage");
             panel6.Visible = true;
         }
 

@@ -96,7 +96,7 @@ namespace ZallaVan.Module.Restore
         /// Lists the contracts (customerContract links of the extensions) of one system in dataGridView1: those of
         /// the old system from the backup in column 1, those of the current system from the API in column 3.
         /// </summary>
-        private void vertraegealt(string anlage, string bezeichnung)
+        private void VertraegeAnzeigen(string anlage, string bezeichnung)
         {
             if (anlage == alteanlage && !string.IsNullOrEmpty(Tempordner) && Directory.Exists(Tempordner))
             {

@@ -575,7 +575,7 @@ namespace ZallaVan.Module.Restore
                     WiederherstellenInboundTrunk(serviceOldId, url1, "group-services");
                     // Members are restored last, so the group and its settings exist first.
                     url1 = $"/api/customers/{KundenAnlage}/targets/group-services/{GPServicecode}/members";
-                    memberauslesen("group-services", serviceOldId, url1);
+                    memberwiederherstellen("group-services", serviceOldId, url1);
                 }
                 MessageBox.Show("Gruppen wiederhergestellt");
             }
@@ -730,7 +730,7 @@ namespace ZallaVan.Module.Restore
                     string url1 = $"/api/customers/{KundenAnlage.Trim()}/targets/queue-services/{WSServiceCode}/inbound-trunk-numbers";
                     WiederherstellenInboundTrunk(serviceOldId, url1, "queue-services");
                     url1 = $"/api/customers/{KundenAnlage}/targets/queue-services/{WSServiceCode}/members";
-                    memberauslesen("queue-services", serviceOldId, url1);
+                    memberwiederherstellen("queue-services", serviceOldId, url1);
                 }
 
 
@@ -882,7 +882,7 @@ namespace ZallaVan.Module.Restore
                     string url1 = $"/api/customers/{KundenAnlage.Trim()}/targets/skill-services/{SkillServiceCode}/inbound-trunk-numbers";
                     WiederherstellenInboundTrunk(serviceOldId, url1, "skill-services");
                     url1 = $"/api/customers/{KundenAnlage}/targets/skill-services/{SkillServiceCode}/members";
-                    memberauslesen("skill-services", serviceOldId, url1);
+                    memberwiederherstellen("skill-services", serviceOldId, url1);
                 }
             }
 

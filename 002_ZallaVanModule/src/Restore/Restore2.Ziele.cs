@@ -277,7 +277,7 @@ namespace ZallaVan.Module.Restore
 
             ApiPost(URLerweiterung, body.ToString(Newtonsoft.Json.Formatting.None));
         }
-        public void memberauslesen(string type, string serviceOldId, string membersUrl)
+        public void memberwiederherstellen(string type, string serviceOldId, string membersUrl)
         {
             // The pattern expects backup pages named like
             // "<anything>queue_101_members_101_page_<anything>.txt" for type "queue" and serviceOldId
@@ -361,7 +361,7 @@ namespace ZallaVan.Module.Restore
             catch (Exception ex)
             {
                 // Errors from a member POST are written to the log here and passed up to the
-                // catch in memberauslesen.
+                // catch in memberwiederherstellen.
                 log.LogFehler("Gruppenmembers", $"Fehler beim Anlegen der Members", ex);
                 throw;
             }
