@@ -352,7 +352,7 @@ namespace ZallaVan.Module.Restore
                     {
                         try
                         {
-                            WiederherstellenPreferredOutboundTrunk(alterCode, neuerCode, "phone-extensions");
+                            WiederherstellenPreferredOutboundTrunk(alterCode, neuerCode, targetType);
                         }
                         catch (Exception exOut)
                         {
@@ -374,7 +374,7 @@ namespace ZallaVan.Module.Restore
                     {
                         try
                         {
-                            WiederherstellenPreferredOutboundTrunk(alterCode, neuerCode, "virtual-fax-extensions");
+                            WiederherstellenPreferredOutboundTrunk(alterCode, neuerCode, targetType);
                         }
                         catch (Exception exOut)
                         {
