@@ -181,8 +181,8 @@ namespace ZallaVan.Module.Restore
                                     // "/api/customers/X/targets/phone-extensions/201/devices"
                                     // gives "devices", and the file pattern becomes
                                     // "*_devices_201_page_*.txt".
-                                    string id = href.Split('/').Last();
-                                    string wildcardFile = $"*_{id}_{nebenstelleoldid}_page_*.txt";
+                                    string subResource = href.Split('/').Last();
+                                    string wildcardFile = $"*_{subResource}_{nebenstelleoldid}_page_*.txt";
                                     var restoreFiles = Directory.GetFiles(Tempordner, wildcardFile);
 
                                     foreach (var file in restoreFiles)
