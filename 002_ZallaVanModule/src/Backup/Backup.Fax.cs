@@ -90,7 +90,7 @@ namespace ZallaVan.Module.Backup
                             string faxUrl =
                                 $"/api/customers/{KundenAnlage}/targets/virtual-fax-extensions/{id}";
                             string faxDateipfad = Path.Combine(fullFolderPath, $"Fax_{id}.txt");
-                            nebenstellezumabarbeiten = id;
+                            zielzumabarbeiten = id;
                             FetchAndSaveLink(faxUrl, faxDateipfad, 0, 5);
                         }
                     }

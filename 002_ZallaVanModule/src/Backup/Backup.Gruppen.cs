@@ -135,7 +135,7 @@ namespace ZallaVan.Module.Backup
                             string apiUrl = "/api/customers/" + KundenAnlage + "/targets/group-services/" + servicenummer;
 
                             string dateipfadGruppe = Path.Combine(Gruppenordner, $"Gruppe_{servicenummer}.txt");
-                            nebenstellezumabarbeiten = servicenummer;
+                            zielzumabarbeiten = servicenummer;
                             FetchAndSaveLink(apiUrl, dateipfadGruppe, 0, 5); // Max. 5 Ebenen tief
 
 

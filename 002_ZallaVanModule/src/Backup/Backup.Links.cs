@@ -27,7 +27,7 @@ namespace ZallaVan.Module.Backup
 
                 if (!IstZulaessigerBackupLink(href))
                 {
-                    Console.WriteLine($"[SKIP] Nicht relevant für Element {nebenstellezumabarbeiten}: {href}");
+                    Console.WriteLine($"[SKIP] Nicht relevant für Element {zielzumabarbeiten}: {href}");
                     return;
                 }
                 if (processedLinks.Contains(href))
@@ -98,7 +98,7 @@ namespace ZallaVan.Module.Backup
                         ProcessProfiles(
                             pageDirectory,
                             jsonResponse,
-                            nebenstellezumabarbeiten,
+                            zielzumabarbeiten,
                             maxDepth,
                             currentDepth + 1
                         );
@@ -114,7 +114,7 @@ namespace ZallaVan.Module.Backup
                         {
                             ProcessItemLinksIterativ(
                                 item,
-                                nebenstellezumabarbeiten,
+                                zielzumabarbeiten,
                                 pageDirectory,
                                 maxDepth,
                                 currentDepth + 1
@@ -140,7 +140,7 @@ namespace ZallaVan.Module.Backup
                         // links are followed.
                         ProcessItemLinksIterativ(
                             parsedJson,
-                            nebenstellezumabarbeiten,
+                            zielzumabarbeiten,
                             pageDirectory,
                             maxDepth,
                             currentDepth + 1

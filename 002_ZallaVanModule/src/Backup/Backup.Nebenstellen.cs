@@ -85,7 +85,7 @@ namespace ZallaVan.Module.Backup
                             processedLinks = new HashSet<string>();
                             string extensionUrl = "/api/customers/" + KundenAnlage + "/targets/phone-extensions/" + extensionNumber;
                             string outputPath = Path.Combine(path, "Nebenstelle_" + extensionNumber + ".txt");
-                            nebenstellezumabarbeiten = extensionNumber;
+                            zielzumabarbeiten = extensionNumber;
                             FetchAndSaveLink(extensionUrl, outputPath, 0, 5);
                         }
                     }

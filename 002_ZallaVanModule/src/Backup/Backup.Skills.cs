@@ -99,7 +99,7 @@ namespace ZallaVan.Module.Backup
                             // the earlier file.
                             string linkFilePath = Path.Combine(backupFolder, $"Skill_{serviceNumber}.txt");
 
-                            nebenstellezumabarbeiten = serviceNumber;
+                            zielzumabarbeiten = serviceNumber;
 
                             // Link abrufen und in den API-Link_Storage speichern
                             FetchAndSaveLink(linkUrl, linkFilePath, 0, 5);

@@ -109,7 +109,7 @@ namespace ZallaVan.Module.Backup
                             // Endpunkt von der Sprachdialog
                             string localendpointURL = "/api/customers/" + KundenAnlage + "/targets/ivr-services/" + serviceNumber;
                             string localfileNameCallTarget = Path.Combine(backupFolder, "Sprachdialog_" + serviceNumber + ".txt");
-                            nebenstellezumabarbeiten = serviceNumber;
+                            zielzumabarbeiten = serviceNumber;
                             // Link abrufen und speichern
                             FetchAndSaveLink(localendpointURL, localfileNameCallTarget, 0, 5);
 

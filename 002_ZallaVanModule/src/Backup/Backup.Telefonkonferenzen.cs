@@ -90,7 +90,7 @@ namespace ZallaVan.Module.Backup
                             processedLinks = new HashSet<string>();
                             var konferenzUrl = "/api/customers/" + KundenAnlage + "/targets/conference-services/" + cstarget;
                             string currentFilePath = System.IO.Path.Combine(backupDirectory, $"Telefonkonferenz_{cstarget}.txt");
-                            nebenstellezumabarbeiten = cstarget;
+                            zielzumabarbeiten = cstarget;
                             FetchAndSaveLink(konferenzUrl, currentFilePath, 0, 5);
 
                         }

@@ -68,7 +68,7 @@ namespace ZallaVan.Module.Backup {
 							// 3. einzelne Warteschlangen holen
 							string urlQueueService = $"/api/customers/{KundenAnlage}/targets/queue-services/{queueServiceNumber}";
 							string jsonFilePathWarteschlange = Path.Combine( backupFolder, $"Warteschlange_{queueServiceNumber}.txt" );
-							nebenstellezumabarbeiten = queueServiceNumber;
+							zielzumabarbeiten = queueServiceNumber;
 							FetchAndSaveLink( urlQueueService , jsonFilePathWarteschlange ,0, 5 );
 						}
 					}

@@ -100,7 +100,7 @@ namespace ZallaVan.Module.Backup
 
                             string zeitsteuerungUrl = $"/api/customers/{KundenAnlage}/targets/time-control-services/{serviceNumber}";
                             string timefilePath = Path.Combine(folderPath, "Zeitsteuerung_" + serviceNumber + ".txt");
-                            nebenstellezumabarbeiten = serviceNumber;
+                            zielzumabarbeiten = serviceNumber;
                             FetchAndSaveLink(zeitsteuerungUrl, timefilePath, 0, 5);
 
 

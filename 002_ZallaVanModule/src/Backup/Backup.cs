@@ -56,7 +56,7 @@ namespace ZallaVan.Module.Backup
         private FolderBrowserDialog folderBrowserDialog1;
         private ProgressBar progressBar1;
 
-        public string nebenstellezumabarbeiten { get; set; }
+        public string zielzumabarbeiten { get; set; }
         public string ApiKey = ZallaVan.Properties.Settings.Default.ApiKey;
         public string SecretKey = ZallaVan.Properties.Settings.Default.SecretKey;
         public string Anlage = "";
@@ -391,7 +391,7 @@ namespace ZallaVan.Module.Backup
         {
             string apiPfad = NormalisiereApiPfad(href);
             string basislinie = TenantBasisPfad + "/targets/";
-            string aktuelleNebenstelle = nebenstellezumabarbeiten ?? "";
+            string aktuellesZiel = zielzumabarbeiten ?? "";
 
             // Der Service-Bereich, in dem das aktuell verarbeitete Ziel erwartet wird.
             string[] servicePfade = new string[]
@@ -410,10 +410,10 @@ namespace ZallaVan.Module.Backup
             {
                 // The path must lie under one of the listed service areas followed by the current
                 // target ID and then its end, '/' or '?', so ID 10 does not take 100. If
-                // nebenstellezumabarbeiten is null or empty, every target in those areas is accepted.
-                string erwarteterPrefix = basislinie + servicePfad + "/" + aktuelleNebenstelle;
+                // zielzumabarbeiten is null or empty, every target in those areas is accepted.
+                string erwarteterPrefix = basislinie + servicePfad + "/" + aktuellesZiel;
                 if (apiPfad.StartsWith(erwarteterPrefix, StringComparison.OrdinalIgnoreCase)
-                    && (aktuelleNebenstelle == "" || apiPfad.Length == erwarteterPrefix.Length || "/?".IndexOf(apiPfad[erwarteterPrefix.Length]) >= 0))
+                    && (aktuellesZiel == "" || apiPfad.Length == erwarteterPrefix.Length || "/?".IndexOf(apiPfad[erwarteterPrefix.Length]) >= 0))
                     return true;
             }
             return false;
