@@ -214,7 +214,7 @@ namespace ZallaVan.Module.Backup
             }
         }
         public string offset { get; set; }
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string NebenstellenNummer { get; set; }
 
         public void ShowProgress(string title, int max = 100)

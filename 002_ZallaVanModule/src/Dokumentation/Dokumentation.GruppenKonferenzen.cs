@@ -216,7 +216,7 @@ namespace ZallaVan.Module.Dokumentation
                 // are added directly.
                 if (data.total > 100)
                 {
-                    GesamtNebenstellen = data.total.ToString();
+                    Gesamtanzahl = data.total.ToString();
                     offset = "0";
                     MehrGruppen();
                 }
@@ -341,13 +341,13 @@ namespace ZallaVan.Module.Dokumentation
             // Pages advance by 100 per pass, the page size each request asks for, so with a total
             // of 250 the offsets requested are 0, 100 and 200. Every item each
             // response returns is added to listView2.
-            while (Convert.ToInt32(offset) <= Convert.ToInt32(GesamtNebenstellen))
+            while (Convert.ToInt32(offset) <= Convert.ToInt32(Gesamtanzahl))
             {
 
                 // The outer loop also runs when offset equals the total, and this check ends it
                 // there through the return. Example: a total of 200 fetches offsets 0 and 100,
                 // then returns when the offset reaches 200.
-                if (Convert.ToInt32(GesamtNebenstellen) > Convert.ToInt32(offset))
+                if (Convert.ToInt32(Gesamtanzahl) > Convert.ToInt32(offset))
                 {
 
                     URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services?_offset=" + offset + "&_pagesize=100";

@@ -925,7 +925,7 @@ namespace ZallaVan.Module.Dokumentation
                 // fewer, the single response is used directly.
                 if (json1.total > 100)
                 {
-                    GesamtNebenstellen= json1.total.ToString();
+                    Gesamtanzahl= json1.total.ToString();
                     offset = "0";
 
                     
@@ -1043,13 +1043,13 @@ namespace ZallaVan.Module.Dokumentation
                     // The loop ends when offset is greater than the total or equal to it (the else
                     // branch). For a total of 250, it requests offsets 0, 100 and 200, then stops
                     // at 300.
-                    if (Convert.ToInt32(offset) > Convert.ToInt32(GesamtNebenstellen))
+                    if (Convert.ToInt32(offset) > Convert.ToInt32(Gesamtanzahl))
                     {
                         break;
                     }
                     else
                     {
-                        if (Convert.ToInt32(GesamtNebenstellen) > Convert.ToInt32(offset))
+                        if (Convert.ToInt32(Gesamtanzahl) > Convert.ToInt32(offset))
                         {
                             // The page size sent is 100, the step of the offset. Rows from each
                             // response are appended as returned.

@@ -862,7 +862,7 @@ namespace ZallaVan.Module.Dokumentation
                 int index = 0;
                 if (Convert.ToInt32(rootobject.total) > 100)
                 {
-                    GesamtNebenstellen = (rootobject.total).ToString();
+                    Gesamtanzahl = (rootobject.total).ToString();
                     offset = "0";
 
                 }

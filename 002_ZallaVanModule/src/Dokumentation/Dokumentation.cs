@@ -539,7 +539,7 @@ namespace ZallaVan.Module.Dokumentation
         public string devicelinksite { get; set; }
         public string timezonegeraete { get; set; }
         public string regiongeraete { get; set; }
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string NebenstellenName { get; set; }
         public string NebenstellenNummer { get; set; }
         public string arbeitendenebenstelle { get; set; }

@@ -44,7 +44,7 @@ namespace ZallaVan.Module.Gruppe
         }
 
         public string service { get; set; }
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string NebenstellenName { get; set; }
         public string NebenstellenNummer { get; set; }
         public string offset { get; set; }
@@ -756,7 +756,7 @@ namespace ZallaVan.Module.Gruppe
 
                 // This counts every extension loaded, including members and entries without a
                 // number that are not shown.
-                GesamtNebenstellen = extensions.Count.ToString(CultureInfo.InvariantCulture);
+                Gesamtanzahl = extensions.Count.ToString(CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {

@@ -45,7 +45,7 @@ namespace ZallaVan.Module.Nebenstellen
 
         private string AktiverApiName => IstNeueApi ? "Neue Configuration API" : "Alte Portal-API";
 
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string offset { get; set; }
         public string herkunft { get; set; }
         public string NebenstellenName { get; set; }

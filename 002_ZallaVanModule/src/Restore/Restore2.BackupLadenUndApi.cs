@@ -27,7 +27,7 @@ namespace ZallaVan.Module.Restore
         public string KundenAnlage = ZallaVan.Properties.Settings.Default.KundenAnlage;
         public string URLerweiterung = "";
         public string offset = "0";
-        public string GesamtNebenstellen = "0";
+        public string Gesamtanzahl = "0";
         public string Tempordner = "";
         public string kategorie = "";
         public string alteanlage = "";

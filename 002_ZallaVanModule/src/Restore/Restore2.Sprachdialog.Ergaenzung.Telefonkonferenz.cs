@@ -77,7 +77,7 @@ namespace ZallaVan.Module.Restore
                 URLerweiterung = "/api/customers/" + KundenAnlage + $"/targets/ivr-services?_offset={offset}&_pagesize=100";
                 var data = FetchDataFromApi<ZallaVan.Klaase.Klasse1Datum.Rootobject>();
 
-                GesamtNebenstellen = data?.total.ToString() ?? "0";
+                Gesamtanzahl = data?.total.ToString() ?? "0";
 
                 if (data?.items != null)
                 {
@@ -97,7 +97,7 @@ namespace ZallaVan.Module.Restore
                 // so only one request is made.
                 offset = (Convert.ToInt32(offset) + 100).ToString();
             }
-            while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+            while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ZallaVan.Module.Restore
                 URLerweiterung = "/api/customers/" + KundenAnlage + $"/targets/ivr-services?_offset={offset}&_pagesize=150000";
                 var data = FetchDataFromApi<ZallaVan.Klaase.Klasse1Datum.Rootobject>();
 
-                GesamtNebenstellen = data?.total.ToString() ?? "0";
+                Gesamtanzahl = data?.total.ToString() ?? "0";
 
                 if (data?.items != null)
                 {
@@ -132,7 +132,7 @@ namespace ZallaVan.Module.Restore
 
                 offset = (Convert.ToInt32(offset) + 100).ToString();
             }
-            while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+            while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
         }
 
         public void sprachdialogloeschen(string serviceNumber)

@@ -58,7 +58,7 @@ namespace ZallaVan.Module.Restore
 
                     // The shared total field is overwritten on every page. Other readers change it
                     // too, so read it right after this method returns.
-                    GesamtNebenstellen = root.total.ToString();
+                    Gesamtanzahl = root.total.ToString();
 
                     foreach (var item in root.items)
                     {
@@ -124,7 +124,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
+                    Gesamtanzahl = rootobject?.total.ToString() ?? "0";
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -141,7 +141,7 @@ namespace ZallaVan.Module.Restore
                     // for offsets 0, 100 and 200.
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception ex)
             {
@@ -163,7 +163,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -188,7 +188,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -210,7 +210,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -244,7 +244,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -403,7 +403,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -418,7 +418,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -438,7 +438,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -457,7 +457,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -505,7 +505,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -522,7 +522,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -542,7 +542,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -557,7 +557,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -579,7 +579,7 @@ namespace ZallaVan.Module.Restore
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
                     // A null response does not throw: the total falls back to "0", so the loop
                     // ends after one pass.
-                    GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
+                    Gesamtanzahl = rootobject?.total.ToString() ?? "0";
 
 
                     if (rootobject != null && rootobject.items != null)
@@ -599,7 +599,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -643,7 +643,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject?.total.ToString() ?? "0";
+                    Gesamtanzahl = rootobject?.total.ToString() ?? "0";
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -662,7 +662,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {
@@ -682,7 +682,7 @@ namespace ZallaVan.Module.Restore
 
 
                     var rootobject = FetchDataFromApi<Klaase.Klasse1Datum.Rootobject>();
-                    GesamtNebenstellen = rootobject.total.ToString();
+                    Gesamtanzahl = rootobject.total.ToString();
 
                     if (rootobject != null && rootobject.items != null)
                     {
@@ -697,7 +697,7 @@ namespace ZallaVan.Module.Restore
 
                     offset = (Convert.ToInt32(offset) + 100).ToString(); // Nächste Seite
                 }
-                while (Convert.ToInt32(offset) < Convert.ToInt32(GesamtNebenstellen));
+                while (Convert.ToInt32(offset) < Convert.ToInt32(Gesamtanzahl));
             }
             catch (Exception)
             {

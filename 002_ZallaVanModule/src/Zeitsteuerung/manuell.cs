@@ -32,7 +32,7 @@ namespace ZallaVan.Module.Zeitsteuerung
 
 
         public string Herkunft { get; set; }
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string zeitname { get; set; }
         public string zeitnummer { get; set; }
         public string offset { get; set; }
@@ -821,7 +821,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             suchlist.Items.Clear();
 
             List<JToken> services = AlleItemsLaden("/targets/time-control-services");
-            GesamtNebenstellen = services.Count.ToString(CultureInfo.InvariantCulture);
+            Gesamtanzahl = services.Count.ToString(CultureInfo.InvariantCulture);
 
             foreach (JToken service in services)
             {
@@ -829,7 +829,7 @@ namespace ZallaVan.Module.Zeitsteuerung
                 string serviceKennung = DatenwertLesen(service, "serviceNumber", "serviceCode");
 
                 // Services without a service number are skipped because that number is the key for
-                // all later calls. GesamtNebenstellen still counts them.
+                // all later calls. Gesamtanzahl still counts them.
                 if (string.IsNullOrWhiteSpace(serviceKennung))
                 {
                     continue;

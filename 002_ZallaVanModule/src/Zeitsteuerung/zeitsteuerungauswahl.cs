@@ -44,7 +44,7 @@ namespace ZallaVan.Module.Zeitsteuerung
             get { return IstNeueApi ? "Neue Configuration API" : "Alte Portal-API"; }
         }
 
-        public string GesamtNebenstellen { get; set; }
+        public string Gesamtanzahl { get; set; }
         public string offset { get; set; }
         public string herkunft { get; set; }
         public string NebenstellenName { get; set; }
@@ -597,8 +597,8 @@ namespace ZallaVan.Module.Zeitsteuerung
 
                 List<JToken> alleItems = AlleItemsLaden("/targets/time-control-services");
                 // Counts every loaded item, including those skipped below for lacking a number.
-                GesamtNebenstellen = alleItems.Count.ToString(CultureInfo.InvariantCulture);
-                offset = GesamtNebenstellen;
+                Gesamtanzahl = alleItems.Count.ToString(CultureInfo.InvariantCulture);
+                offset = Gesamtanzahl;
 
                 foreach (JToken item in alleItems)
                 {
