@@ -558,8 +558,7 @@ namespace ZallaVan.Module.Restore
                                         ["data"] = dataArray
                                     };
 
-                                    // schau is set before writing; its effect lies inside
-                                    // schreiben.
+                                    // schau is set before writing; nothing reads it.
                                     schau = "Ja";
                                     schreiben(url, fullJson.ToString(Newtonsoft.Json.Formatting.None)); // kompakt statt JsonFormatting.Indented
                                     Console.WriteLine("[OK] Timeout-Ziel gesetzt: " + href2);
