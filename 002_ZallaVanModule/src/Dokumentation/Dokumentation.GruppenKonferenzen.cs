@@ -590,21 +590,21 @@ namespace ZallaVan.Module.Dokumentation
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services/" + code.Trim() + "/members?_offset=0&_pagesize=150000";
                
                 
-                HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                string webResponse5 = streamReader5.ReadToEnd();
-                webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                streamReader5.Close();
+                Stream responseStream5 = httpWebResponse.GetResponseStream();
+                StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                string webResponse = streamReader.ReadToEnd();
+                webResponse = NormalizeJsonForLegacyModels(webResponse);
+                streamReader.Close();
                 responseStream5.Close();
-                httpWebResponse5.Close();
+                httpWebResponse.Close();
 
-                ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse5);
+                ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse);
 
                 // gpmembername and gpmemberextension are reset for each member. A member that
                 // lacks displayName or extensionNumber gets an empty line, so the name and
@@ -676,21 +676,21 @@ namespace ZallaVan.Module.Dokumentation
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services/" + code.Trim() + "/inbound-trunk-numbers?_offset=0&_pagesize=150000";
 
                
-                HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                string webResponse5 = streamReader5.ReadToEnd();
-                webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                streamReader5.Close();
+                Stream responseStream5 = httpWebResponse.GetResponseStream();
+                StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                string webResponse = streamReader.ReadToEnd();
+                webResponse = NormalizeJsonForLegacyModels(webResponse);
+                streamReader.Close();
                 responseStream5.Close();
-                httpWebResponse5.Close();
+                httpWebResponse.Close();
 
-                Klaase.klasse4.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(webResponse5);
+                Klaase.klasse4.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(webResponse);
 
                 // As with members, the single values carry over from the previous item if a field
                 // is missing. A group with no inbound numbers leaves both combined strings empty.
@@ -751,21 +751,21 @@ namespace ZallaVan.Module.Dokumentation
 
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/group-services/" + code.Trim() + "/timeout?_offset=0&_pagesize=150000";
                
-                HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                string webResponse5 = streamReader5.ReadToEnd();
-                webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                streamReader5.Close();
+                Stream responseStream5 = httpWebResponse.GetResponseStream();
+                StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                string webResponse = streamReader.ReadToEnd();
+                webResponse = NormalizeJsonForLegacyModels(webResponse);
+                streamReader.Close();
                 responseStream5.Close();
-                httpWebResponse5.Close();
+                httpWebResponse.Close();
 
-                ZallaVan.Klaase.Klasse2.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(webResponse5);
+                ZallaVan.Klaase.Klasse2.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(webResponse);
 
                 // gptimeoutdelay and gptimeoutdestination are cleared first, so a group without
                 // timeoutDelay, or without a destinationOnTimeout link, does not keep the values
@@ -816,21 +816,21 @@ namespace ZallaVan.Module.Dokumentation
                 gpdestextension = "";
                 gpdesttype = "";
                
-                HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                string webResponse5 = streamReader5.ReadToEnd();
-                webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                streamReader5.Close();
+                Stream responseStream5 = httpWebResponse.GetResponseStream();
+                StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                string webResponse = streamReader.ReadToEnd();
+                webResponse = NormalizeJsonForLegacyModels(webResponse);
+                streamReader.Close();
                 responseStream5.Close();
-                httpWebResponse5.Close();
+                httpWebResponse.Close();
 
-                ZallaVan.Klaase.zeitsteuerung.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.zeitsteuerung.Rootobject>(webResponse5);
+                ZallaVan.Klaase.zeitsteuerung.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.zeitsteuerung.Rootobject>(webResponse);
 
                 foreach (ZallaVan.Klaase.zeitsteuerung.Datum d in data.data)
                 {
@@ -1010,21 +1010,21 @@ namespace ZallaVan.Module.Dokumentation
                 URLerweiterung = "/api/customers/" + KundenAnlage + "/targets/conference-services?_offset=0&_pagesize=150000";
 
                 
-                HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                string webResponse5 = streamReader5.ReadToEnd();
-                webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                streamReader5.Close();
+                Stream responseStream5 = httpWebResponse.GetResponseStream();
+                StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                string webResponse = streamReader.ReadToEnd();
+                webResponse = NormalizeJsonForLegacyModels(webResponse);
+                streamReader.Close();
                 responseStream5.Close();
-                httpWebResponse5.Close();
+                httpWebResponse.Close();
 
-                ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse5);
+                ZallaVan.Klaase.Klasse1Datum.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(webResponse);
 
                 // The fields are reset after each item, so a field an item lacks does not keep
                 // the previous conference's value.
@@ -1099,21 +1099,21 @@ namespace ZallaVan.Module.Dokumentation
                     UpdateProgress(i + 1, $"Verarbeite Telefonkonferenz: {confname} (Code: {code})");
 
                     
-                    HttpWebRequest webRequest5 = CreateApiGetRequest(URLerweiterung);
+                    HttpWebRequest webRequest = CreateApiGetRequest(URLerweiterung);
 
-                    HttpWebResponse httpWebResponse5 = (HttpWebResponse)webRequest5.GetResponse();
+                    HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
 
 
 
-                    Stream responseStream5 = httpWebResponse5.GetResponseStream();
-                    StreamReader streamReader5 = new StreamReader(responseStream5, Encoding.UTF8);
-                    string webResponse5 = streamReader5.ReadToEnd();
-                    webResponse5 = NormalizeJsonForLegacyModels(webResponse5);
-                    streamReader5.Close();
+                    Stream responseStream5 = httpWebResponse.GetResponseStream();
+                    StreamReader streamReader = new StreamReader(responseStream5, Encoding.UTF8);
+                    string webResponse = streamReader.ReadToEnd();
+                    webResponse = NormalizeJsonForLegacyModels(webResponse);
+                    streamReader.Close();
                     responseStream5.Close();
-                    httpWebResponse5.Close();
-                    textBox1.Text = webResponse5;
-                    Klaase.Klasse2.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(webResponse5);
+                    httpWebResponse.Close();
+                    textBox1.Text = webResponse;
+                    Klaase.Klasse2.Rootobject data = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(webResponse);
 
                     foreach (ZallaVan.Klaase.Klasse2.Datum d in data.data)
                     {

@@ -31,13 +31,13 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.klasse4.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(jsonString);
-                // The loop runs to json1.total and indexes items directly, so it expects items to
+                ZallaVan.Klaase.klasse4.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(jsonString);
+                // The loop runs to rootobject.total and indexes items directly, so it expects items to
                 // hold at least total entries. Any exception ends the method in the empty catch,
                 // and the values gathered up to that point are kept.
-                for (int i = 0; i < json1.total; i++)
+                for (int i = 0; i < rootobject.total; i++)
                 {
-                    foreach (var datum in json1.items[i].data)
+                    foreach (var datum in rootobject.items[i].data)
                     {
                         if (datum.name == "trunkNumber")
                         {
@@ -228,13 +228,13 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.Klasse1Datum.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(jsonString);
+                ZallaVan.Klaase.Klasse1Datum.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(jsonString);
                 int n = 0;
                 // The loop is bounded by total, not by items.Count. An exception is shown with the
                 // suffix "FAX".
-                while (n < json1.total)
+                while (n < rootobject.total)
                 {
-                    foreach (var datum in json1.items[n].data)
+                    foreach (var datum in rootobject.items[n].data)
                     {
                         if (datum.name == "name")
                         {
@@ -348,8 +348,8 @@ namespace ZallaVan.Module.Dokumentation
                     ResponseReader.Close();
                     ResponseStream.Close();
                     Response.Close();
-                    ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
-                    foreach (var datum in json1.data)
+                    ZallaVan.Klaase.Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+                    foreach (var datum in rootobject.data)
                     {
                         if (datum.name == "extensionNumber")
                         {
@@ -423,7 +423,7 @@ namespace ZallaVan.Module.Dokumentation
                     // The link handlers write shared fields: inboundtrunk, inboundext,
                     // outbounddisplay, berechtigung, outboundtrunk, outboundext and the timezone.
                     // These must all be set before pdferstellenfax reads them below.
-                    foreach (var link1 in json1.links)
+                    foreach (var link1 in rootobject.links)
                     {
                         if (link1.rel == "inboundTrunkNumbers")
                         {
@@ -633,10 +633,10 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.Klasse1Datum.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(jsonString);
-                for (int i = 0; i < json1.total; i++)
+                ZallaVan.Klaase.Klasse1Datum.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse1Datum.Rootobject>(jsonString);
+                for (int i = 0; i < rootobject.total; i++)
                 {
-                    foreach (var datum in json1.items[i].data)
+                    foreach (var datum in rootobject.items[i].data)
                     {
                         if (datum.name == "trunkNumber")
                         {
@@ -740,9 +740,9 @@ namespace ZallaVan.Module.Dokumentation
             ResponseReader.Close();
             ResponseStream.Close();
             Response.Close();
-            ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+            ZallaVan.Klaase.Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
             string[] tz = null;
-            foreach (var link1 in json1.links)
+            foreach (var link1 in rootobject.links)
             {
                 if (link1.rel == "timezone")
                 {
@@ -772,8 +772,8 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
-                foreach (var datum in json1.data)
+                ZallaVan.Klaase.Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+                foreach (var datum in rootobject.data)
                 {
                     if(datum.name== "formatDisplay")
                     {
@@ -808,8 +808,8 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.Klasse2.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
-                foreach (var datum in json1.data)
+                ZallaVan.Klaase.Klasse2.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.Klasse2.Rootobject>(jsonString);
+                foreach (var datum in rootobject.data)
                 {
                     if (datum.name == "name")
                     {
@@ -846,10 +846,10 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.klasse4.Rootobject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(jsonString);
-                for (int i = 0; i < json1.total; i++)
+                ZallaVan.Klaase.klasse4.Rootobject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse4.Rootobject>(jsonString);
+                for (int i = 0; i < rootobject.total; i++)
                 {
-                    foreach (var datum in json1.items[i].data)
+                    foreach (var datum in rootobject.items[i].data)
                     {
                         if (datum.name == "trunkNumber")
                         {
@@ -919,13 +919,13 @@ namespace ZallaVan.Module.Dokumentation
                 ResponseReader.Close();
                 ResponseStream.Close();
                 Response.Close();
-                ZallaVan.Klaase.klasse7.RootObject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse7.RootObject>(jsonString);
+                ZallaVan.Klaase.klasse7.RootObject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse7.RootObject>(jsonString);
                 int n = 0;
                 // A total above 100 is handed to queuemore, starting at offset 0. With 100 or
                 // fewer, the single response is used directly.
-                if (json1.total > 100)
+                if (rootobject.total > 100)
                 {
-                    Gesamtanzahl= json1.total.ToString();
+                    Gesamtanzahl= rootobject.total.ToString();
                     offset = "0";
 
                     
@@ -935,9 +935,9 @@ namespace ZallaVan.Module.Dokumentation
                 else
                 {
 
-                    while (n < json1.total)
+                    while (n < rootobject.total)
                     {
-                        foreach (var datum in json1.items[n].data)
+                        foreach (var datum in rootobject.items[n].data)
                         {
                             if(datum.name == "name")
                             {
@@ -1062,14 +1062,14 @@ namespace ZallaVan.Module.Dokumentation
                             ResponseReader.Close();
                             ResponseStream.Close();
                             Response.Close();
-                            ZallaVan.Klaase.klasse7.RootObject json1 = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse7.RootObject>(jsonString);
+                            ZallaVan.Klaase.klasse7.RootObject rootobject = JsonConvert.DeserializeObject<ZallaVan.Klaase.klasse7.RootObject>(jsonString);
                             int n = 0;
                             // The next offset is computed before the page is processed and is
                             // stored only after the page succeeds.
                             int naechsteroffset = Convert.ToInt32(offset) + 100;
-                            while (n < json1.items.Count())
+                            while (n < rootobject.items.Count())
                             {
-                                foreach (var datum in json1.items[n].data)
+                                foreach (var datum in rootobject.items[n].data)
                                 {
                                     if (datum.name == "name")
                                     {
