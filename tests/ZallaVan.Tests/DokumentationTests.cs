@@ -115,11 +115,22 @@ namespace ZallaVan.Tests
         [InlineData(true)]
         public void Alle_Bereiche_der_Anlage_K1234_ohne_Fehlermeldung(bool neueApi)
         {
-            // Jeder Dienst der Hauptanlage des Stand-ins bekommt seine Seite; ohne die, die RestoreTests löschen und neu anlegen
-            var meldungen = Erstellen(out PdfReader pdf, doku => Testumgebung.Klick(doku, "button1_Click"), () => Testumgebung.Anmelden(neueApi));
+            // Jeder Dienst der Hauptanlage des Stand-ins bekommt seine Seite; ohne die, die RestoreTests löschen und neu anlegen.
+            // Dazu Gruppe 731, mit "Gruppe erstellen" angelegt, ihr Timeout unverändert.
+            var server = Testumgebung.Anmelden(neueApi);
+            using (var d = new ZallaVan.Module.Gruppe.Gruppenerstellen())
+            {
+                Testumgebung.Feld<TextBox>(d, "textBox1").Text = "Kundendienst";
+                Testumgebung.Feld<TextBox>(d, "textBox2").Text = "731";
+                Testumgebung.MitMeldungen(() => Testumgebung.Klick(d, "button2_Click"));
+            }
+            List<string> meldungen;
+            PdfReader pdf;
+            try { meldungen = Erstellen(out pdf, doku => Testumgebung.Klick(doku, "button1_Click"), () => Testumgebung.Anmelden(neueApi)); }
+            finally { server.Delete("/api/customers/K1234/targets/group-services/731"); }
 
             Assert.Equal(new[] { "Die Dokumentation wurde erfolgreich erstellt." }, meldungen);
-            FelderPruefen(pdf, new[] { "Text18_700=Vertrieb", "Text18_701=Technik", "Text18_702=Backoffice",
+            FelderPruefen(pdf, new[] { "Text18_700=Vertrieb", "Text18_701=Technik", "Text18_702=Backoffice", "Text18_731=Kundendienst", "Text25_731=",
                 "Text23_800=Hotline", "Text23_802=Support",
                 "Name_600=Support", "Name_601=Englisch", "Name_850=Englisch", "Name_866=Restore-Skill-2",
                 "Name_900=Geschäftszeiten", "Name_902=Servicezeiten", "Name_910=Feiertage Zentrale", "TageVerweigert_910=24.12.2040\n31.12.2040",
