@@ -243,10 +243,7 @@ namespace NfonStub
                 LinkFromOwner(href);
                 // A new group has its timeout, as every group has one: no timeoutDelay and no destinationOnTimeout until one is written.
                 if (string.Equals(TenantRelative(coll), "/targets/group-services", StringComparison.OrdinalIgnoreCase))
-                {
-                    _objects[href + "/timeout"] = new JObject { ["href"] = href + "/timeout", ["links"] = new JArray(), ["data"] = new JArray() };
-                    LinkFromOwner(href + "/timeout");
-                }
+                    Merge(href + "/timeout", new JObject());
                 return (JObject)obj.DeepClone();
             }
         }
